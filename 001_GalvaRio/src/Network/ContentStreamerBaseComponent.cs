@@ -1,0 +1,54 @@
+using GalvaRio.IO;
+using System;
+using UnityEngine;
+
+namespace GalvaRio.Network
+{
+    /// <summary>
+    /// Generally will get content for url and set for itself. unless special case - create new gameobject 
+    /// </summary>
+    public abstract class ContentStreamerBaseComponent : MonoBehaviour
+    {
+        [SerializeField]
+        protected bool noCache = false;
+
+        protected object mediaKey;
+        protected string url;
+        protected MonoBehaviour useContext;
+
+        protected event Action successEvent;
+        protected event Action<string> failEvent;
+
+        public abstract void ClearContent();
+
+        public void SetContext(MonoBehaviour newContext)
+        {
+            useContext = newContext;
+        }
+
+        /// <summary>
+        /// Callbacks add up over calls; each is cleared only after it fires once in OnSuccess or
+        /// OnFail.
+        /// </summary>
+        protected void SetInitialParameter(object targetKey, Action successCallback, Action<string> failCallback)
+        {
+            successEvent += successCallback;
+            failEvent += failCallback;
+
+            mediaKey = targetKey;
+            url = CacheManager.KeyToUrl(targetKey);
+        }
+
+        protected void OnSuccess()
+        {
+            successEvent?.Invoke();
+            successEvent = null;
+        }
+
+        protected void OnFail(string msg)
+        {
+            failEvent?.Invoke(msg);
+            failEvent = null;
+        }
+    }
+}
