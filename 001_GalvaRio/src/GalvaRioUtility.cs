@@ -53,7 +53,7 @@ namespace GalvaRio
             }
         }
 
-        public static void RandomizeList(IList targetList)
+        public static void RandomizeList(this IList targetList)
         {
             // Shuffles in place. Each index swaps with a random index from itself to the end, and
             // the upper bound of Next is exclusive. This gives every order the same chance and

@@ -97,5 +97,24 @@ namespace GalvaRio
                 return result;
             }
         }
+
+        /// <summary>
+        /// Localization keys named in code; each value is its own name.
+        /// </summary>
+        public static class LCKeys
+        {
+            public const string Back = "Back";
+            public const string Close_App = "Close_App";
+            public const string Error_General = "Error_General";
+            public const string Error_Internet_NotAvailable_MissingContent = "Error_Internet_NotAvailable_MissingContent";
+            public const string Menu_Download = "Menu_Download";
+            public const string Menu_Streaming = "Menu_Streaming";
+            public const string OK = "OK";
+            public const string PrepareScene_DownloadFile_Notify = "PrepareScene_DownloadFile_Notify";
+            public const string PrepareScene_DownloadFile_Notify_WithStreaming = "PrepareScene_DownloadFile_Notify_WithStreaming";
+            public const string PrepareScene_DownloadFile_Size = "PrepareScene_DownloadFile_Size";
+            public const string PrepareScene_DownloadFile_Size_Calculating = "PrepareScene_DownloadFile_Size_Calculating";
+            public const string Try_Again = "Try_Again";
+        }
     }
 }

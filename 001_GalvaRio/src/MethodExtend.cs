@@ -16,12 +16,15 @@ namespace GalvaRio
         {
             x = 1,
             y = 2,
-            z = 4
+            z = 4,
+            X = x,
+            Y = y,
+            Z = z
         }
 
         #region Quaternion, Vector2, Vector3
         public static Vector2 ToVector2(this Vector3 _v3) { return new Vector2(_v3.x, _v3.y); }
-        public static Vector3 ToVector3(this Vector2 _v2, float valueZ) { return new Vector3(_v2.x, _v2.y, valueZ); }
+        public static Vector3 ToVector3(this Vector2 _v2, float valueZ = 0f) { return new Vector3(_v2.x, _v2.y, valueZ); }
 
         public static float GetZRotationAngle(this Quaternion _quat)
         {

@@ -5,15 +5,14 @@ using UnityEngine.Events;
 namespace GalvaRio.CustomInput
 {
 	/// <summary>
-	/// Named axis events; the dictionaries must be created elsewhere before use, since nothing here
-	/// assigns them.
+	/// Named axis events, kept per action name.
 	/// </summary>
 	public class AxisInputReaction : InputReaction
 	{
 		public class AxisValueChangeEvent : UnityEvent<float> { }
 
-		protected Dictionary<string, UnityEvent<float>> axisValueChangedEventDict;
-		protected Dictionary<string, UnityEvent> axisActionEventDict;
+		protected Dictionary<string, UnityEvent<float>> axisValueChangedEventDict = new Dictionary<string, UnityEvent<float>>();
+		protected Dictionary<string, UnityEvent> axisActionEventDict = new Dictionary<string, UnityEvent>();
 
 		public void AddAxisValueChangeEvent(string actionName, UnityAction<float> axisChangeAction)
 		{

@@ -53,6 +53,7 @@ namespace GalvaRio.CustomInput
 			if (_grabSourceTransform != null)
 			{
 				isGrabing = true;
+				onGrabOnEvent.Invoke();
 			}
 		}
 
@@ -63,6 +64,7 @@ namespace GalvaRio.CustomInput
 		{
 			isGrabing = false;
 			grabSourceTransform = null;
+			onReleaseEvent.Invoke();
 		}
 		#endregion
 

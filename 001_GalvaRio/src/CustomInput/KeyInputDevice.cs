@@ -39,14 +39,16 @@ namespace GalvaRio.CustomInput
         {
             if (isPause) { return; }
 
-            foreach (KeyValuePair<string, string> pair in keyActionDict)
+            // Copies: a reaction may swap the key layout and the bound reactions (a grab with
+            // overrideKeyInput).
+            foreach (KeyValuePair<string, string> pair in new List<KeyValuePair<string, string>>(keyActionDict))
             {
                 // Key Down()
                 if (inputProcessor.GetKeyDown(pair.Key))
                 {
                     // Hold time restarts at each press and accumulates in the Hold branch.
                     keyDownTimeDict[pair.Key] = 0.0f;
-                    foreach (KeyInputReaction reaction in bindedKeyReactionSet)
+                    foreach (KeyInputReaction reaction in new List<KeyInputReaction>(bindedKeyReactionSet))
                     { reaction.KeyDown(pair.Value); }
                 }
 
@@ -56,7 +58,7 @@ namespace GalvaRio.CustomInput
                     // With unlimited click time every release is a click; otherwise e.g. 0.2 s
                     // held clicks and 0.5 s does not.
                     bool isClick = unlimitedClickTime || keyDownTimeDict[pair.Key] < clickTime;
-                    foreach (KeyInputReaction reaction in bindedKeyReactionSet)
+                    foreach (KeyInputReaction reaction in new List<KeyInputReaction>(bindedKeyReactionSet))
                     {
                         reaction.KeyUp(pair.Value);
                         if (isClick) { reaction.KeyClick(pair.Value); }
@@ -69,7 +71,7 @@ namespace GalvaRio.CustomInput
                     // Accumulates frame time while held, giving the duration compared with
                     // clickTime on release.
                     keyDownTimeDict[pair.Key] += Time.deltaTime;
-                    foreach (KeyInputReaction reaction in bindedKeyReactionSet)
+                    foreach (KeyInputReaction reaction in new List<KeyInputReaction>(bindedKeyReactionSet))
                     { reaction.KeyHold(pair.Value); }
                 }
             }

@@ -83,6 +83,7 @@ namespace GalvaRio.Network
 			{
 				Debug.LogErrorFormat("OnlineFileDownloader failed. url={0}\r\nerror={1}", url, this.client.error);
 				this.errorMessage = string.Format("UnityWebRequest issue: {0}", this.client.error);
+				this.progress = 0;
 			}
 			else if (this.progress < 100)
 			{

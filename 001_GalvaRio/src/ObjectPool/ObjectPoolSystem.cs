@@ -129,7 +129,7 @@ namespace GalvaRio.ObjectPool
             return retrieveGO;
         }
 
-        public static T RetrieveFromPooling<T>(GameObject prefabGO, Transform targetParent, Vector3 localPosition, bool autoEnableObject = true) where T : UnityEngine.Object
+        public static T RetrieveFromPooling<T>(GameObject prefabGO, Transform targetParent, Vector3 localPosition = default, bool autoEnableObject = true) where T : UnityEngine.Object
         {
             // GetComponent runs on the result without a check, so a null prefab throws here
             // instead of returning null.

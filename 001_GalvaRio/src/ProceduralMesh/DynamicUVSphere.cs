@@ -9,10 +9,10 @@ namespace GalvaRio.ProceduralMesh
 
         [Header("DynamicUVSphere")]
         [SerializeField, Range(2, 360)]
-        private int sphereXAngle = 360;
+        protected int sphereXAngle = 360;
 
         [SerializeField, Range(2, 180)]
-        private int sphereYAngle = 180;
+        protected int sphereYAngle = 180;
 
         [SerializeField, Range(0.5f, 10f)]
         private float radius = 1;
