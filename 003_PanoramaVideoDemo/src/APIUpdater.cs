@@ -7,6 +7,7 @@ using System.Text;
 using UnityEngine;
 using MEC;
 using GalvaRio;
+using GalvaRio.IO;
 using GalvaRio.Network;
 using PanoramaVideoDemo.Model;
 using PanoramaVideoDemo.Service;
@@ -49,7 +50,7 @@ namespace PanoramaVideoDemo
 		{
 			// Wait until the device settings have set a max video type, so the cloud data is
 			// applied against known playback capabilities.
-			while (DataContainer.instance.userSettingData.maxVideoType == AppVideoPlayers.VideoPlayerUtility.MaxVideoTypeEnum.None)
+			while (DataContainer.instance.userSettingData.maxVideoType == MediaQualityType.raw)
 			{
 				yield return Timing.WaitForOneFrame;
 			}
@@ -93,8 +94,8 @@ namespace PanoramaVideoDemo
 			}
 
 			string finalUrl = rootJsonUrl;
-			// A locally imported copy of the root JSON takes priority over the cloud URL.
-			// importUrl is kept so the file can be deleted after a successful apply.
+			// A locally imported copy of the root JSON takes priority over the cloud URL. importUrl has
+			// the file prefix, so the delete after a successful apply uses the plain path.
 			importUrl = FileDownloader.GetLocalURLFilePath(rootJsonUrl, true);
 			if (!string.IsNullOrEmpty(importUrl))
 			{
@@ -153,7 +154,7 @@ namespace PanoramaVideoDemo
 				if (!string.IsNullOrEmpty(importUrl) && AppFeatureOption.DefaultBehaviourOptions.DELETE_SOURCE_ON_IMPORT)
 				{
 					stepcount++;
-					FileManager.DeleteFile(importUrl);
+					FileManager.DeleteFile(FileDownloader.GetLocalURLFilePath(rootJsonUrl));
 				}
 			}
 			catch (Exception ex)

@@ -56,7 +56,7 @@ namespace PanoramaVideoDemo
 			return instance.elements[index].GetComponent<T>();
 		}
 
-		public static T CreateObjectInstance<T>(string requestKey, Transform parent, Vector3 position, string objectName = "") where T : UnityEngine.Object
+		public static T CreateObjectInstance<T>(string requestKey, Transform parent = null, Vector3 position = default, string objectName = "") where T : UnityEngine.Object
 		{
 			if (instance == null)
 			{

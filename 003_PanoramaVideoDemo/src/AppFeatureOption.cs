@@ -1,5 +1,4 @@
 using GalvaRio;
-using PanoramaVideoDemo.Constant;
 using UnityEngine;
 
 namespace PanoramaVideoDemo

@@ -200,7 +200,7 @@ namespace PanoramaVideoDemo
                 // Editor's choice
                 QualitySettings.SetQualityLevel(3, true);   // Use ultra as default
             }
-            else if (VRSystemManager.xrSystem == XrSystem.None)
+            else if (VRSystemManager.xrSystem == XRSystemType.NoneVR)
             {
                 // No xrSystem (for problem solve)
                 if (PlatformSpec.IsMobilePlatform())

@@ -35,7 +35,7 @@ namespace PanoramaVideoDemo
             }
         }
 
-        public static void ExecuteCommand(CommandType cmdType, SceneCommandParameterModel param)
+        public static void ExecuteCommand(CommandType cmdType, SceneCommandParameterModel param = null)
         {
             Debug.LogFormat("CommandExecuter.ExecuteCommand type={0} param={1}", cmdType, param == null ? string.Empty : param.ToString(cmdType));
 

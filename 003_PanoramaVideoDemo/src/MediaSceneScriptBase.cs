@@ -136,13 +136,13 @@ namespace PanoramaVideoDemo
             {
                 // A streaming scene only uses the streamed data when the manager has a streamed
                 // copy of that scene; otherwise it falls back to the local copy.
-                if (isMediaStreaming && DataContainer.instance.sceneDataManager.SceneExist(DataContainer.instance.selectedSceneId, isStreaming: true))
+                if (isMediaStreaming && DataContainer.instance.sceneDataManager.SceneExist(DataContainer.instance.selectedSceneId, newVersion: true))
                 {
-                    usedScene = DataContainer.instance.sceneDataManager.GetSceneData(DataContainer.instance.selectedSceneId, isStreaming: true);
+                    usedScene = DataContainer.instance.sceneDataManager.GetSceneData(DataContainer.instance.selectedSceneId, newVersion: true);
                 }
                 else
                 {
-                    usedScene = DataContainer.instance.sceneDataManager.GetSceneData(DataContainer.instance.selectedSceneId, isStreaming: false);
+                    usedScene = DataContainer.instance.sceneDataManager.GetSceneData(DataContainer.instance.selectedSceneId, newVersion: false);
                 }
 
 
@@ -275,12 +275,12 @@ namespace PanoramaVideoDemo
 
             Debug.LogWarning($"Feature Test DataContainer.instance.hubSetting.showProjectLibraryButton={DataContainer.instance.hubLibraryData.showProjectLibraryButton}");
 
-            if (DataContainer.instance.enableProjectLibrary && DataContainer.instance.hubLibraryData.showProjectLibraryButton != UserData.HubLibraryData.ShowLibraryButtonCondition.never)
+            if (DataContainer.instance.enableProjectLibrary && DataContainer.instance.hubLibraryData.showProjectLibraryButton != Model.UserData.HubLibraryData.ShowLibraryButtonCondition.never)
             {
                 // The library button appears either on every scene, or only when this scene is the
                 // start scene for the current streaming mode.
-                if ((DataContainer.instance.hubLibraryData.showProjectLibraryButton == UserData.HubLibraryData.ShowLibraryButtonCondition.startscene
-                    && DataContainer.instance.sceneDataManager.GetStartSceneData(DataContainer.instance.startAsStreaming).id == usedScene.id) || DataContainer.instance.hubLibraryData.showProjectLibraryButton == UserData.HubLibraryData.ShowLibraryButtonCondition.scene)
+                if ((DataContainer.instance.hubLibraryData.showProjectLibraryButton == Model.UserData.HubLibraryData.ShowLibraryButtonCondition.startscene
+                    && DataContainer.instance.sceneDataManager.GetStartSceneData(DataContainer.instance.startAsStreaming).id == usedScene.id) || DataContainer.instance.hubLibraryData.showProjectLibraryButton == Model.UserData.HubLibraryData.ShowLibraryButtonCondition.always)
                 {
                     outList.Add(UserHUDManager.GetReturnToLibraryButtonModel());
                 }

@@ -8,7 +8,6 @@ using PanoramaVideoDemo.Analytics;
 using UnityEngine.SceneManagement;
 using PanoramaVideoDemo.Service;
 using UnityEngine.Networking;
-using GalvaRio.Logic;
 using System.Linq;
 using GalvaRio.Network;
 using MEC;
@@ -342,7 +341,7 @@ namespace PanoramaVideoDemo
             switch (newMainSource.sourceType)
             {
                 case MediaSourceType.image:
-                    if (newMainSource.stereoType == MediaStereoType.mono)
+                    if (newMainSource.stereoType == MediaStereoType.none)
                     {
                         unitySceneName = "20ImageScene";
                     }
@@ -352,7 +351,7 @@ namespace PanoramaVideoDemo
                     }
                     break;
                 case MediaSourceType.video:
-                    if (newMainSource.stereoType == MediaStereoType.mono)
+                    if (newMainSource.stereoType == MediaStereoType.none)
                     {
                         unitySceneName = "30VideoScene";
                     }

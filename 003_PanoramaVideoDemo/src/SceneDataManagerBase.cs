@@ -9,6 +9,17 @@ namespace PanoramaVideoDemo
 {
     public abstract class SceneDataManagerBase
     {
+        /// <summary>
+        /// Scene download error ids, named by AppErrorConstant; 100-299 get the retry dialog.
+        /// </summary>
+        protected static class ErrorCode
+        {
+            public const int CONNECT = AppErrorConstant.ERROR_INTERNET_FILE_DOWNLOAD_SIZE_FAIL;
+            public const int URL_DOWNLOAD_FAILED = AppErrorConstant.ERROR_INTERNET_FILE_DOWNLOAD_PROCESS_FAIL;
+            public const int STORAGE2 = AppErrorConstant.ERROR_PHONE_STORAGE_NOT_ENOUGH;
+            public const int SCENE_ID_NONEXIST = AppErrorConstant.ERROR_SERVER_API_SCENE_NOT_EXIST_FILE_DOWNLOAD;
+        }
+
         public abstract bool IsScenePlayable(SceneDataModel sceneData, bool trySearchNewScene = false);
 
         public abstract bool IsSceneDownloading(int sceneId, bool indirect = false);

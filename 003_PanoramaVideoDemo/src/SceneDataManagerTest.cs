@@ -252,17 +252,17 @@ namespace PanoramaVideoDemo
                 sceneListSaveData.newSceneList.EnumerableToString());
         }
 
-        protected override UserData.MediaSourceDataCollection LoadMediaSourceData()
+        protected override Model.UserData.MediaSourceDataCollection LoadMediaSourceData()
         {
-            return new UserData.MediaSourceDataCollection()
+            return new Model.UserData.MediaSourceDataCollection()
             {
                 dataDict = new Dictionary<int, MediaSourceData>(),
             };
         }
 
-        protected override UserData.SceneListData LoadSceneListData()
+        protected override Model.UserData.SceneListData LoadSceneListData()
         {
-            return new UserData.SceneListData();
+            return new Model.UserData.SceneListData();
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using GalvaRio;
 using GalvaRio.IO;
 using GalvaRio.Network;
 using Newtonsoft.Json;

@@ -141,7 +141,7 @@ namespace PanoramaVideoDemo
             persistWorldHUDManager.ShowSimpleDialog(content, isTrueFalse, responseAction, okButtonText, cancelButtonText);
         }
 
-        public void PushNewDialog(HUDDialog.DialogBase newDialog)
+        public void PushNewDialog(UserHUD.HUDDialog.DialogBase newDialog)
         {
             persistWorldHUDManager.PushNewDialog(newDialog);
         }

@@ -1,4 +1,3 @@
-using GoogleAnalytics;
 using PanoramaVideoDemo;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using GalvaRio.ExComponent;
 using GalvaRio.ObjectPool;
 using MEC;
-using PanoramaVideoDemo.DebugMode;
 using PanoramaVideoDemo.MediaInteractive.SimpleMarker;
 using PanoramaVideoDemo.Model;
 using PanoramaVideoDemo.VRSystem;

@@ -50,6 +50,7 @@ namespace PanoramaVideoDemo.MediaInteractive
         void LookAtUser()
         {
             myPosition = transform.position;
+            userCenter = UserRigManager.GetUserCenterPosition();
             AppUtility.TransformLookAt(transform, UserRigManager.GetUserCenterPosition());
 
             if(lockXRotation)

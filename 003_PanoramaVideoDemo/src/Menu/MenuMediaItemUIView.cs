@@ -130,7 +130,7 @@ namespace PanoramaVideoDemo.Menu
 
         void CoverRetrieved()
         {
-            var ratio = 1f * backgroundImage.rectTransform.rect.x / backgroundImage.rectTransform.rect.y;
+            var ratio = 1f * backgroundImage.rectTransform.rect.width / backgroundImage.rectTransform.rect.height;
             var imageRatio = 1f * backgroundImage.texture.width / backgroundImage.texture.height;
             // Expand mode scales the UVs so the cover fills the rounded frame in both directions
             // and crops any overflow instead of stretching.

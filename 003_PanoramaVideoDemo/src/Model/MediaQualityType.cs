@@ -23,6 +23,10 @@ namespace PanoramaVideoDemo.Model
         typeWav = 8,
         typeOgg = 9,
         typeMp3 = 10,
-        typeAac = 11
+        typeAac = 11,
+
+        unspecified = -1,
+        resMobileAudio = typeMp3,
+        resConsoleAudio = typeOgg
     }
 }

@@ -94,6 +94,7 @@ namespace PanoramaVideoDemo.Playback
         private void PlayerError(VideoPlayer source, string message)
         {
             hasError = true;
+            errorMessage = message;
         }
 
         public override Texture2D GetCurrentTexture()
@@ -181,9 +182,7 @@ namespace PanoramaVideoDemo.Playback
         /// <param name="percent"></param>
         public override void SetAudioVolume(float percent)
         {
-            player.SetDirectAudioVolume(0, percent);
-            // The direct track takes the value as given, while the AudioSource scales it by 1/100,
-            // so 50 becomes 0.5.
+            player.SetDirectAudioVolume(0, percent / 100);
             playerAudio.volume = percent/100;
         }
 

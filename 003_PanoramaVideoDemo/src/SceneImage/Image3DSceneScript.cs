@@ -23,12 +23,10 @@ namespace PanoramaVideoDemo.SceneImage
         {
             base.LoadSceneMedia();
 
-            // The renderer must be set before SetupStereo. This call runs before the null check
-            // below, so a missing setter fails here.
-            stereoMatSetter.SetMeshRenderer(meshController.GetMainRenderer());
-
             if (stereoMatSetter != null)
             {
+                // The renderer must be set before SetupStereo.
+                stereoMatSetter.SetMeshRenderer(meshController.GetMainRenderer());
                 stereoMatSetter.SetupStereo(usedMediaSource.stereoType);
             }
         }

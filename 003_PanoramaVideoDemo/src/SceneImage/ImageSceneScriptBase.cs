@@ -1,7 +1,6 @@
 using GalvaRio;
 using GalvaRio.Network;
 using MEC;
-using PanoramaVideoDemo.DataModel;
 using PanoramaVideoDemo.MediaInteractive;
 using PanoramaVideoDemo.Model;
 using PanoramaVideoDemo.Playback;

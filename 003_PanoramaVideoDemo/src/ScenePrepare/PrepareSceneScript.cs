@@ -144,7 +144,7 @@ namespace PanoramaVideoDemo.ScenePrepare {
             var debugMode = DataContainer.instance.isDebugMode;
 
             if (DataContainer.instance.enableProjectLibrary) {
-                if (DataContainer.instance.hubLibraryData.showProjectLibraryButton != UserData.HubLibraryData.ShowLibraryButtonCondition.never) {
+                if (DataContainer.instance.hubLibraryData.showProjectLibraryButton != Model.UserData.HubLibraryData.ShowLibraryButtonCondition.never) {
                     controlData.Add(UserHUDManager.GetReturnToLibraryButtonModel());
                 }
             }
@@ -381,7 +381,7 @@ namespace PanoramaVideoDemo.ScenePrepare {
                 deviceStr = VRSystemManager.xrHeadDevice.ToString();
             }else if (VRSystemManager.xrSystem == XRSystemType.OpenVR) {
                 deviceStr = $"{deviceStr}_{VRSystemManager.xrHeadDevice.ToString()}";
-            }else if (VRSystemManager.xrSystem == XRSystemType.None) {
+            }else if (VRSystemManager.xrSystem == XRSystemType.NoneVR) {
                 deviceStr = $"{deviceStr}_{PlatformSpec.GetShortOSName()}";
             }
 
@@ -533,7 +533,7 @@ namespace PanoramaVideoDemo.ScenePrepare {
 
             // load target media
             SceneDataModel startSceneModel = DataContainer.instance.sceneDataManager.GetStartSceneData(dialogAnswerStreaming);
-            NavigationManager.StartLoadScene(sceneID:startSceneModel.id, overrideStreaming: dialogAnswerStreaming);
+            NavigationManager.StartLoadScene(sceneId:startSceneModel.id, useStream: dialogAnswerStreaming);
 
             yield break;
         }

@@ -124,7 +124,7 @@ namespace PanoramaVideoDemo.SceneTest {
 
                             // trigger types
                             if (hotspotData.markerTrigger != HotspotTriggerType.gazeDelay &&
-                                hotspotData.markerTrigger != HotspotTriggerType.none
+                                hotspotData.markerTrigger != HotspotTriggerType.instant
                             ) {
                                 OutputResult(String.Format("hotspots marker trigger obsolete, marker.trigger={0}, type={1}, scene id={2}",
                                     hotspotData.markerTrigger,

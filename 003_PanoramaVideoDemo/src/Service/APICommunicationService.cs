@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using PanoramaVideoDemo.Model;
 using PanoramaVideoDemo.Model.ApiV5;
 using PanoramaVideoDemo.Model.UserData;
-using PanoramaVideoDemo.Model.VideoController.MediaLoader;
 using UnityEngine;
 
 namespace PanoramaVideoDemo.Service
@@ -166,7 +165,7 @@ namespace PanoramaVideoDemo.Service
             }, failCallback);
         }
 
-        public static void ReportError(int errorCode, string userMsg, string techMsg, string stackTrace, Action successCallback, Action failCallback = null)
+        public static void ReportError(int errorCode, string userMsg, string techMsg, string stackTrace, Action successCallback = null, Action failCallback = null)
         {
             if (!AppFeatureOption.DefaultBehaviourOptions.ENABLE_ERROR_REPORT)
             {
@@ -189,13 +188,13 @@ namespace PanoramaVideoDemo.Service
             var regCode = DataContainer.instance.registryData != null ? DataContainer.instance.registryData.registrationCode : string.Empty;
 
             ApiErrorReportModel erm = new ApiErrorReportModel(
-                appDeviceInfo: DataContainer.instance.appDeviceInfo,
-                regCode: regCode,
-                apiUrl: DataContainer.instance.appSetting.apiUrl,
-                errorCode: errorCode,
-                userMsg: userMsg,
-                techMsg: techMsg,
-                stackTrace: stackTrace);
+                DataContainer.instance.appDeviceInfo,
+                regCode,
+                DataContainer.instance.appSetting.apiUrl,
+                errorCode,
+                userMsg,
+                techMsg,
+                stackTrace);
 
             //send error report
             ReportError(erm, successCallback, failCallback);
@@ -555,7 +554,7 @@ namespace PanoramaVideoDemo.Service
                     {
                         startInputCmd = null;
                     }
-                    newScene.SetStartEndCommand(endCmd: endOutputCmd, startInputCmd: startInputCmd);
+                    newScene.SetStartEndCommand(_endSceneCommand: endOutputCmd, _startSceneCommand: startInputCmd);
 
                     //MainMedia ID
                     newScene.mediaSourceId = apiSceneModel.contentMedia;

@@ -5,7 +5,6 @@ using GalvaRio;
 using GalvaRio.ExComponent;
 using PanoramaVideoDemo.UserRig;
 using PanoramaVideoDemo.UserHUD.HUDDialog;
-using PanoramaVideoDemo.VRSystem.RayCursor.RayInteractive;
 using XRNode = UnityEngine.XR.XRNode;
 using UnityEngine.SceneManagement;
 

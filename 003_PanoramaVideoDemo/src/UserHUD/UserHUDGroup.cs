@@ -1,10 +1,5 @@
 using GalvaRio;
 using GalvaRio.ObjectPool;
-using GalvaRio.ReactGalvaRio;
-using DG.Tweening;
-using FlexArray;
-using len;
-using libx;
 using Newtonsoft.Json;
 using PanoramaVideoDemo.MediaInteractive;
 using PanoramaVideoDemo.MediaInteractive.BasicElement;

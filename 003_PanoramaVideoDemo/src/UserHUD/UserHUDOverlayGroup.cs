@@ -1,11 +1,6 @@
 using GalvaRio;
 using GalvaRio.CustomInput;
 using GalvaRio.ObjectPool;
-using GalvaRio.ReactGalvaRio;
-using DG.Tweening;
-using FlexArray;
-using len;
-using libx;
 using Newtonsoft.Json;
 using PanoramaVideoDemo.MediaInteractive;
 using PanoramaVideoDemo.MediaInteractive.BasicElement;

@@ -1,11 +1,6 @@
 using GalvaRio;
 using GalvaRio.CustomInput;
 using GalvaRio.ObjectPool;
-using GalvaRio.ReactGalvaRio;
-using DG.Tweening;
-using FlexArray;
-using len;
-using libx;
 using Newtonsoft.Json;
 using PanoramaVideoDemo.MediaInteractive;
 using PanoramaVideoDemo.MediaInteractive.BasicElement;
@@ -148,7 +143,7 @@ namespace PanoramaVideoDemo.UserHUD
         protected override MIControlElementBase CreateElement(MediaInteractionDataModel miData)
         {
             // set physic data
-            miData.SetPhysicData(Vector3.zero, bottomAreaContainer.cellSize);
+            miData.SetPhysicData(Vector3.zero, Quaternion.identity, bottomAreaContainer.cellSize);
             MIControlElementBase newElement = base.CreateElement(miData);
             if(newElement != null && !miData.miType.Equals("Stream_Stall"))
             {

@@ -83,7 +83,7 @@ namespace UnityEngine
 
         static bool IsSerializedField(FieldInfo f, bool standIn)
         {
-            if (f.IsNotSerialized || f.IsLiteral) return false;
+            if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsLiteral) return false;
             if (typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
             if (standIn) return true;
             if (f.IsInitOnly) return false;

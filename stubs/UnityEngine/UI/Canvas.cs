@@ -51,20 +51,17 @@ namespace UnityEngine
             if (rt.pivot != new Vector2(0.5f, 0.5f)) rt.pivot = new Vector2(0.5f, 0.5f);
             if (rt.sizeDelta != size) rt.sizeDelta = size;
             Camera cam = renderMode == RenderMode.ScreenSpaceCamera ? worldCamera : null;
-            if (cam == null)
+            Vector3 position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
+            Quaternion rotation = Quaternion.identity;
+            if (cam != null)
             {
-                rt.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
-                rt.rotation = Quaternion.identity;
-                rt.localScale = new Vector3(scale, scale, scale);
+                scale = 2f * planeDistance * Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad) / size.y;
+                position = cam.transform.position + cam.transform.forward * planeDistance;
+                rotation = cam.transform.rotation;
             }
-            else
-            {
-                float worldHeight = 2f * planeDistance * Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad);
-                float s = worldHeight / size.y;
-                rt.position = cam.transform.position + cam.transform.forward * planeDistance;
-                rt.rotation = cam.transform.rotation;
-                rt.localScale = new Vector3(s, s, s);
-            }
+            if (rt.position != position) rt.position = position;
+            if (rt.rotation != rotation) rt.rotation = rotation;
+            if (rt.localScale != new Vector3(scale, scale, scale)) rt.localScale = new Vector3(scale, scale, scale);
         }
     }
 

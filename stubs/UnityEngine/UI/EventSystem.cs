@@ -89,7 +89,6 @@ namespace UnityEngine.EventSystems
     {
         private static readonly List<EventSystem> s_EventSystems = new List<EventSystem>();
 
-        [SerializeField] private GameObject m_FirstSelected;
         [SerializeField] private int m_DragThreshold = 10;
         [System.NonSerialized] private GameObject m_CurrentSelected;
         [System.NonSerialized] private bool m_SelectionGuard;
@@ -110,7 +109,6 @@ namespace UnityEngine.EventSystems
         }
 
         public int pixelDragThreshold { get => m_DragThreshold; set => m_DragThreshold = value; }
-        public GameObject firstSelectedGameObject { get => m_FirstSelected; set => m_FirstSelected = value; }
         public GameObject currentSelectedGameObject => m_CurrentSelected;
 
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
@@ -168,12 +166,6 @@ namespace UnityEngine.EventSystems
         {
             s_EventSystems.Remove(this);
             base.OnDisable();
-        }
-
-        protected override void Start()
-        {
-            base.Start();
-            if (m_FirstSelected != null && m_CurrentSelected == null) SetSelectedGameObject(m_FirstSelected);
         }
     }
 }

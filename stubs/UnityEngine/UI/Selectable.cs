@@ -61,9 +61,6 @@ namespace UnityEngine.UI
             }
         }
 
-        protected bool IsHighlighted() => IsActive() && IsInteractable() && isPointerInside && !isPointerDown && !hasSelection;
-        protected bool IsPressed() => IsActive() && IsInteractable() && isPointerDown;
-
         public virtual void Select()
         {
             var es = EventSystem.current;

@@ -19,7 +19,7 @@ namespace PanoramaVideoDemo.MediaInteractive.BasicElement
         MeshRenderer meshRenderer;
 
         [SerializeField]
-        StreamerMeshImage imageStreamer;
+        protected StreamerMeshImage imageStreamer;
 
         // callbacks
         event Action successCallback;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using TMPro;
 using PanoramaVideoDemo.Model;
 using GalvaRio;
-using static PanoramaVideoDemo.Constant.LocalizationValue;
 using System;
 
 namespace PanoramaVideoDemo.MediaInteractive.BasicElement

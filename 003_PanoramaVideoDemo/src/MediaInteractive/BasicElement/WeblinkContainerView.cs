@@ -1,5 +1,4 @@
 using GalvaRio.ObjectPool;
-using PanoramaVideoDemo.Constant;
 using PanoramaVideoDemo.Model;
 using System;
 using UnityEngine;

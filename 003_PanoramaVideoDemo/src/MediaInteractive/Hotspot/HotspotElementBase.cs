@@ -149,7 +149,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
                         {
                             case LogicActionModel.ActionType.setVar:
                                 // setVar expects at least two parameters, read in this order:
-                                // variable name and then value.
+                                // operation and then value (the variable is idStr).
                                 AppLogicCenter.SetValue(action.idStr, action.parameters[0].ToString(), action.parameters[1].ToString());
                                 break;
                         }

@@ -6,7 +6,6 @@ using GalvaRio.ObjectPool;
 using MEC;
 using PanoramaVideoDemo.MediaInteractive.BasicElement;
 using PanoramaVideoDemo.Model;
-using PanoramaVideoDemo.NetCommunication;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Events;
@@ -107,8 +106,8 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             triggerIcon.SetInstantTrigger(model.markerTrigger == HotspotTriggerType.instant);
             
             labelTextContent.textColor = DefaultMediaAssetContainer.colorLightShade;
-            // Unload does not remove this handler, so a pooled icon handed out again may still
-            // call OnFeatureTrigger on this element.
+            // The icon's ResetValue drops this handler, and Unload resets the icon before it goes
+            // back to the pool.
             triggerIcon.interactiveConfirmedEvent += OnFeatureTrigger;
         }
         

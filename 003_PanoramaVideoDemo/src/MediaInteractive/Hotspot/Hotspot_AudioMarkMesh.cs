@@ -51,7 +51,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         {
             if(audioPoint.IsAudioPlaying())
             {
-                if (model.markerTrigger != HotspotTriggerType.CLICK)
+                if (model.markerTrigger != HotspotTriggerType.instant)
                 {
                     base.OnFeatureClose();
                 }

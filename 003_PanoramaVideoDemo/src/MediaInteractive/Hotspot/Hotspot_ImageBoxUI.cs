@@ -50,8 +50,8 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
                     imageBoxUI.SetCloseButtonColor(Color.black);
                     break;
             }
-            // This subscription is not removed in Unload. A pooled box handed out again may still
-            // raise OnFeatureClose on this element.
+            // The box's ResetValue drops this subscription, and Unload resets the box before it
+            // goes back to the pool.
             imageBoxUI.CloseRequestEvent += OnFeatureClose;
             // 设置是否隐藏关闭按钮
             imageBoxUI.SetShowCloseButton(!model.hideCloseButton);

@@ -5,7 +5,6 @@ using MEC;
 using GalvaRio;
 using GalvaRio.ObjectPool;
 using PanoramaVideoDemo.Model;
-using PanoramaVideoDemo.GameFoundation;
 using UnityEngine.Events;
 
 namespace PanoramaVideoDemo.MediaInteractive.Hotspot
@@ -36,15 +35,15 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
                 //This is main scene
                 if (AppManager.instance != null)
                 {
-                    // Loads the target with its start time, in silence mode and with the intro
-                    // movie skipped. The streaming choice is taken from the current selection.
+                    // Loads the target with its start time, keeps the back history and autoplays.
+                    // The streaming choice is taken from the current selection.
                     NavigationManager.StartLoadScene(
                         sceneId: model.sceneEntry.targetSceneId, 
-                        streaming: DataContainer.instance.selectedSceneStreaming,
-                        startTimeMS: model.sceneEntry.targetSceneStartTimeMs,
-                        silenceMode: true,
-                        skipMovie: true,
-                        cb: null);
+                        useStream: DataContainer.instance.selectedSceneStreaming,
+                        startTime: model.sceneEntry.targetSceneStartTimeMs,
+                        processStack: true,
+                        autoPlay: true,
+                        overrideEndAction: null);
 
                     // Trigger logic runs only when a real scene load was started.
                     ActivateContent_TriggerLogic(show);

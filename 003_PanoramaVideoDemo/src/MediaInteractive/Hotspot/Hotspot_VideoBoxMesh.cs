@@ -284,6 +284,14 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             {
                 HotspotHelper.Unload_Universal(controlSlidePanel, controlSlidePanelPrefab.gameObject, controlSlidePanel.gameObject);
             }
+
+            // Cleared so a pooled instance that is loaded again starts with no stale references.
+            videoBox = null;
+            closeButton = null;
+            fastForwardButton = null;
+            fastBackwardButton = null;
+            playPauseButton = null;
+            controlSlidePanel = null;
         }
     }
 }

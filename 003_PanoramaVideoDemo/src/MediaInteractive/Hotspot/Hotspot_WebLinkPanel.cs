@@ -105,6 +105,12 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             {
                 HotspotHelper.Unload_Universal(closeButtonLabel, triggerLabelPrefab.gameObject, closeButtonLabel.gameObject);
             }
+
+            // Cleared so a pooled instance that is loaded again starts with no stale references.
+            linkButton = null;
+            closeButton = null;
+            linkButtonLabel = null;
+            closeButtonLabel = null;
         }
 
         private void OpenWebLink()

@@ -22,10 +22,10 @@ namespace PanoramaVideoDemo.Model.ApiV5
             SceneCommandParameterModel param = null;
             switch (cmdType)
             {
-                case CommandType.node:
-                case CommandType.nodeAfterMediaEnd:
-                case CommandType.hotspot:
-                case CommandType.hotspotAfterMediaEnd:
+                case CommandType.back:
+                case CommandType.forward:
+                case CommandType.home:
+                case CommandType.previous:
                     // A negative target gives null parameters, which replace the default
                     // parameters.
                     if (attr.targetMediaId < 0) break;

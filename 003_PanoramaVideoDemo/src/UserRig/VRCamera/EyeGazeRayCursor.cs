@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using MEC;
-using GalvaRio.ExReflection;
 using GalvaRio.CustomInput;
 
 

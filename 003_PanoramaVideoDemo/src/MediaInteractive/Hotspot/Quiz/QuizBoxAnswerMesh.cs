@@ -2,12 +2,10 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot.Quiz
 {
     using GalvaRio.CustomInput;
     using GalvaRio.ProceduralMesh;
-    using DataV2;
     using Service;
     using TMPro;
     using UnityEngine;
     using UnityEngine.Events;
-    using UnityEngine.TextCore;
     using UnityEngine.UI;
 
     /// <summary>
@@ -59,9 +57,8 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot.Quiz
             answerText.text = _answerStr;
             index = _id;
             enableSpeechInput = _enableSpeechInput;
-            // Adds rather than replaces, so calling InitAnswer again on the same instance makes
-            // one click invoke several callbacks.
-            clickedEvent += clickedCallback;
+            // Replaces any earlier callback, so a reused instance calls only the latest one.
+            clickedEvent = clickedCallback;
         }
 
         public void SpeechInput_SetUpKeyWord(bool shouldRegister)

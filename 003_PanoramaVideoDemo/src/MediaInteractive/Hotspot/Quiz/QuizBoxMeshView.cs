@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GalvaRio;
 using GalvaRio.ObjectPool;
 using GalvaRio.ProceduralMesh;
-using GalvaRio.TextureExtend;
 using PanoramaVideoDemo.MediaInteractive;
 using PanoramaVideoDemo.MediaInteractive.Hotspot;
 using PanoramaVideoDemo.Model;

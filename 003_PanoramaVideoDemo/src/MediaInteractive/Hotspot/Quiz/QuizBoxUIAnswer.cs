@@ -36,9 +36,8 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot.Quiz
             answerString = _answerStr;
             answerText.text = _answerStr;
             index = _id;
-            // Callbacks are added with +=, so each InitAnswer call stacks another listener on this
-            // instance and a later click invokes all of them.
-            clickedEvent += clickedCallback;
+            // Replaces any earlier callback, so a reused instance calls only the latest one.
+            clickedEvent = clickedCallback;
         }
 
         public void SetTextColor(Color newTextColor)
@@ -83,7 +82,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot.Quiz
         {
             MediaSourceUrlStruct targetMediaSourceUrl = DataContainer.instance.sceneDataManager.GetMediaSourceMainUrl(sourceId, MediaQualityType.raw);
             GalvaRio.Network.CacheManager.RetrieveUnityObjAsync<Sprite>(targetMediaSourceUrl, targetMediaSourceUrl.fileName,
-                MIManager.instance, LoadImage_SetSprite);
+                MIManager.instance, LoadImage_SetSprite, null);
         }
         
         private void LoadImage_SetSprite(Sprite spr)

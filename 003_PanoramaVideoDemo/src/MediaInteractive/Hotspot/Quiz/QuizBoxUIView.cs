@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using GalvaRio;
 using GalvaRio.Network;
-using GalvaRio.TextureExtend;
 using PanoramaVideoDemo.MediaInteractive.BasicElement;
 using PanoramaVideoDemo.MediaInteractive.Hotspot;
 using PanoramaVideoDemo.Model;
@@ -43,7 +42,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot.Quiz
         public override void ResetValue()
         {
             base.ResetValue();
-
+            OnUserAnsweredEvent = null;
 
             // Restores answer interaction and drops any question background sprite so a reused box
             // starts without the previous quiz's image.

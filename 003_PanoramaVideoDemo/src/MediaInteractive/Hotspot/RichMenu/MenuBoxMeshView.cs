@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using GalvaRio;
 using GalvaRio.Network;
 using GalvaRio.ObjectPool;
+using MEC;
 using PanoramaVideoDemo.Menu;
 using PanoramaVideoDemo.MediaInteractive.BasicElement;
 using PanoramaVideoDemo.MediaInteractive.PagingSystem;

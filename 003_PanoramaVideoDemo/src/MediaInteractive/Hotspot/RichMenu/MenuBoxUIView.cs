@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using GalvaRio;
 using GalvaRio.ObjectPool;
+using MEC;
 using PanoramaVideoDemo.Menu;
 using PanoramaVideoDemo.MediaInteractive.BasicElement;
 using PanoramaVideoDemo.MediaInteractive.PagingSystem;

@@ -1,7 +1,6 @@
 using GalvaRio;
 using PanoramaVideoDemo.MediaInteractive.Hotspot;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace PanoramaVideoDemo.MediaInteractive.Hotspot.RichMenu
