@@ -18,22 +18,10 @@ namespace UnityEngine
     }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum ApplicationInstallMode { Unknown, Store, DeveloperBuild, Adhoc, Enterprise, Editor }
-    public enum ApplicationSandboxType { Unknown, NotSandboxed, Sandboxed, SandboxBroken }
     public enum LogType { Error, Assert, Warning, Log, Exception }
     public enum LogOption { None, NoStacktrace }
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
     public enum DeviceType { Unknown, Handheld, Console, Desktop }
-    public enum BatteryStatus { Unknown, Charging, Discharging, NotCharging, Full }
-    public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
-    public enum GraphicsDeviceType { OpenGL2 = 0, Direct3D9 = 1, Direct3D11 = 2, Null = 4, OpenGLES2 = 8, OpenGLES3 = 11, Metal = 16, OpenGLCore = 17, Direct3D12 = 18, Vulkan = 21 }
-    public enum SystemLanguage
-    {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew,
-        Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak,
-        Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18
-    }
-    public struct Resolution { public int width, height, refreshRate; public override string ToString() => $"{width} x {height} @ {refreshRate}Hz"; }
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public static class Time
@@ -41,21 +29,17 @@ namespace UnityEngine
         internal static float s_Time, s_Delta, s_Unscaled, s_UnscaledDelta, s_FixedTime, s_LevelLoad, s_Smooth;
         internal static bool s_InFixed;
         public static float time => s_InFixed ? s_FixedTime : s_Time;
-        public static double timeAsDouble => time;
         public static float deltaTime => s_InFixed ? fixedDeltaTime : s_Delta;
         public static float unscaledTime => s_Unscaled;
         public static float unscaledDeltaTime => s_UnscaledDelta;
         public static float smoothDeltaTime => s_Smooth;
         public static float fixedTime => s_FixedTime;
-        public static float fixedUnscaledTime => s_FixedTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static int captureFramerate { get; set; }
         public static float timeSinceLevelLoad => s_Time - s_LevelLoad;
         public static float realtimeSinceStartup => s_Unscaled;
-        public static double realtimeSinceStartupAsDouble => s_Unscaled;
         internal static void BeginFrame(float dt)
         {
             Debug.s_MainThread = Environment.CurrentManagedThreadId;
@@ -75,23 +59,18 @@ namespace UnityEngine
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
-        public delegate void LowMemoryCallback();
-        static string s_Persistent, s_Streaming, s_Data, s_Temp;
+
+        static string s_Persistent, s_Streaming, s_Data;
         static readonly string s_Root = Path.Combine(Path.GetTempPath(), "UnityStandIn");
 
         public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isFocused { get; internal set; } = true;
+        public static bool isFocused => true;
         public static bool isMobilePlatform => false;
-        public static bool isConsolePlatform => false;
-        public static bool isBatchMode => false;
-        public static bool genuine => true;
-        public static bool genuineCheckAvailable => false;
         public static string persistentDataPath { get => Dir(ref s_Persistent, "persistent"); set => s_Persistent = value; }
         public static string streamingAssetsPath { get => Dir(ref s_Streaming, "StreamingAssets"); set => s_Streaming = value; }
         public static string dataPath { get => Dir(ref s_Data, "Data"); set => s_Data = value; }
-        public static string temporaryCachePath { get => Dir(ref s_Temp, "temp"); set => s_Temp = value; }
         static string Dir(ref string field, string sub)
         {
             if (field == null) field = Path.Combine(s_Root, sub).Replace('\\', '/');
@@ -102,57 +81,33 @@ namespace UnityEngine
         public static string productName { get; set; } = "PanoramaVideoDemo";
         public static string companyName { get; set; } = "DefaultCompany";
         public static string identifier { get; set; } = "com.DefaultCompany.PanoramaVideoDemo";
-        public static string unityVersion => "2019.4.40f1";
         public static string installerName => "";
-        public static string cloudProjectId => "";
-        public static string buildGUID => "";
         public static ApplicationInstallMode installMode => ApplicationInstallMode.Unknown;
-        public static ApplicationSandboxType sandboxType => ApplicationSandboxType.NotSandboxed;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
-        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
         public static readonly List<string> openedURLs = new List<string>();
 
         public static event LogCallback logMessageReceived;
-        public static event LogCallback logMessageReceivedThreaded;
-        public static event LowMemoryCallback lowMemory;
-        public static event Action quitting;
-        public static event Func<bool> wantsToQuit;
-        public static event Action<bool> focusChanged;
 
         public static void OpenURL(string url) { openedURLs.Add(url); Debug.Log("Application.OpenURL: " + url); }
         public static void Quit() => Quit(0);
-        public static void Quit(int exitCode)
-        {
-            if (wantsToQuit != null) foreach (Func<bool> f in wantsToQuit.GetInvocationList()) if (!f()) return;
-            EngineLoop.quitRequested = true;
-        }
+        public static void Quit(int exitCode) { EngineLoop.quitRequested = true; }
         public static bool CanStreamedLevelBeLoaded(string levelName) => SceneManager.IsRegistered(levelName);
-        public static bool CanStreamedLevelBeLoaded(int levelIndex) => levelIndex >= 0 && levelIndex < SceneManager.sceneCountInBuildSettings;
-        public static float GetStreamProgressForLevel(string levelName) => CanStreamedLevelBeLoaded(levelName) ? 1f : 0f;
-        public static bool HasUserAuthorization(UserAuthorization mode) => true;
-        public static AsyncOperation RequestUserAuthorization(UserAuthorization mode) { var op = new AsyncOperation(); EngineLoop.NextFrame(() => op.SetDone()); return op; }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
-            logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
             if (Debug.s_MainThread != 0 && Environment.CurrentManagedThreadId != Debug.s_MainThread)
-                EngineLoop.RunOnMainThread(() => logMessageReceived?.Invoke(condition, stackTrace, type));
-            else logMessageReceived?.Invoke(condition, stackTrace, type);
+                EngineLoop.RunOnMainThread(() => RaiseLog(condition, stackTrace, type));
+            else try { logMessageReceived?.Invoke(condition, stackTrace, type); } catch (Exception e) { Console.Out.WriteLine("[Exception] " + e); }
         }
-        internal static void RaiseQuitting() => quitting?.Invoke();
-        internal static void RaiseLowMemory() => lowMemory?.Invoke();
-        internal static void SetFocus(bool f) { isFocused = f; focusChanged?.Invoke(f); }
         internal static void ResetInternal()
         {
-            logMessageReceived = null; logMessageReceivedThreaded = null; lowMemory = null; quitting = null; wantsToQuit = null; focusChanged = null;
-            openedURLs.Clear(); isFocused = true; internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; targetFrameRate = -1;
+            logMessageReceived = null;
+            openedURLs.Clear(); internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; targetFrameRate = -1;
             Debug.unityLogger.logEnabled = true; Debug.unityLogger.filterLogType = LogType.Log;
         }
     }
-    public enum UserAuthorization { WebCam = 1, Microphone = 2 }
 
     public interface ILogHandler
     {
@@ -272,30 +227,18 @@ namespace UnityEngine
 
     public static class Screen
     {
-        static int s_Width = 1920, s_Height = 1080;
-        public static int width => s_Width;
-        public static int height => s_Height;
+        public static int width => 1920;
+        public static int height => 1080;
         public static float dpi => 96f;
-        public static Rect safeArea => new Rect(0, 0, s_Width, s_Height);
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static bool autorotateToLandscapeRight { get; set; } = true;
+        public static Rect safeArea => new Rect(0, 0, width, height);
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static bool fullScreen { get; set; } = true;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static float brightness { get; set; } = 1f;
-        public static Resolution currentResolution => new Resolution { width = s_Width, height = s_Height, refreshRate = 60 };
-        public static Resolution[] resolutions => new[] { currentResolution };
-        public static void SetResolution(int width, int height, bool fullscreen) { s_Width = width; s_Height = height; fullScreen = fullscreen; }
-        public static void SetResolution(int width, int height, FullScreenMode mode) { s_Width = width; s_Height = height; fullScreenMode = mode; }
-        internal static void ResetInternal() { s_Width = 1920; s_Height = 1080; sleepTimeout = SleepTimeout.SystemSetting; fullScreen = true; fullScreenMode = FullScreenMode.FullScreenWindow; }
+        internal static void ResetInternal() { sleepTimeout = SleepTimeout.SystemSetting; fullScreen = true; fullScreenMode = FullScreenMode.FullScreenWindow; }
     }
 
     public static class SystemInfo
     {
-        public const string unsupportedIdentifier = "n/a";
         public static int maxTextureSize => 8192;
         public static string deviceModel => "Standard PC";
         public static string deviceName => Environment.MachineName;
@@ -311,30 +254,14 @@ namespace UnityEngine
             }
         }
         public static string operatingSystem => RuntimeInformation.OSDescription + (Environment.Is64BitOperatingSystem ? " 64bit" : "");
-        public static OperatingSystemFamily operatingSystemFamily => OperatingSystemFamily.Windows;
         public static DeviceType deviceType => DeviceType.Desktop;
         public static string graphicsDeviceName => "Stand-in Renderer";
-        public static string graphicsDeviceVendor => "Stand-in";
-        public static string graphicsDeviceVersion => "Direct3D 11.0 [stand-in]";
-        public static GraphicsDeviceType graphicsDeviceType => GraphicsDeviceType.Direct3D11;
         public static int graphicsMemorySize => 4096;
         public static bool graphicsUVStartsAtTop => true;
-        public static int graphicsShaderLevel => 50;
-        public static bool graphicsMultiThreaded => true;
         public static string processorType => RuntimeInformation.ProcessArchitecture.ToString();
         public static int processorCount => Environment.ProcessorCount;
-        public static int processorFrequency => 3000;
         public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
-        public static bool supportsGyroscope => false;
-        public static bool supportsAccelerometer => false;
-        public static bool supportsVibration => false;
-        public static bool supportsAudio => true;
-        public static bool supportsInstancing => true;
-        public static float batteryLevel => -1f;
-        public static BatteryStatus batteryStatus => BatteryStatus.Unknown;
-        public static int maxCubemapSize => 8192;
     }
-    public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
 
     public static class QualitySettings
     {
@@ -345,14 +272,5 @@ namespace UnityEngine
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = Mathf.Clamp(index, 0, names.Length - 1); }
         public static int vSyncCount { get; set; } = 1;
         public static int antiAliasing { get; set; }
-        public static float lodBias { get; set; } = 1f;
-        public static int masterTextureLimit { get; set; }
-        public static int pixelLightCount { get; set; } = 4;
-        public static float shadowDistance { get; set; } = 40f;
-        public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.Enable;
-        public static ColorSpace activeColorSpace => ColorSpace.Gamma;
-        public static ColorSpace desiredColorSpace => ColorSpace.Gamma;
     }
-    public enum AnisotropicFiltering { Disable, Enable, ForceEnable }
-    public enum ColorSpace { Uninitialized = -1, Gamma = 0, Linear = 1 }
 }

@@ -87,7 +87,7 @@ namespace UnityEngine
             if (typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
             if (standIn) return true;
             if (f.IsInitOnly) return false;
-            if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true) && !f.IsDefined(typeof(SerializeReference), true)) return false;
+            if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) return false;
             return IsSerializableType(f.FieldType);
         }
 

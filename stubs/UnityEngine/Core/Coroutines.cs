@@ -87,14 +87,13 @@ namespace UnityEngine
         enum Wait { Frame, Seconds, EndOfFrame, Fixed, Async, Routine }
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Routine;
-        internal string m_MethodName;
         internal bool m_Done;
         readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         Wait m_Wait; float m_Until; int m_MinFrame; AsyncOperation m_Op; Coroutine m_Other;
 
         static readonly List<Coroutine> s_All = new List<Coroutine>();
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) { Debug.LogError("Coroutine couldn't be started because the routine is null!"); return null; }
             if (owner == null || !owner.gameObject.activeInHierarchy)
@@ -102,7 +101,7 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{owner?.name}' is inactive!");
                 return null;
             }
-            var c = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+            var c = new Coroutine { m_Owner = owner, m_Routine = routine };
             c.m_Stack.Push(routine);
             s_All.Add(c);
             c.Advance();

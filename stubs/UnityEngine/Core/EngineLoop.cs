@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop: frame stepping, message dispatch by reflection, activation/Awake deferral, destruction, invokes.
+// Stand-in for Unity's player loop: frame stepping, message dispatch by reflection, activation/Awake deferral, destruction.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -18,13 +18,12 @@ namespace UnityEngine
         internal static readonly List<Object> s_Pending = new List<Object>();
         static readonly List<GameObject> s_GameObjects = new List<GameObject>();
         static readonly List<Component> s_Components = new List<Component>();
+        static readonly List<Component> s_Unstarted = new List<Component>();
         static readonly List<WeakReference<Object>> s_All = new List<WeakReference<Object>>();
         static readonly List<(Object obj, float time)> s_DestroyQueue = new List<(Object, float)>();
         static readonly List<(int frame, Action action)> s_NextFrame = new List<(int, Action)>();
         static readonly ConcurrentQueue<Action> s_MainThread = new ConcurrentQueue<Action>();
-        static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static bool s_QuitSent;
-        class InvokeEntry { public MonoBehaviour mb; public string name; public float time, repeat; public bool done; }
 
         // ---- public driving API ----
         public static void Step()
@@ -44,14 +43,13 @@ namespace UnityEngine
             }
             RunStarts();
             RunPhase("Update");
-            RunInvokes();
             Coroutine.Resume(0);
             RunStarts();
             RunPhase("LateUpdate");
             Coroutine.Resume(2);
             ProcessDestroyQueue();
             SceneManager.ProcessLoads();
-            if (quitRequested && !s_QuitSent) { s_QuitSent = true; SendToAll("OnApplicationQuit", null, false); Application.RaiseQuitting(); }
+            if (quitRequested && !s_QuitSent) { s_QuitSent = true; SendToAll("OnApplicationQuit", null, false); }
             s_Components.RemoveAll(c => c.m_Destroyed);
             s_GameObjects.RemoveAll(g => g.m_Destroyed);
         }
@@ -74,7 +72,7 @@ namespace UnityEngine
         {
             foreach (var go in s_GameObjects.ToArray()) if (!go.m_Destroyed && go.transform != null && go.transform.m_Parent == null) Safe(() => DestroyNow(go));
             lock (s_All) { foreach (var w in s_All) if (w.TryGetTarget(out var o)) o.m_Destroyed = true; s_All.Clear(); }
-            s_GameObjects.Clear(); s_Components.Clear(); s_Pending.Clear(); s_DestroyQueue.Clear(); s_NextFrame.Clear(); s_Invokes.Clear();
+            s_GameObjects.Clear(); s_Components.Clear(); s_Unstarted.Clear(); s_Pending.Clear(); s_DestroyQueue.Clear(); lock (s_NextFrame) s_NextFrame.Clear();
             while (s_MainThread.TryDequeue(out _)) { }
             s_DeferDepth = 0; s_AssetDepth = 0; quitRequested = false; s_QuitSent = false;
             Coroutine.ResetAll();
@@ -105,15 +103,13 @@ namespace UnityEngine
         {
             var go = c.m_GameObject;
             if (go.m_IsAsset) { s_Pending.Add(c); return; }
-            if (!(c is Transform)) s_Components.Add(c);
+            if (!(c is Transform)) { s_Components.Add(c); s_Unstarted.Add(c); }
             if (s_DeferDepth > 0) { c.m_Pending = true; s_Pending.Add(c); return; }
             if (go.activeInHierarchy) ActivateComponent(c);
         }
         internal static void ComponentReplaced(Component old, Component n)
         {
-            int i = s_Components.IndexOf(old);
-            if (i >= 0) s_Components[i] = n;
-            i = s_Pending.IndexOf(old);
+            int i = s_Pending.IndexOf(old);
             if (i >= 0) s_Pending[i] = n;
         }
         internal static void ScriptableObjectCreated(ScriptableObject so)
@@ -217,7 +213,7 @@ namespace UnityEngine
                     break;
                 case Component c:
                     if (c.m_EnabledCalled) { c.m_EnabledCalled = false; Send(c, "OnDisable"); }
-                    if (c is MonoBehaviour mb) { Coroutine.StopAll(mb); CancelInvoke(mb, null); }
+                    if (c is MonoBehaviour mb) Coroutine.StopAll(mb);
                     if (c.m_Awoken && !c.m_Pending) Send(c, "OnDestroy");
                     c.m_GameObject?.m_Components.Remove(c);
                     c.m_Destroyed = true;
@@ -243,7 +239,7 @@ namespace UnityEngine
             foreach (var c in go.m_Components)
             {
                 c.m_Destroyed = true;
-                if (c is MonoBehaviour mb) { Coroutine.StopAll(mb); CancelInvoke(mb, null); }
+                if (c is MonoBehaviour mb) Coroutine.StopAll(mb);
             }
             foreach (var ch in go.transform.m_Children) MarkDestroyed(ch.m_GameObject);
         }
@@ -306,7 +302,9 @@ namespace UnityEngine
         }
         static void RunStarts()
         {
-            foreach (var c in s_Components.ToArray()) if (!c.m_Started && Live(c)) DoStart(c);
+            if (s_Unstarted.Count == 0) return;
+            foreach (var c in s_Unstarted.ToArray()) if (!c.m_Started && Live(c)) DoStart(c);
+            s_Unstarted.RemoveAll(c => c.m_Started || c.m_Destroyed);
         }
         static void RunPhase(string name)
         {
@@ -323,30 +321,17 @@ namespace UnityEngine
         static void Safe(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }
 
         // ---- next-frame actions (async completions) ----
-        internal static void NextFrame(Action a) => s_NextFrame.Add((Time.frameCount, a));
+        internal static void NextFrame(Action a) { lock (s_NextFrame) s_NextFrame.Add((Time.frameCount, a)); }
         static void RunNextFrameActions()
         {
-            if (s_NextFrame.Count == 0) return;
-            var due = s_NextFrame.Where(x => x.frame < Time.frameCount).ToList();
-            s_NextFrame.RemoveAll(x => x.frame < Time.frameCount);
+            List<(int frame, Action action)> due;
+            lock (s_NextFrame)
+            {
+                due = s_NextFrame.Where(x => x.frame < Time.frameCount).ToList();
+                s_NextFrame.RemoveAll(x => x.frame < Time.frameCount);
+            }
             foreach (var d in due) Safe(d.action);
         }
 
-        // ---- Invoke / InvokeRepeating ----
-        internal static void AddInvoke(MonoBehaviour mb, string name, float time, float repeat) => s_Invokes.Add(new InvokeEntry { mb = mb, name = name, time = Time.s_Time + time, repeat = repeat });
-        internal static void CancelInvoke(MonoBehaviour mb, string name) { foreach (var e in s_Invokes) if (e.mb == (object)mb && (name == null || e.name == name)) e.done = true; }
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => s_Invokes.Any(e => !e.done && e.mb == (object)mb && (name == null || e.name == name));
-        static void RunInvokes()
-        {
-            foreach (var e in s_Invokes.ToArray())
-            {
-                if (e.done || e.time > Time.s_Time + 1E-6f) continue;
-                if (e.mb.m_Destroyed) { e.done = true; continue; }
-                if (!e.mb.gameObject.activeInHierarchy) continue;
-                if (e.repeat > 0f) e.time += e.repeat; else e.done = true;
-                Invoke(e.mb, e.name, null, false);
-            }
-            s_Invokes.RemoveAll(e => e.done);
-        }
     }
 }

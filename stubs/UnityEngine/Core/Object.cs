@@ -9,9 +9,7 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
     public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
     public enum Space { World, Self }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public class Object
     {
@@ -71,20 +69,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Instantiate(original, null, true, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, true, position, rotation);
 
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            var list = new List<Object>();
-            foreach (var go in EngineLoop.LiveGameObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(go)) list.Add(go);
-                foreach (var c in go.m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) list.Add(c);
-            }
-            return list.ToArray();
-        }
     }
 
     public sealed class GameObject : Object
@@ -166,7 +150,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (var c in m_Components) if (!c.m_Destroyed && c is T t) return t; return default; }
         public Component GetComponent(Type type) { foreach (var c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c; return null; }
-        public Component GetComponent(string type) { foreach (var c in m_Components) if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c; return null; }
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null && !(component is Object o && o == null); }
         public T[] GetComponents<T>() => m_Components.Where(c => !c.m_Destroyed).OfType<T>().ToArray();
         public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
@@ -199,41 +182,7 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            foreach (var c in m_Components.ToArray()) if (!c.m_Destroyed) any |= EngineLoop.Invoke(c, methodName, value, true);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError($"SendMessage {methodName} has no receiver!");
-        }
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var c in GetComponentsInChildrenOf(typeof(Component), false).Cast<Component>().ToArray()) EngineLoop.Invoke(c, methodName, parameter, true);
-        }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (var t = transform; t != null; t = t.m_Parent) foreach (var c in t.m_GameObject.m_Components.ToArray()) EngineLoop.Invoke(c, methodName, value, true);
-        }
 
-        public static GameObject Find(string name)
-        {
-            foreach (var go in EngineLoop.LiveGameObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                if (name.Contains("/")) { var p = name.TrimStart('/'); var first = p.Split('/')[0]; if (go.transform.m_Parent == null && go.name == first) { var t = p.Contains("/") ? go.transform.Find(p.Substring(first.Length + 1)) : go.transform; if (t != null && t.gameObject.activeInHierarchy) return t.gameObject; } }
-                else if (go.name == name) return go;
-            }
-            return null;
-        }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => EngineLoop.LiveGameObjects().FirstOrDefault(g => g.m_Tag == tag && g.activeInHierarchy);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => EngineLoop.LiveGameObjects().Where(g => g.m_Tag == tag && g.activeInHierarchy).ToArray();
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            if (type == PrimitiveType.Cube) go.AddComponent<BoxCollider>();
-            return go;
-        }
     }
 
     public class Component : Object
@@ -252,7 +201,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
         public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-        public Component GetComponent(string type) => m_GameObject.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => m_GameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public void GetComponents<T>(List<T> results) => m_GameObject.GetComponents(results);
@@ -267,10 +215,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
         public T GetComponentInParent<T>(bool includeInactive) => m_GameObject.GetComponentInParent<T>(includeInactive);
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_GameObject.GetComponentsInParent<T>(includeInactive);
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_GameObject.SendMessage(methodName, value, options);
-        public void SendMessage(string methodName, SendMessageOptions options) => m_GameObject.SendMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_GameObject.BroadcastMessage(methodName, parameter, options);
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_GameObject.SendMessageUpwards(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -287,28 +231,11 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-        public Coroutine StartCoroutine(IEnumerator routine) => Coroutine.Start(this, routine, null);
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var m = EngineLoop.FindMethod(GetType(), methodName, value == null ? 0 : 1) ?? EngineLoop.FindMethod(GetType(), methodName, 0);
-            if (m == null) { Debug.LogError($"Coroutine '{methodName}' couldn't be started!"); return null; }
-            var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
-            return Coroutine.Start(this, e, methodName);
-        }
+        public Coroutine StartCoroutine(IEnumerator routine) => Coroutine.Start(this, routine);
         public void StopCoroutine(IEnumerator routine) => Coroutine.Stop(this, c => c.m_Routine == routine);
         public void StopCoroutine(Coroutine routine) => Coroutine.Stop(this, c => c == routine);
-        public void StopCoroutine(string methodName) => Coroutine.Stop(this, c => c.m_MethodName == methodName);
         public void StopAllCoroutines() => Coroutine.Stop(this, c => true);
 
-        public void Invoke(string methodName, float time) => EngineLoop.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineLoop.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => EngineLoop.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => EngineLoop.CancelInvoke(this, methodName);
-        public bool IsInvoking() => EngineLoop.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => EngineLoop.IsInvoking(this, methodName);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
@@ -316,11 +243,6 @@ namespace UnityEngine
         [NonSerialized] internal bool m_Awoken, m_EnabledCalled, m_Pending;
         public ScriptableObject() { }
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(string className)
-        {
-            var t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetTypes().FirstOrDefault(x => x.Name == className || x.FullName == className)).FirstOrDefault(x => x != null);
-            return t == null ? null : CreateInstance(t);
-        }
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject so;

@@ -6,10 +6,6 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
-    [Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
 
     [Serializable]
     public struct LayerMask
@@ -32,9 +28,6 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Vector3 barycentricCoordinate { get; set; }
-        public int triangleIndex => -1;
-        public Vector2 textureCoord => Vector2.zero;
         public Collider collider => m_Collider;
         public Transform transform => m_Collider != null ? m_Collider.transform : null;
         public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
@@ -45,7 +38,6 @@ namespace UnityEngine
         internal bool m_Enabled = true;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isTrigger { get; set; }
-        public float contactOffset { get; set; } = 0.01f;
         public Rigidbody attachedRigidbody => m_GameObject.GetComponentInParent<Rigidbody>(true);
         internal override bool IsEnabledForMessages => m_Enabled;
         internal virtual Vector3 LocalCenter => Vector3.zero;
@@ -60,13 +52,6 @@ namespace UnityEngine
                 return b;
             }
         }
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            var t = transform; var l = t.InverseTransformPoint(position); var c = LocalCenter; var e = LocalExtents;
-            return t.TransformPoint(new Vector3(Mathf.Clamp(l.x, c.x - e.x, c.x + e.x), Mathf.Clamp(l.y, c.y - e.y, c.y + e.y), Mathf.Clamp(l.z, c.z - e.z, c.z + e.z)));
-        }
-        public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Physics.CastOne(this, ray, 0f, maxDistance, out hitInfo);
     }
 
     public class BoxCollider : Collider
@@ -75,14 +60,6 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
         internal override Vector3 LocalCenter => center;
         internal override Vector3 LocalExtents => new Vector3(Math.Abs(size.x), Math.Abs(size.y), Math.Abs(size.z)) * 0.5f;
-    }
-
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        internal override Vector3 LocalCenter => center;
-        internal override Vector3 LocalExtents => new Vector3(radius, radius, radius);
     }
 
     public class Rigidbody : Component
@@ -94,39 +71,14 @@ namespace UnityEngine
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
-        public float maxAngularVelocity { get; set; } = 7f;
-        public bool detectCollisions { get; set; } = true;
-        public bool freezeRotation { get; set; }
-        public RigidbodyConstraints constraints { get; set; }
-        public RigidbodyInterpolation interpolation { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public void MovePosition(Vector3 p) => transform.position = p;
-        public void MoveRotation(Quaternion r) => transform.rotation = r;
-        public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
-        {
-            if (isKinematic) return;
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += f / mass * Time.fixedDeltaTime; break;
-                case ForceMode.Acceleration: velocity += f * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += f / mass; break;
-                default: velocity += f; break;
-            }
-        }
-        public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force) { if (!isKinematic) angularVelocity += mode == ForceMode.Force ? t / mass * Time.fixedDeltaTime : t; }
-        public void Sleep() { velocity = angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
-        public bool IsSleeping() => velocity == Vector3.zero && angularVelocity == Vector3.zero;
         internal void Integrate(float dt)
         {
             if (isKinematic) return;
             if (useGravity) velocity += Physics.gravity * dt;
             velocity *= 1f / (1f + drag * dt);
-            angularVelocity = Vector3.ClampMagnitude(angularVelocity * (1f / (1f + angularDrag * dt)), maxAngularVelocity);
+            angularVelocity *= 1f / (1f + angularDrag * dt);
             if (velocity != Vector3.zero) transform.position += velocity * dt;
-            if (!freezeRotation && angularVelocity.sqrMagnitude > 1E-12f) transform.rotation = Quaternion.AngleAxis(angularVelocity.magnitude * dt * Mathf.Rad2Deg, angularVelocity) * transform.rotation;
+            if (angularVelocity.sqrMagnitude > 1E-12f) transform.rotation = Quaternion.AngleAxis(angularVelocity.magnitude * dt * Mathf.Rad2Deg, angularVelocity) * transform.rotation;
         }
     }
 
@@ -135,13 +87,12 @@ namespace UnityEngine
         public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = -1;
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
         public static bool queriesHitTriggers { get; set; } = true;
-        public static bool autoSimulation { get; set; } = true;
-        static readonly Dictionary<(Collider, Collider), bool> s_Pairs = new Dictionary<(Collider, Collider), bool>();
+        static readonly HashSet<(Collider, Collider)> s_Pairs = new HashSet<(Collider, Collider)>();
 
         internal static void ResetInternal() { s_Pairs.Clear(); gravity = new Vector3(0f, -9.81f, 0f); queriesHitTriggers = true; }
 
         // Ray (or swept sphere, as a ray against the box grown by radius) against one oriented box; no hit when starting inside.
-        internal static bool CastOne(Collider col, Ray ray, float radius, float maxDistance, out RaycastHit hit)
+        static bool CastOne(Collider col, Ray ray, float radius, float maxDistance, out RaycastHit hit)
         {
             hit = default;
             var t = col.transform;
@@ -154,7 +105,7 @@ namespace UnityEngine
             {
                 float o = lo[i], d = ld[i], mn = c[i] - e[i], mx = c[i] + e[i];
                 if (Math.Abs(d) < 1E-12f) { if (o < mn || o > mx) return false; continue; }
-                float t1 = (mn - o) / d, t2 = (mx - o) / d; float s1 = -1f;
+                float t1 = (mn - o) / d, t2 = (mx - o) / d, s1 = -1f;
                 if (t1 > t2) { var x = t1; t1 = t2; t2 = x; s1 = 1f; }
                 if (t1 > tmin) { tmin = t1; axis = i; sign = s1; }
                 tmax = Math.Min(tmax, t2);
@@ -166,7 +117,7 @@ namespace UnityEngine
             return true;
         }
 
-        static List<RaycastHit> CastAll(Ray ray, float radius, float maxDistance, int layerMask, QueryTriggerInteraction q)
+        static int Cast(Ray ray, float radius, RaycastHit[] results, float maxDistance, int layerMask, QueryTriggerInteraction q)
         {
             bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
             var list = new List<RaycastHit>();
@@ -176,44 +127,21 @@ namespace UnityEngine
                 if (CastOne(col, ray, radius, maxDistance, out var h)) list.Add(h);
             }
             list.Sort((a, b) => a.distance.CompareTo(b.distance));
-            return list;
+            int n = Math.Min(list.Count, results.Length);
+            for (int i = 0; i < n; i++) results[i] = list[i];
+            return n;
         }
-        static int Fill(List<RaycastHit> hits, RaycastHit[] results) { int n = Math.Min(hits.Count, results.Length); for (int i = 0; i < n; i++) results[i] = hits[i]; return n; }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => CastAll(new Ray(origin, direction), 0f, maxDistance, layerMask, queryTriggerInteraction).Count > 0;
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => CastAll(ray, 0f, maxDistance, layerMask, queryTriggerInteraction).Count > 0;
+        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            => Cast(ray, 0f, results, maxDistance, layerMask, queryTriggerInteraction);
+        public static int SphereCastNonAlloc(Ray ray, float radius, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            => Cast(ray, radius, results, maxDistance, layerMask, queryTriggerInteraction);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            var l = CastAll(ray, 0f, maxDistance, layerMask, queryTriggerInteraction);
-            hitInfo = l.Count > 0 ? l[0] : default;
-            return l.Count > 0;
+            var one = new RaycastHit[1];
+            bool hit = Cast(ray, 0f, one, maxDistance, layerMask, queryTriggerInteraction) > 0;
+            hitInfo = one[0];
+            return hit;
         }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => CastAll(ray, 0f, maxDistance, layerMask, queryTriggerInteraction).ToArray();
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => RaycastAll(new Ray(origin, direction), maxDistance, layerMask, queryTriggerInteraction);
-        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Fill(CastAll(ray, 0f, maxDistance, layerMask, queryTriggerInteraction), results);
-        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => RaycastNonAlloc(new Ray(origin, direction), results, maxDistance, layerMask, queryTriggerInteraction);
-        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            var l = CastAll(ray, radius, maxDistance, layerMask, queryTriggerInteraction);
-            hitInfo = l.Count > 0 ? l[0] : default;
-            return l.Count > 0;
-        }
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => SphereCast(new Ray(origin, direction), radius, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => CastAll(ray, radius, maxDistance, layerMask, queryTriggerInteraction).ToArray();
-        public static int SphereCastNonAlloc(Ray ray, float radius, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Fill(CastAll(ray, radius, maxDistance, layerMask, queryTriggerInteraction), results);
-        public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => SphereCastNonAlloc(new Ray(origin, direction), radius, results, maxDistance, layerMask, queryTriggerInteraction);
 
         // Once per FixedUpdate: move free rigidbodies, then OnTriggerEnter/Exit for trigger pairs where one side has a Rigidbody (bounds overlap).
         internal static void SimulateTriggers()
@@ -222,31 +150,26 @@ namespace UnityEngine
             foreach (var c in comps) if (c is Rigidbody rb && rb.m_GameObject.activeInHierarchy && !rb.m_GameObject.m_IsAsset) rb.Integrate(Time.fixedDeltaTime);
             if (s_Pairs.Count == 0 && !comps.Any(c => c is Rigidbody)) return;
             var cols = comps.OfType<Collider>().Where(c => c.Active).ToList();
-            var withRb = cols.Where(c => c.attachedRigidbody != null).ToList();
             var now = new HashSet<(Collider, Collider)>();
-            foreach (var a in withRb)
+            foreach (var a in cols.Where(c => c.attachedRigidbody != null).ToList())
             {
                 var ba = a.bounds;
                 foreach (var b in cols)
                 {
                     if (a == b || !(a.isTrigger || b.isTrigger) || (b.attachedRigidbody != null && b.attachedRigidbody == a.attachedRigidbody)) continue;
                     var key = a.m_InstanceID < b.m_InstanceID ? (a, b) : (b, a);
-                    if (now.Contains(key) || !ba.Intersects(b.bounds)) continue;
-                    now.Add(key);
+                    if (!now.Contains(key) && ba.Intersects(b.bounds)) now.Add(key);
                 }
             }
-            foreach (var p in now) if (!s_Pairs.ContainsKey(p)) { s_Pairs[p] = true; Notify(p.Item1, p.Item2, "OnTriggerEnter"); }
-            foreach (var p in s_Pairs.Keys.ToList())
+            foreach (var p in now) if (s_Pairs.Add(p)) Notify(p.Item1, p.Item2, "OnTriggerEnter");
+            foreach (var p in s_Pairs.ToList())
             {
                 if (now.Contains(p)) continue;
                 s_Pairs.Remove(p);
                 if (p.Item1.Active && p.Item2.Active) Notify(p.Item1, p.Item2, "OnTriggerExit");
             }
         }
-        static void Notify(Collider a, Collider b, string msg)
-        {
-            Send(a, b, msg); Send(b, a, msg);
-        }
+        static void Notify(Collider a, Collider b, string msg) { Send(a, b, msg); Send(b, a, msg); }
         static void Send(Collider self, Collider other, string msg)
         {
             EngineLoop.SendToGameObject(self.m_GameObject, msg, other);
@@ -257,13 +180,11 @@ namespace UnityEngine
 
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
     public enum StereoTargetEyeMask { None = 0, Left = 1, Right = 2, Both = 3 }
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
 
     public class Camera : Behaviour
     {
-        public enum MonoOrStereoscopicEye { Left, Right, Mono }
-        public enum StereoscopicEye { Left, Right }
         float m_Aspect = -1f;
+        Matrix4x4? m_Projection;
 
         public static Camera main
         {
@@ -279,70 +200,37 @@ namespace UnityEngine
                 return any;
             }
         }
-        public static Camera current => main;
-        public static Camera[] allCameras => EngineLoop.LiveComponents().OfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray();
-        public static int allCamerasCount => allCameras.Length;
 
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public int eventMask { get; set; } = -1;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
         public StereoTargetEyeMask stereoTargetEye { get; set; } = StereoTargetEyeMask.Both;
-        public bool stereoEnabled => false;
-        public float stereoSeparation { get; set; } = 0.022f;
-        public int targetDisplay { get; set; }
-        public bool allowHDR { get; set; } = true;
-        public bool allowMSAA { get; set; } = true;
-        public bool useOcclusionCulling { get; set; } = true;
-        public DepthTextureMode depthTextureMode { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-        public Rect pixelRect { get => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); set => rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
+        public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
         public float aspect { get => m_Aspect > 0f ? m_Aspect : pixelRect.height > 0 ? pixelRect.width / pixelRect.height : 1f; set => m_Aspect = value; }
         public void ResetAspect() => m_Aspect = -1f;
-        Matrix4x4? m_Projection, m_WorldToCamera;
         public Matrix4x4 projectionMatrix { get => m_Projection ?? Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane); set => m_Projection = value; }
         public void ResetProjectionMatrix() => m_Projection = null;
-        public Matrix4x4 worldToCameraMatrix { get => m_WorldToCamera ?? Matrix4x4.Scale(new Vector3(1, 1, -1)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse; set => m_WorldToCamera = value; }
-        public void ResetWorldToCameraMatrix() => m_WorldToCamera = null;
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
         Vector3 CamDir(Vector2 viewport, float z)
         {
-            float nx = viewport.x * 2f - 1f, ny = viewport.y * 2f - 1f;
-            if (orthographic) return new Vector3(nx * orthographicSize * aspect, ny * orthographicSize, z);
-            float ty = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float nx = viewport.x * 2f - 1f, ny = viewport.y * 2f - 1f, ty = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             return new Vector3(nx * ty * aspect * z, ny * ty * z, z);
         }
         public Vector3 ScreenToViewportPoint(Vector3 p) { var r = pixelRect; return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z); }
-        public Vector3 ViewportToScreenPoint(Vector3 p) { var r = pixelRect; return new Vector3(r.x + p.x * r.width, r.y + p.y * r.height, p.z); }
-        public Ray ViewportPointToRay(Vector3 pos)
-        {
-            var t = transform; var q = t.rotation; var near = CamDir(pos, nearClipPlane);
-            var dir = orthographic ? Vector3.forward : CamDir(pos, 1f);
-            return new Ray(t.position + q * near, q * dir);
-        }
-        public Ray ViewportPointToRay(Vector3 pos, MonoOrStereoscopicEye eye) => ViewportPointToRay(pos);
+        public Ray ViewportPointToRay(Vector3 pos) { var t = transform; var q = t.rotation; return new Ray(t.position + q * CamDir(pos, nearClipPlane), q * CamDir(pos, 1f)); }
         public Ray ScreenPointToRay(Vector3 pos) => ViewportPointToRay(ScreenToViewportPoint(pos));
-        public Ray ScreenPointToRay(Vector3 pos, MonoOrStereoscopicEye eye) => ScreenPointToRay(pos);
-        public Vector3 ViewportToWorldPoint(Vector3 p) { var t = transform; return t.position + t.rotation * CamDir(p, p.z); }
-        public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(ScreenToViewportPoint(p));
-        public Vector3 WorldToViewportPoint(Vector3 p)
+
+        // The engine's XR camera: once a headset pose is supplied (InputTracking.SetLocalPose of the head), a camera rendering to the eyes takes the tracked head pose.
+        void Update()
         {
-            var t = transform; var l = Quaternion.Inverse(t.rotation) * (p - t.position);
-            if (orthographic) return new Vector3((l.x / (orthographicSize * aspect) + 1f) * 0.5f, (l.y / orthographicSize + 1f) * 0.5f, l.z);
-            float ty = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-            if (Math.Abs(l.z) < 1E-12f) return new Vector3(0.5f, 0.5f, 0f);
-            return new Vector3((l.x / (l.z * ty * aspect) + 1f) * 0.5f, (l.y / (l.z * ty) + 1f) * 0.5f, l.z);
+            if (stereoTargetEye == StereoTargetEyeMask.None || !XR.InputTracking.HasPose(XR.XRNode.Head)) return;
+            transform.localPosition = XR.InputTracking.GetLocalPosition(XR.XRNode.Head);
+            transform.localRotation = XR.InputTracking.GetLocalRotation(XR.XRNode.Head);
         }
-        public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
-        public void Render() { }
     }
 }

@@ -42,23 +42,13 @@ namespace UnityEngine
             EngineLoop.NextFrame(() => { r.m_Asset = Find(path, type); r.SetDone(); });
             return r;
         }
-        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-        public static Object[] LoadAll(string path, Type type)
-        {
-            string p = path.TrimEnd('/');
-            return s_Assets.Where(kv => p.Length == 0 || kv.Key.Equals(p, StringComparison.OrdinalIgnoreCase) || kv.Key.StartsWith(p + "/", StringComparison.OrdinalIgnoreCase))
-                .Select(kv => Find(kv.Key, type)).Where(o => o != null).ToArray();
-        }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); EngineLoop.NextFrame(() => op.SetDone()); return op; }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
-    public enum UnloadSceneOptions { None, UnloadAllEmbeddedSceneObjects }
 
     public struct Scene : IEquatable<Scene>
     {
@@ -94,7 +84,6 @@ namespace UnityEngine.SceneManagement
         static SceneData s_Active = NewInitial(), s_Building, s_Ddol = new SceneData { name = "DontDestroyOnLoad", loaded = true };
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         static SceneData NewInitial() { var d = new SceneData { name = "", path = "", loaded = true }; s_Loaded.Add(d); return d; }
@@ -111,17 +100,8 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCount => s_Loaded.Count;
         public static int sceneCountInBuildSettings => s_Registered.Count;
-        public static Scene GetActiveScene() => new Scene(s_Active);
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene.m_Data == null || !scene.m_Data.loaded || !s_Loaded.Contains(scene.m_Data)) return false;
-            var old = s_Active; s_Active = scene.m_Data;
-            if (old != s_Active) activeSceneChanged?.Invoke(new Scene(old), scene);
-            return true;
-        }
         public static Scene GetSceneAt(int index) => new Scene(s_Loaded[index]);
-        public static Scene GetSceneByName(string name) => new Scene(s_Loaded.FirstOrDefault(s => s.name == name));
-        public static Scene GetSceneByBuildIndex(int buildIndex) => new Scene(s_Loaded.FirstOrDefault(s => s.buildIndex == buildIndex));
+        public static Scene GetActiveScene() => new Scene(s_Active);
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
@@ -144,21 +124,10 @@ namespace UnityEngine.SceneManagement
             return true;
         }
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            if (scene.m_Data == null || !s_Loaded.Contains(scene.m_Data) || s_Loaded.Count <= 1) return null;
-            var op = new AsyncOperation();
-            EngineLoop.NextFrame(() => { Unload(scene.m_Data); if (s_Active == scene.m_Data) SetActiveScene(new Scene(s_Loaded[0])); op.SetDone(); });
-            return op;
-        }
-
         static void Unload(SceneData d)
         {
             foreach (var go in new Scene(d).GetRootGameObjects()) EngineLoop.DestroyNow(go);
             d.loaded = false; s_Loaded.Remove(d);
-            sceneUnloaded?.Invoke(new Scene(d));
         }
 
         internal static void ProcessLoads()
@@ -196,15 +165,15 @@ namespace UnityEngine.SceneManagement
             finally { EngineLoop.s_DeferDepth--; s_Building = prevBuild; }
             if (EngineLoop.s_DeferDepth == 0) EngineLoop.FinalizePending(mark, true);
             Time.LevelLoaded();
-            sceneLoaded?.Invoke(new Scene(d), p.mode);
-            if (p.mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(new Scene(old), new Scene(d));
+            try { sceneLoaded?.Invoke(new Scene(d), p.mode); } catch (Exception e) { Debug.LogException(e); }
+            try { if (p.mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(new Scene(old), new Scene(d)); } catch (Exception e) { Debug.LogException(e); }
             p.op?.SetDone();
         }
 
         internal static void ResetInternal()
         {
             s_Registered.Clear(); s_Loaded.Clear(); s_Pending.Clear();
-            sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
+            sceneLoaded = null; activeSceneChanged = null;
             s_Building = null; s_Active = NewInitial();
             s_Ddol = new SceneData { name = "DontDestroyOnLoad", loaded = true };
         }
@@ -258,7 +227,6 @@ namespace UnityEngine.AddressableAssets
     {
         static readonly Dictionary<string, Object> s_Keys = new Dictionary<string, Object>();
         public static void Register(string key, GameObject prefab) { s_Keys[key] = prefab; }
-        public static void Register(string key, Object asset) { s_Keys[key] = asset; }
         internal static void ResetInternal() => s_Keys.Clear();
 
         static Object Lookup(object key) => key != null && s_Keys.TryGetValue(key.ToString(), out var o) ? o : null;
@@ -274,31 +242,6 @@ namespace UnityEngine.AddressableAssets
             });
             return new AsyncOperationHandle<GameObject>(op);
         }
-        public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Vector3 position, Quaternion rotation, Transform parent = null, bool trackHandle = true)
-        {
-            var op = new AsyncOp<GameObject>();
-            EngineLoop.NextFrame(() =>
-            {
-                var prefab = Lookup(key) as GameObject;
-                if (prefab == null) { var e = new Exception($"InvalidKeyException: No Location found for Key={key}"); Debug.LogException(e); op.Complete(null, e); return; }
-                op.Complete(Object.Instantiate(prefab, position, rotation, parent), null);
-            });
-            return new AsyncOperationHandle<GameObject>(op);
-        }
-        public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
-        {
-            var op = new AsyncOp<TObject>();
-            EngineLoop.NextFrame(() =>
-            {
-                var a = Lookup(key);
-                object r = a is TObject ? a : a is GameObject g && typeof(Component).IsAssignableFrom(typeof(TObject)) ? g.GetComponent(typeof(TObject)) : null;
-                if (r == null) { var e = new Exception($"InvalidKeyException: No Location found for Key={key}"); Debug.LogException(e); op.Complete(default, e); }
-                else op.Complete((TObject)r, null);
-            });
-            return new AsyncOperationHandle<TObject>(op);
-        }
         public static bool ReleaseInstance(GameObject instance) { if (instance == null) return false; Object.Destroy(instance); return true; }
-        public static void Release<TObject>(TObject obj) { }
-        public static void Release<TObject>(AsyncOperationHandle<TObject> handle) { }
     }
 }

@@ -16,12 +16,11 @@ namespace UnityEngine
         protected Transform() { }
         internal virtual void OnCreated() { }
 
-        public bool hasChanged { get; set; }
-        public Vector3 localPosition { get => GetLocalPosition(); set { SetLocalPosition(value); hasChanged = true; } }
+        public Vector3 localPosition { get => GetLocalPosition(); set => SetLocalPosition(value); }
         internal virtual Vector3 GetLocalPosition() => m_LocalPosition;
         internal virtual void SetLocalPosition(Vector3 v) { m_LocalPosition = v; }
-        public Quaternion localRotation { get => m_LocalRotation; set { m_LocalRotation = value.normalized; hasChanged = true; } }
-        public Vector3 localScale { get => m_LocalScale; set { m_LocalScale = value; hasChanged = true; } }
+        public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value.normalized; }
+        public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
         public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public Matrix4x4 localToWorldMatrix
@@ -50,8 +49,6 @@ namespace UnityEngine
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
         public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
         public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
-        public void GetPositionAndRotation(out Vector3 p, out Quaternion r) { p = position; r = rotation; }
-        public void SetLocalPositionAndRotation(Vector3 p, Quaternion r) { localPosition = p; localRotation = r; }
 
         public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
         public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
@@ -64,9 +61,6 @@ namespace UnityEngine
         public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
         public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
 
-        public void Translate(Vector3 t, Space relativeTo = Space.Self) { if (relativeTo == Space.World) position += t; else position += TransformDirection(t); }
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
-        public void Translate(Vector3 t, Transform relativeTo) { position += relativeTo != null ? relativeTo.TransformDirection(t) : t; }
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {
             var q = Quaternion.Euler(eulers);
@@ -94,7 +88,6 @@ namespace UnityEngine
         public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
         public int childCount => m_Children.Count;
         public Transform GetChild(int index) => m_Children[index];
-        public int hierarchyCount { get { int n = 1; foreach (var c in m_Children) n += c.hierarchyCount; return n; } }
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -116,7 +109,7 @@ namespace UnityEngine
                 m_LocalScale = new Vector3(ps.x != 0 ? ws.x / ps.x : ws.x, ps.y != 0 ? ws.y / ps.y : ws.y, ps.z != 0 ? ws.z / ps.z : ws.z);
                 position = wp;
             }
-            hasChanged = true;
+           
             bool now = go.activeInHierarchy;
             if (was != now) EngineLoop.ActiveChanged(go, now);
             ParentChanged();
@@ -143,7 +136,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string n) => Find(n);
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
         public int GetSiblingIndex() => m_Parent == null ? RootIndex() : m_Parent.m_Children.IndexOf(this);
         int RootIndex() { int i = 0; foreach (var g in EngineLoop.LiveGameObjects()) { if (g.transform == this) return i; if (g.transform.m_Parent == null && g.m_Scene == m_GameObject.m_Scene) i++; } return 0; }
@@ -190,7 +182,6 @@ namespace UnityEngine
 
         RectTransform() { }
         internal override void OnCreated() { m_LastSize = rect.size; }
-        public static event Action<RectTransform> reapplyDrivenProperties;
 
         Rect ParentRect => m_Parent is RectTransform p ? p.rect : default;
         Vector2 AnchorRef
@@ -213,23 +204,22 @@ namespace UnityEngine
                 return new Rect(-m_Pivot.x * w, -m_Pivot.y * h, w, h);
             }
         }
-        public Vector2 anchorMin { get => m_AnchorMin; set { m_AnchorMin = value; Changed(); } }
-        public Vector2 anchorMax { get => m_AnchorMax; set { m_AnchorMax = value; Changed(); } }
-        public Vector2 anchoredPosition { get => m_AnchoredPosition; set { m_AnchoredPosition = value; hasChanged = true; } }
-        public Vector3 anchoredPosition3D { get => new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalPosition.z); set { m_AnchoredPosition = new Vector2(value.x, value.y); m_LocalPosition.z = value.z; hasChanged = true; } }
-        public Vector2 sizeDelta { get => m_SizeDelta; set { m_SizeDelta = value; Changed(); } }
-        public Vector2 pivot { get => m_Pivot; set { m_Pivot = value; Changed(); } }
+        public Vector2 anchorMin { get => m_AnchorMin; set { m_AnchorMin = value; CheckSize(); } }
+        public Vector2 anchorMax { get => m_AnchorMax; set { m_AnchorMax = value; CheckSize(); } }
+        public Vector2 anchoredPosition { get => m_AnchoredPosition; set => m_AnchoredPosition = value; }
+        public Vector3 anchoredPosition3D { get => new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalPosition.z); set { m_AnchoredPosition = new Vector2(value.x, value.y); m_LocalPosition.z = value.z; } }
+        public Vector2 sizeDelta { get => m_SizeDelta; set { m_SizeDelta = value; CheckSize(); } }
+        public Vector2 pivot { get => m_Pivot; set { m_Pivot = value; CheckSize(); } }
         public Vector2 offsetMin
         {
             get => m_AnchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot);
-            set { var o = value - offsetMin; m_SizeDelta -= o; m_AnchoredPosition += Vector2.Scale(o, Vector2.one - m_Pivot); Changed(); }
+            set { var o = value - offsetMin; m_SizeDelta -= o; m_AnchoredPosition += Vector2.Scale(o, Vector2.one - m_Pivot); CheckSize(); }
         }
         public Vector2 offsetMax
         {
             get => m_AnchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot);
-            set { var o = value - offsetMax; m_SizeDelta += o; m_AnchoredPosition += Vector2.Scale(o, m_Pivot); Changed(); }
+            set { var o = value - offsetMax; m_SizeDelta += o; m_AnchoredPosition += Vector2.Scale(o, m_Pivot); CheckSize(); }
         }
-        public Object drivenByObject { get; internal set; }
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
@@ -237,34 +227,7 @@ namespace UnityEngine
             var sd = m_SizeDelta; sd[i] = size - pr.size[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
             sizeDelta = sd;
         }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float a = end ? 1f : 0f;
-            var amin = m_AnchorMin; amin[axis] = a; m_AnchorMin = amin;
-            var amax = m_AnchorMax; amax[axis] = a; m_AnchorMax = amax;
-            var sd = m_SizeDelta; sd[axis] = size; m_SizeDelta = sd;
-            var ap = m_AnchoredPosition;
-            ap[axis] = end ? -inset - size * (1f - m_Pivot[axis]) : inset + size * m_Pivot[axis];
-            m_AnchoredPosition = ap;
-            Changed();
-        }
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin, 0f); corners[1] = new Vector3(r.xMin, r.yMax, 0f);
-            corners[2] = new Vector3(r.xMax, r.yMax, 0f); corners[3] = new Vector3(r.xMax, r.yMin, 0f);
-        }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            GetLocalCorners(corners);
-            var m = localToWorldMatrix;
-            for (int i = 0; i < 4; i++) corners[i] = m.MultiplyPoint3x4(corners[i]);
-        }
-        public void ForceUpdateRectTransforms() { }
 
-        void Changed() { hasChanged = true; CheckSize(); }
         internal void CheckSize()
         {
             var s = rect.size;

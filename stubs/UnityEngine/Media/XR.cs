@@ -72,6 +72,8 @@ namespace UnityEngine.XR
             return poses.TryGetValue(node, out p) ? p : new Pose(Vector3.zero, Quaternion.identity);
         }
 
+        internal static bool HasPose(XRNode node) => poses.ContainsKey(node);
+
         public static Vector3 GetLocalPosition(XRNode node)
         {
             return disablePositionalTracking ? Vector3.zero : recenterRotation * (Raw(node).position - recenterPosition);

@@ -1,0 +1,331 @@
+// This program plays the Unity player's part: it starts the app as the player would, runs its frames
+// in real time and takes what a user does with a headset as typed commands, one a line, on stdin:
+//   key NAME       a key press (KeyCode name, e.g. Escape)
+//   click NAME     gaze/controller confirm on the active object of that name, or on an interactive
+//                  element as show labels it, e.g. Command:home (uGUI: a pointer click)
+//   wait SECONDS   let the frames run that long before the next command
+//   show           the scene, active objects with their texts, the playing media and its time
+//   quit           end (the end of input ends too, after the pending wait)
+// Options: --api URL (use this content server instead of the built-in one), --data DIR (data folder).
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using GalvaRio.CustomInput;
+using PanoramaVideoDemo;
+using PanoramaVideoDemo.MediaInteractive;
+using PanoramaVideoDemo.MediaInteractive.UserControl;
+using PanoramaVideoDemo.Model;
+using RenderHeads.Media.AVProVideo;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine.Video;
+
+namespace Player
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string api = null;
+            string data = null;
+            for (int i = 0; i + 1 < args.Length; i++)
+            {
+                if (args[i] == "--api")
+                {
+                    api = args[++i];
+                }
+                else if (args[i] == "--data")
+                {
+                    data = args[++i];
+                }
+            }
+
+            BlockingCollection<string> commands = new BlockingCollection<string>();
+            Thread reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    commands.Add(line);
+                }
+                commands.CompleteAdding();
+            });
+            reader.IsBackground = true;
+
+            Boot.Start(api, data);
+            reader.Start();
+
+            Stopwatch clock = Stopwatch.StartNew();
+            long frames = 0;
+            double waitLeft = 0;
+            bool quit = false;
+            while (!quit && !EngineLoop.quitRequested)
+            {
+                while (waitLeft <= 0 && !quit)
+                {
+                    string line;
+                    if (!commands.TryTake(out line))
+                    {
+                        quit = commands.IsCompleted;
+                        break;
+                    }
+                    quit = !Execute(line.Trim(), ref waitLeft);
+                }
+                if (quit)
+                {
+                    break;
+                }
+
+                EngineLoop.Step();
+                frames++;
+                waitLeft -= EngineLoop.frameTime;
+                double ahead = frames * EngineLoop.frameTime - clock.Elapsed.TotalSeconds;
+                if (ahead > 0)
+                {
+                    Thread.Sleep(TimeSpan.FromSeconds(ahead));
+                }
+            }
+
+            Print("end after {0:0.00} s of frames", frames * EngineLoop.frameTime);
+            Boot.Stop();
+            return 0;
+        }
+
+        /// <summary>
+        /// Runs one command line; false ends the run.
+        /// </summary>
+        private static bool Execute(string line, ref double waitLeft)
+        {
+            if (line.Length == 0 || line.StartsWith("#"))
+            {
+                return true;
+            }
+            int space = line.IndexOf(' ');
+            string command = (space < 0 ? line : line.Substring(0, space)).ToLowerInvariant();
+            string argument = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
+            Print("> {0}", line);
+            switch (command)
+            {
+                case "quit":
+                    return false;
+                case "wait":
+                    double seconds;
+                    if (double.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                    {
+                        waitLeft = seconds;
+                    }
+                    else
+                    {
+                        Print("wait: not a number of seconds: {0}", argument);
+                    }
+                    return true;
+                case "key":
+                    KeyCode key;
+                    if (Enum.TryParse(argument, true, out key))
+                    {
+                        Input.SimulateKey(key);
+                    }
+                    else
+                    {
+                        Print("key: no key named {0}", argument);
+                    }
+                    return true;
+                case "click":
+                    Click(argument);
+                    return true;
+                case "show":
+                    Show();
+                    return true;
+                default:
+                    Print("unknown command: {0} (key NAME, click NAME, wait SECONDS, show, quit)", command);
+                    return true;
+            }
+        }
+
+        #region click
+        /// <summary>
+        /// Confirms the object of that name as a gaze dwell or a controller's confirm button does
+        /// (RayInputDevice: Confirm on the reaction, then bind it); a uGUI Button or Toggle gets a click.
+        /// </summary>
+        public static bool Click(string name)
+        {
+            List<GameObject> found = ActiveObjects()
+                .Where(go => SameName(go.name, name) || (go.GetComponent<MIElementBase>() != null && SameName(ElementLabel(go), name))).ToList();
+            foreach (GameObject go in found)
+            {
+                RayInputReaction reaction = Reactions(go).FirstOrDefault(r => RayInputReaction.IsReactionAlive(r) && ColliderOn(r));
+                if (reaction != null)
+                {
+                    RayInputDevice gaze = Active<RayInputDevice>().FirstOrDefault(d => d.isActiveAndEnabled);
+                    if (gaze != null && gaze.isPause)
+                    {
+                        Print("click: input is paused");
+                        return false;
+                    }
+                    Print("click: confirm {0}", PathOf(reaction.gameObject));
+                    reaction.Confirm();
+                    if (gaze != null)
+                    {
+                        gaze.BindReaction(reaction);
+                    }
+                    return true;
+                }
+                Selectable selectable = go.GetComponentsInChildren<Selectable>().FirstOrDefault(s => s.IsInteractable());
+                if (selectable is IPointerClickHandler clickHandler)
+                {
+                    Print("click: pointer click {0}", PathOf(selectable.gameObject));
+                    clickHandler.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+                    return true;
+                }
+            }
+            Print(found.Count == 0 ? "click: no active object named {0}" : "click: {0} takes no confirm now", name);
+            return false;
+        }
+
+        private static bool SameName(string objectName, string name)
+        {
+            return string.Equals(objectName, name, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(objectName.Replace("(Clone)", string.Empty), name, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// What an interactive element or HUD control is, e.g. "Command:home" or "textBox".
+        /// </summary>
+        private static string ElementLabel(GameObject go)
+        {
+            MIElementBase element = go.GetComponentInParent<MIElementBase>();
+            if (element == null)
+            {
+                return null;
+            }
+            SceneCommandModel command = element is MIControlElementBase ? (SceneCommandModel)Build.Get(element, "sceneCommand") : null;
+            return command == null ? element.elementType : element.elementType + ":" + command.type;
+        }
+
+        private static IEnumerable<RayInputReaction> Reactions(GameObject go)
+        {
+            return go.GetComponents<RayInputReaction>()
+                .Concat(go.GetComponentsInChildren<RayInputReaction>())
+                .Concat(go.GetComponentsInParent<RayInputReaction>());
+        }
+
+        private static bool ColliderOn(Component component)
+        {
+            Collider collider = component.GetComponent<Collider>();
+            return collider == null || collider.enabled;
+        }
+        #endregion
+
+        #region show
+        public static void Show()
+        {
+            StringBuilder text = new StringBuilder();
+            text.AppendFormat("[Player] scene: {0}, time {1:0.00} s", SceneManager.GetActiveScene().name, Time.time).AppendLine();
+            text.AppendLine("[Player] objects ([click] = takes a confirm, <element> = what an interactive element is; both work as click NAME):");
+            foreach (GameObject go in ActiveObjects())
+            {
+                List<string> texts = Texts(go);
+                bool clickable = go.GetComponents<RayInputReaction>().Any(r => RayInputReaction.IsReactionAlive(r) && ColliderOn(r))
+                    || go.GetComponents<Selectable>().Any(s => s.isActiveAndEnabled && s.IsInteractable());
+                if (texts.Count > 0 || clickable)
+                {
+                    string label = ElementLabel(go);
+                    text.AppendFormat("  {0}{1}{2}{3}", PathOf(go), clickable ? " [click]" : string.Empty, label == null ? string.Empty : " <" + label + ">",
+                        string.Concat(texts.Select(t => " \"" + t.Replace("\n", "\\n") + "\""))).AppendLine();
+                }
+            }
+            text.AppendLine("[Player] media:");
+            foreach (VideoPlayer video in Active<VideoPlayer>())
+            {
+                text.AppendFormat("  video {0}: {1} prepared={2} playing={3} time={4:0.00}/{5:0.00} s frame={6}/{7}",
+                    PathOf(video.gameObject), video.source == VideoSource.Url ? video.url : (video.clip != null ? video.clip.name : "-"),
+                    video.isPrepared, video.isPlaying, video.time, video.length, video.frame, video.frameCount).AppendLine();
+            }
+            foreach (MediaPlayer media in Active<MediaPlayer>())
+            {
+                text.AppendFormat("  avpro {0}: {1} playing={2} time={3:0.00}/{4:0.00} s",
+                    PathOf(media.gameObject), media.m_VideoPath, media.Control != null && media.Control.IsPlaying(),
+                    media.Control != null ? media.Control.GetCurrentTimeMs() / 1000f : 0f, media.Info != null ? media.Info.GetDurationMs() / 1000f : 0f).AppendLine();
+            }
+            foreach (AudioSource audio in Active<AudioSource>())
+            {
+                if (audio.clip != null)
+                {
+                    text.AppendFormat("  audio {0}: {1} playing={2} time={3:0.00}/{4:0.00} s",
+                        PathOf(audio.gameObject), audio.clip.name, audio.isPlaying, audio.time, audio.clip.length).AppendLine();
+                }
+            }
+            Console.Write(text.ToString());
+        }
+
+        private static List<string> Texts(GameObject go)
+        {
+            List<string> texts = new List<string>();
+            foreach (Text t in go.GetComponents<Text>())
+            {
+                if (t.enabled && !string.IsNullOrEmpty(t.text))
+                {
+                    texts.Add(t.text);
+                }
+            }
+            foreach (TMP_Text t in go.GetComponents<TMP_Text>())
+            {
+                if (t.enabled && !string.IsNullOrEmpty(t.text))
+                {
+                    texts.Add(t.text);
+                }
+            }
+            foreach (TextMesh t in go.GetComponents<TextMesh>())
+            {
+                if (!string.IsNullOrEmpty(t.text))
+                {
+                    texts.Add(t.text);
+                }
+            }
+            return texts;
+        }
+
+        /// <summary>
+        /// The active objects of the active scene and of the DontDestroyOnLoad scene.
+        /// </summary>
+        public static List<GameObject> ActiveObjects()
+        {
+            List<Scene> scenes = new List<Scene> { SceneManager.GetActiveScene() };
+            if (AppManager.instance != null)
+            {
+                scenes.Add(AppManager.instance.gameObject.scene);
+            }
+            return scenes.Distinct().SelectMany(scene => scene.GetRootGameObjects()).Where(root => root.activeSelf)
+                .SelectMany(root => root.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).ToList();
+        }
+
+        public static IEnumerable<T> Active<T>()
+        {
+            return ActiveObjects().SelectMany(go => go.GetComponents<T>());
+        }
+
+        private static string PathOf(GameObject go)
+        {
+            string path = go.name;
+            for (Transform parent = go.transform.parent; parent != null; parent = parent.parent)
+            {
+                path = parent.name + "/" + path;
+            }
+            return path;
+        }
+        #endregion
+
+        private static void Print(string format, params object[] args)
+        {
+            Console.WriteLine("[Player] " + string.Format(CultureInfo.InvariantCulture, format, args));
+        }
+    }
+}
