@@ -29,10 +29,11 @@ namespace Player
         private static bool started;
 
         /// <summary>
-        /// Starts the player: apiUrl null starts the content server on a free port; dataPath null uses
-        /// a fresh temp folder. The first scene loads in the first frame. Returns the api url.
+        /// Starts the player: apiUrl null starts the content server on a free port (content: its folder,
+        /// null = the sample); dataPath null uses a fresh temp folder; appSetting: the app-setting JSON
+        /// file (null = the shipped one). The first scene loads in the first frame. Returns the api url.
         /// </summary>
-        public static string Start(string apiUrl = null, string dataPath = null)
+        public static string Start(string apiUrl = null, string dataPath = null, string content = null, string appSetting = null)
         {
             if (started)
             {
@@ -45,7 +46,7 @@ namespace Player
             Directory.CreateDirectory(Application.persistentDataPath);
             if (apiUrl == null)
             {
-                server = new ContentServer(Build.DataFile("Content"));
+                server = new ContentServer(content ?? Build.DataFile("Content"));
                 apiUrl = server.Start();
             }
             Boot.apiUrl = apiUrl;
@@ -53,7 +54,7 @@ namespace Player
             ResetAppState();
             started = true;
 
-            Prefabs.BuildAll(apiUrl);
+            Prefabs.BuildAll(apiUrl, appSetting);
             Scenes.RegisterAll();
             SceneManager.LoadScene(Scenes.SPLASH);
             Debug.LogFormat("Boot.Start(): apiUrl={0} persistentDataPath={1}", apiUrl, Application.persistentDataPath);

@@ -57,11 +57,11 @@ namespace Player
         /// <summary>
         /// Builds every asset and registers the loadable ones with Resources and Addressables.
         /// </summary>
-        public static void BuildAll(string apiUrl)
+        public static void BuildAll(string apiUrl, string appSettingFile = null)
         {
             using (EngineLoop.BuildAsset())
             {
-                JObject setting = JObject.Parse(System.IO.File.ReadAllText(Build.DataFile("Settings", "AppSetting.json")));
+                JObject setting = JObject.Parse(System.IO.File.ReadAllText(appSettingFile ?? Build.DataFile("Settings", "AppSetting.json")));
                 setting["apiUrl"] = apiUrl;
                 appSetting = Build.Text("AppSetting", setting.ToString(Formatting.None));
                 hubDefaultSetting = Build.Text(Build.DataFile("Settings", "HubDefaultSetting.json"));

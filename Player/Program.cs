@@ -6,7 +6,8 @@
 //   wait SECONDS   let the frames run that long before the next command
 //   show           the scene, active objects with their texts, the playing media and its time
 //   quit           end (the end of input ends too, after the pending wait)
-// Options: --api URL (use this content server instead of the built-in one), --data DIR (data folder).
+// Options: --api URL (use this content server instead of the built-in one), --data DIR (data folder),
+// --content DIR (the built-in server's content folder), --app-setting FILE (the app-setting JSON).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -36,6 +37,8 @@ namespace Player
         {
             string api = null;
             string data = null;
+            string content = null;
+            string appSetting = null;
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--api")
@@ -45,6 +48,14 @@ namespace Player
                 else if (args[i] == "--data")
                 {
                     data = args[++i];
+                }
+                else if (args[i] == "--content")
+                {
+                    content = args[++i];
+                }
+                else if (args[i] == "--app-setting")
+                {
+                    appSetting = args[++i];
                 }
             }
 
@@ -60,7 +71,7 @@ namespace Player
             });
             reader.IsBackground = true;
 
-            Boot.Start(api, data);
+            Boot.Start(api, data, content, appSetting);
             reader.Start();
 
             Stopwatch clock = Stopwatch.StartNew();
@@ -161,7 +172,7 @@ namespace Player
                 .Where(go => SameName(go.name, name) || (go.GetComponent<MIElementBase>() != null && SameName(ElementLabel(go), name))).ToList();
             foreach (GameObject go in found)
             {
-                RayInputReaction reaction = Reactions(go).FirstOrDefault(r => RayInputReaction.IsReactionAlive(r) && ColliderOn(r));
+                RayInputReaction reaction = Reactions(go).OrderBy(r => r.lowPriority).FirstOrDefault(r => RayInputReaction.IsReactionAlive(r) && ColliderOn(r));
                 if (reaction != null)
                 {
                     RayInputDevice gaze = Active<RayInputDevice>().FirstOrDefault(d => d.isActiveAndEnabled);

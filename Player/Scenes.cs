@@ -7,6 +7,7 @@ using PanoramaVideoDemo;
 using PanoramaVideoDemo.MediaInteractive.BasicElement;
 using PanoramaVideoDemo.Playback;
 using PanoramaVideoDemo.SceneImage;
+using PanoramaVideoDemo.SceneLibrary;
 using PanoramaVideoDemo.ScenePrepare;
 using PanoramaVideoDemo.SceneSplash;
 using PanoramaVideoDemo.SceneUnity;
@@ -34,6 +35,11 @@ namespace Player
             SceneManager.RegisterScene("30VideoScene", () => VideoScene(false));
             SceneManager.RegisterScene("31VideoStereoScene", () => VideoScene(true));
             SceneManager.RegisterScene("40UnityNativeScene", UnityNativeScene);
+            // The library scene is in the build only with multi-hub.
+            if (PanoramaVideoDemo.Service.APICommunicationService.GetAppSettingFromText(Prefabs.appSetting.text).enableMultiHub)
+            {
+                SceneManager.RegisterScene("05ProjectLibrary", ProjectLibrary);
+            }
         }
 
         #region 03SplashSphere
@@ -90,9 +96,10 @@ namespace Player
                 "bottomTrigger", trigger,
                 "bottomCursorPanel", panel.GetComponent<BoxCollider>(),
                 "bottomFadeAnim", fadeAnim);
-            // Inspector event wiring: gazing at the trigger shows it, confirming it reveals the bar,
+            // Inspector event wiring: gazing at the trigger shows it, confirming it (gaze dwell) reveals the bar,
             // leaving the panel hides the bar again.
             RayInputReaction triggerReaction = trigger.GetRayInputReaction();
+            triggerReaction.gazeDelayClickConfirm = true;
             Listen(triggerReaction, "onRayInEvent", world.SetTriggerShow);
             Listen(triggerReaction, "onRayOutEvent", world.SetTriggerFade);
             Listen(triggerReaction, "onConfirmEvent", world.ShowBottomArea);
@@ -153,6 +160,37 @@ namespace Player
                 Build.Set(reaction, eventField, unityEvent);
             }
             unityEvent.AddListener(action);
+        }
+        #endregion
+
+        #region 05ProjectLibrary
+        /// <summary>
+        /// Hub list (a button per hub, named by its text), description texts and the serial entry.
+        /// </summary>
+        public static void ProjectLibrary()
+        {
+            RectTransform canvas = Prefabs.UIChild(null, "LibraryCanvas", typeof(Canvas), typeof(ProjectLibrarySceneScript));
+            canvas.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
+            canvas.localPosition = new Vector3(0f, 0f, 2f);
+            canvas.localScale = Vector3.one * 0.002f;
+            Text hubItem;
+            using (EngineLoop.BuildAsset())
+            {
+                hubItem = Prefabs.UIChild(null, "HubItem", typeof(Image), typeof(Button), typeof(Text)).GetComponent<Text>();
+            }
+            GameObject serial = Build.Go("SerialInput", canvas, typeof(BoxCollider), typeof(RayInputReaction), typeof(TMPro.TMP_InputField_Modified), typeof(TextInputController));
+            Build.Set(serial.GetComponent<TextInputController>(),
+                "inputField", serial.GetComponent<TMPro.TMP_InputField_Modified>(),
+                "rayInputReaction", serial.GetComponent<RayInputReaction>(),
+                "focusIndicator", Build.Go("FocusIndicator", serial.transform),
+                "placeHolderText", Prefabs.Label(serial.transform, "Placeholder", Vector3.zero));
+            Build.Set(canvas.GetComponent<ProjectLibrarySceneScript>(),
+                "descriptionText1", Prefabs.UIChild(canvas, "Description1", typeof(Text)).GetComponent<Text>(),
+                "descriptionText2", Prefabs.UIChild(canvas, "Description2", typeof(Text)).GetComponent<Text>(),
+                "hubListContainer", Prefabs.UIChild(canvas, "HubList"),
+                "hubItemPrefab", hubItem,
+                "serialInput", serial.GetComponent<TextInputController>(),
+                "serialSubmitButton", Prefabs.UIChild(canvas, "SerialSubmit", typeof(Image), typeof(Button)).GetComponent<Button>());
         }
         #endregion
 

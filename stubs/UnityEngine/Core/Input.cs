@@ -79,12 +79,14 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>(), s_ReleaseNext = new HashSet<KeyCode>();
         static readonly List<(KeyCode key, bool down, bool auto)> s_Pending = new List<(KeyCode, bool, bool)>();
         static readonly List<Touch> s_Touches = new List<Touch>();
+        static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
         static Vector3 s_LastMouse, s_MouseDelta;
         static Gyroscope s_Gyro = new Gyroscope();
 
         // ---- simulation (Player / tests) ----
         public static void SimulateKey(KeyCode k) { lock (s_Pending) s_Pending.Add((k, true, true)); }
         public static void SimulateKey(KeyCode k, bool down) { lock (s_Pending) s_Pending.Add((k, down, false)); }
+        public static void SimulateAxis(string axisName, float value) { s_Axes[axisName] = value; }
         public static void SimulateMouseButton(int button, bool down) { lock (s_Pending) s_Pending.Add((KeyCode.Mouse0 + button, down, false)); }
 
         internal static void BeginFrame()
@@ -105,7 +107,7 @@ namespace UnityEngine
         }
         internal static void ResetInternal()
         {
-            s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_ReleaseNext.Clear(); lock (s_Pending) s_Pending.Clear(); s_Touches.Clear();
+            s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_ReleaseNext.Clear(); lock (s_Pending) s_Pending.Clear(); s_Axes.Clear(); s_Touches.Clear();
             mousePosition = s_LastMouse = s_MouseDelta = Vector3.zero; s_Gyro = new Gyroscope();
         }
 
@@ -119,6 +121,7 @@ namespace UnityEngine
         public static float GetAxis(string axisName) => GetAxisRaw(axisName);
         public static float GetAxisRaw(string axisName)
         {
+            if (s_Axes.TryGetValue(axisName, out var v)) return v;
             switch (axisName)
             {
                 case "Horizontal": return (GetKey(KeyCode.D) || GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.A) || GetKey(KeyCode.LeftArrow) ? 1f : 0f);
