@@ -116,6 +116,7 @@ namespace Player
 
             ObjectPoolSystem.ClearObjectPooling();
             ClearStatic(typeof(FileDownloader), "downloaders");
+            ClearStatic(typeof(FileDownloader), "urlLocalDict");
             ClearStatic(typeof(UrlSizeManager), "urlSizeRequestDict");
             ClearStatic(typeof(DeviceManager), "deviceList");
             ClearStatic(typeof(AssetBundleContainer), "loadedAssetBundle");

@@ -340,10 +340,13 @@ namespace Player
             UserSettingPanel panel = root.GetComponent<UserSettingPanel>();
             panel.closeButton = UIText<Button>(root, "Close", "Close");
 
-            RectTransform quality = Prefabs.UIChild(root, "StreamQualityGroup", typeof(BoxCollider), typeof(RayInputReaction));
-            ModifiedDropdownUI dropdown = Prefabs.UIChild(quality, "StreamQuality", typeof(Image), typeof(ModifiedDropdownUI), typeof(DropdownWrapper)).GetComponent<ModifiedDropdownUI>();
+            // The dropdown and its list items take the ray; their confirm clicks them through the wrappers (inspector calls).
+            RectTransform quality = Prefabs.UIChild(root, "StreamQualityGroup");
+            ModifiedDropdownUI dropdown = Prefabs.UIChild(quality, "StreamQuality", typeof(Image), typeof(ModifiedDropdownUI), typeof(DropdownWrapper), typeof(BoxCollider), typeof(RayInputReaction)).GetComponent<ModifiedDropdownUI>();
+            PersistentCalls.Add(dropdown.GetComponent<RayInputReaction>(), "onConfirmEvent", dropdown.GetComponent<DropdownWrapper>(), "Click");
             RectTransform template = Prefabs.UIChild(dropdown.transform, "Template", typeof(Image));
-            Toggle item = Prefabs.UIChild(template, "Item", typeof(Toggle)).GetComponent<Toggle>();
+            Toggle item = Prefabs.UIChild(template, "Item", typeof(Toggle), typeof(ToggleWrapper), typeof(BoxCollider), typeof(RayInputReaction)).GetComponent<Toggle>();
+            PersistentCalls.Add(item.GetComponent<RayInputReaction>(), "onConfirmEvent", item.GetComponent<ToggleWrapper>(), "Click");
             Prefabs.UIChild(item.transform, "Item Label", typeof(Text));
             template.gameObject.SetActive(false);
             Text caption = Prefabs.UIChild(dropdown.transform, "Label", typeof(Text)).GetComponent<Text>();
@@ -359,7 +362,7 @@ namespace Player
                 "googleAnalyticToggle", UIText<Toggle>(Group(root, "AnalyticGroup", panel, "googleAnalyticGroup"), "AnalyticToggle", "Analytics"),
                 "streamingToggle", UIText<Toggle>(Group(root, "StreamingGroup", panel, "streamingGoup"), "StreamingToggle", "Streaming"),
                 "streamQualityGroup", quality.gameObject,
-                "streamQualityRayReaction", quality.GetComponent<RayInputReaction>(),
+                "streamQualityRayReaction", dropdown.GetComponent<RayInputReaction>(),
                 "streamQualityDropdown", dropdown,
                 "streamQualityDropdownWrapper", dropdown.GetComponent<DropdownWrapper>(),
                 "downloadAllToggle", UIText<Toggle>(Group(root, "DownloadAllGroup", panel, "downloadAllGroup"), "DownloadAllToggle", "Download all media"),

@@ -162,6 +162,7 @@ namespace Player
         public static InteractiveMeshButton MeshButton()
         {
             GameObject root = Build.Go("InteractiveMeshButton", null, typeof(BoxCollider), typeof(RayInputReaction), typeof(InteractiveMeshButton));
+            root.GetComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.02f);
             Transform body = Build.Go("Body", root.transform).transform;
             RendererController background = Quad(body, "Background", Vector2.one);
             RendererController icon = Quad(body, "Icon", Vector2.one, -0.01f);
@@ -191,26 +192,9 @@ namespace Player
         #region User rig
         private static CameraDefineAsset CameraDefine()
         {
-            GameObject root = Build.Go("UnityCameraContainer", null, typeof(CameraContainer));
-            Camera camera = Build.Child<Camera>(root.transform, "MainCamera");
-            camera.gameObject.tag = "MainCamera";
-            UnityCameraBehaviour behaviour = Build.Add<UnityCameraBehaviour>(camera.gameObject);
-            RayInputDevice gaze = Build.Child<RayInputDevice>(camera.transform, "GazeInput");
-            EyeGazeRayCursor cursor = Build.Child<EyeGazeRayCursor>(gaze.transform, "GazeCursor");
-            SpriteRenderer icon = Build.Add<SpriteRenderer>(cursor.gameObject);
-            Build.Set(cursor, "cursorIcon", icon);
-            Build.Set(gaze,
-                "rayLength", 100f,
-                "includedLayers", (LayerMask)(~0),
-                "cursor", cursor,
-                "enableGazeDelayClick", true,
-                "enableGazeClickProtection", true);
-            Build.Set(behaviour, "gazeInput", gaze);
-            Build.Set(root.GetComponent<CameraContainer>(), "mainCamera", camera, "customBehaviour", behaviour, "headTrackerTransform", camera.transform);
-
             CameraDefineAsset asset = ScriptableObject.CreateInstance<CameraDefineAsset>();
             asset.name = "DefaultCameraAsset";
-            Build.Set(asset, "unityCameraPrefab", root.GetComponent<CameraContainer>());
+            RigPrefabs.Cameras(asset);
             return asset;
         }
 
@@ -246,6 +230,7 @@ namespace Player
                 "defaultGOGroup", defaultGroup,
                 "renderModelGO", model,
                 "poseAction", SteamVR_Actions.default_Pose);
+            RigPrefabs.ControllerParts(root, model);
             return root;
         }
         #endregion

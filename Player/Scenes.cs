@@ -63,7 +63,7 @@ namespace Player
             Build.Go("Splash", null, typeof(SplashScript));
         }
 
-        private static void UserHUD()
+        public static void UserHUD()
         {
             GameObject hud = Build.Go("UserHUD", null, typeof(UserHUDManager));
             TransformFollower hudFollower = Follower(hud.transform, "HUDFollower");
@@ -81,7 +81,8 @@ namespace Player
             trigger.name = "BottomTrigger";
             trigger.transform.localPosition = new Vector3(0f, -0.7f, 1.2f);
             GameObject panel = Build.Go("BottomCursorPanel", bottomFollower.transform, typeof(BoxCollider), typeof(RayInputReaction));
-            panel.transform.localPosition = new Vector3(0f, -0.7f, 1.25f);
+            // In front of the curved bar (nearer than its outer buttons): the panel takes the ray without blocking it.
+            panel.transform.localPosition = new Vector3(0f, -0.7f, 0.9f);
             panel.GetComponent<BoxCollider>().size = new Vector3(1.6f, 0.6f, 0.01f);
             RayInputReaction panelReaction = panel.GetComponent<RayInputReaction>();
             panelReaction.blockRay = false;

@@ -81,7 +81,17 @@ namespace ApiServer
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    try
+                    {
+                        Handle(context);
+                    }
+                    catch (Exception) when (!running.IsListening)
+                    {
+                        // Stopped mid-request: the response is gone with the listener.
+                    }
+                });
             }
         }
 

@@ -61,7 +61,8 @@ namespace GalvaRio.Network
                 return string.Empty;
             }
 
-            return folderName;
+            // A full path, since the import lookup puts the file prefix in front of it.
+            return Path.GetFullPath(folderName);
         }
     }
 }

@@ -88,6 +88,7 @@ namespace UnityEngine
         public static void SimulateKey(KeyCode k, bool down) { lock (s_Pending) s_Pending.Add((k, down, false)); }
         public static void SimulateAxis(string axisName, float value) { s_Axes[axisName] = value; }
         public static void SimulateMouseButton(int button, bool down) { lock (s_Pending) s_Pending.Add((KeyCode.Mouse0 + button, down, false)); }
+        public static void SimulateGyro(Quaternion attitude) { s_Gyro.attitude = attitude; }
 
         internal static void BeginFrame()
         {

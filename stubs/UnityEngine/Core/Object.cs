@@ -69,6 +69,18 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Instantiate(original, null, true, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, true, position, rotation);
 
+        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            var list = new List<T>();
+            foreach (var go in EngineLoop.LiveGameObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                if (go is T g) list.Add(g);
+                foreach (var c in go.m_Components) if (!c.m_Destroyed && c is T t && (!(c is Behaviour b) || b.enabled)) list.Add(t);
+            }
+            return list.ToArray();
+        }
     }
 
     public sealed class GameObject : Object
@@ -101,7 +113,7 @@ namespace UnityEngine
             get
             {
                 if (m_Destroyed) return false;
-                for (var t = transform; t != null; t = t.m_Parent) if (!t.m_GameObject.m_ActiveSelf) return false;
+                for (var t = transform; (object)t != null; t = t.m_Parent) if (!t.m_GameObject.m_ActiveSelf) return false;
                 return true;
             }
         }
@@ -181,8 +193,6 @@ namespace UnityEngine
                 if (includeInactive || t.m_GameObject.activeInHierarchy) list.AddRange(t.m_GameObject.GetComponents<T>());
             return list.ToArray();
         }
-
-
     }
 
     public class Component : Object
@@ -235,7 +245,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) => Coroutine.Stop(this, c => c.m_Routine == routine);
         public void StopCoroutine(Coroutine routine) => Coroutine.Stop(this, c => c == routine);
         public void StopAllCoroutines() => Coroutine.Stop(this, c => true);
-
     }
 
     public class ScriptableObject : Object

@@ -91,7 +91,7 @@ namespace UnityEngine
 
         internal static void ResetInternal() { s_Pairs.Clear(); gravity = new Vector3(0f, -9.81f, 0f); queriesHitTriggers = true; }
 
-        // Ray (or swept sphere, as a ray against the box grown by radius) against one oriented box; no hit when starting inside.
+        // Ray (or swept sphere, as a ray against the box grown by radius) against one oriented box.
         static bool CastOne(Collider col, Ray ray, float radius, float maxDistance, out RaycastHit hit)
         {
             hit = default;
@@ -111,7 +111,14 @@ namespace UnityEngine
                 tmax = Math.Min(tmax, t2);
                 if (tmin > tmax) return false;
             }
-            if (axis < 0 || tmin < 0f || tmin > maxDistance) return false;
+            if (tmax < 0f || tmin > maxDistance) return false;
+            if (axis < 0 || tmin < 0f)
+            {
+                // Ray casts ignore a collider around the origin; sphere casts report it at distance 0 (as the engine's *CastAll/NonAlloc do).
+                if (radius <= 0f) return false;
+                hit.m_Collider = col; hit.normal = -ray.direction;
+                return true;
+            }
             var n = Vector3.zero; n[axis] = sign;
             hit.m_Collider = col; hit.distance = tmin; hit.point = ray.origin + ray.direction * tmin; hit.normal = (t.rotation * n).normalized;
             return true;

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using UnityEngine.Events;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.SceneManagement;
@@ -188,11 +187,9 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     {
         public T result; public AsyncOperationStatus status; public bool done; public Exception exception;
         public Action<AsyncOperationHandle<T>> completed;
-        public TaskCompletionSource<T> tcs = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
         public void Complete(T r, Exception e)
         {
             result = r; exception = e; status = e == null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed; done = true;
-            tcs.TrySetResult(r);
             var c = completed; completed = null;
             try { c?.Invoke(new AsyncOperationHandle<T>(this)); } catch (Exception x) { Debug.LogException(x); }
         }
@@ -206,13 +203,10 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public TObject Result => m_Op != null ? m_Op.result : default;
         public AsyncOperationStatus Status => m_Op?.status ?? AsyncOperationStatus.None;
         public Exception OperationException => m_Op?.exception;
-        public float PercentComplete => IsDone ? 1f : 0f;
         public bool IsValid() => m_Op != null;
-        public Task<TObject> Task => m_Op.tcs.Task;
         public object Current => null;
         public bool MoveNext() => !IsDone;
         public void Reset() { }
-        public TObject WaitForCompletion() => Result;
         public event Action<AsyncOperationHandle<TObject>> Completed
         {
             add { if (m_Op.done) value?.Invoke(this); else m_Op.completed += value; }

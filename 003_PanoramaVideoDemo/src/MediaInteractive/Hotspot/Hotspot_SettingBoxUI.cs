@@ -57,8 +57,12 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         public override void ActivateContent(bool show, bool immediate = false)
         {
             base.ActivateContent(show, immediate);
-            // Reloads every time, on both show and hide.
-            settingPanelInstance.ReloadContent();
+            // Reloads on show: a panel never shown yet has not run its Awake (it was made under
+            // the inactive element), so a hide must not reload it.
+            if (show)
+            {
+                settingPanelInstance.ReloadContent();
+            }
         }
     }
 }

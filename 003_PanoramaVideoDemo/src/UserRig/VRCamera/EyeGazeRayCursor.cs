@@ -31,6 +31,7 @@ namespace PanoramaVideoDemo.UserRig.VRCamera
         private Queue<KeyValuePair<string, float>> animatorPropertySetterQueue;
 
         private CoroutineHandle fadingCoroutine;
+        private Coroutine rawTimeDelay;
 
 
         /* static params */
@@ -160,8 +161,8 @@ namespace PanoramaVideoDemo.UserRig.VRCamera
             else
             {
                 // Without an active animator, waits the raw time and confirms directly;
-                // StopGazeClickDelay only queues animator writes and does not end this wait.
-                StartCoroutine(StartGazeClickDelay_RawTime(customDelayTimeMS));
+                // StopGazeClickDelay ends this wait.
+                rawTimeDelay = StartCoroutine(StartGazeClickDelay_RawTime(customDelayTimeMS));
             }
         }
 
@@ -175,6 +176,10 @@ namespace PanoramaVideoDemo.UserRig.VRCamera
         {
             // The queue may not exist yet if this runs before Awake.
             animatorPropertySetterQueue?.Enqueue(new KeyValuePair<string, float>(KEY_IS_HOVER_PARAM, 0f));
+            if (rawTimeDelay != null)
+            {
+                StopCoroutine(rawTimeDelay);
+            }
         }
 
         /* override event listener */

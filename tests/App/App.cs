@@ -1,0 +1,133 @@
+// Shared joins of the app tests: a fresh start of the program (content, data folder and app setting
+// variants), frames until a condition, the program's own click, the app's log and the server's log.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using ApiServer;
+using Newtonsoft.Json.Linq;
+using PanoramaVideoDemo;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests.App
+{
+    internal static class App
+    {
+        public static readonly List<string> logs = new List<string>();
+        public static string data;
+        public static ContentServer server;
+        private static int port;
+
+        /// <summary>
+        /// Starts the program with its content server. root edits a copy of the sample Root.json (folder:
+        /// more changes to that copy); data null = a fresh data folder, else the server keeps the last
+        /// port as a real server keeps its address; setting edits the shipped app setting.
+        /// </summary>
+        public static void Start(Action<JObject> root = null, string dataPath = null, Action<JObject> setting = null, Action<string> folder = null)
+        {
+            string content = null, settingFile = null;
+            string temp = Path.Combine(Path.GetTempPath(), "tests_app", Guid.NewGuid().ToString("N"));
+            if (root != null || folder != null)
+            {
+                content = Path.Combine(temp, "Content");
+                foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Content"), "*", SearchOption.AllDirectories))
+                {
+                    string to = content + file.Substring(Path.Combine(AppContext.BaseDirectory, "Content").Length);
+                    Directory.CreateDirectory(Path.GetDirectoryName(to));
+                    File.Copy(file, to);
+                }
+                Edit(Path.Combine(content, "Root.json"), root);
+                folder?.Invoke(content);
+            }
+            if (setting != null)
+            {
+                settingFile = Path.Combine(temp, "AppSetting.json");
+                Directory.CreateDirectory(temp);
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "Settings", "AppSetting.json"), settingFile);
+                Edit(settingFile, setting);
+            }
+            data = dataPath ?? Path.Combine(temp, "data");
+            server?.Stop();
+            server = new ContentServer(content ?? Path.Combine(AppContext.BaseDirectory, "Content"));
+            string api = server.Start(dataPath == null ? 0 : port);
+            port = new Uri(api).Port;
+            Player.Boot.Start(api, data, null, settingFile);
+            logs.Clear();
+            Application.logMessageReceived += (c, s, t) => { lock (logs) logs.Add(t + " " + c); };
+        }
+
+        public static void Edit(string jsonFile, Action<JObject> edit)
+        {
+            if (edit == null)
+            {
+                return;
+            }
+            JObject json = JObject.Parse(File.ReadAllText(jsonFile));
+            edit(json);
+            File.WriteAllText(jsonFile, json.ToString());
+        }
+
+        /// <summary>Runs frames until done (downloads and requests run on threads: real time passes too).</summary>
+        public static void Until(Func<bool> done, float seconds = 30f)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!done())
+            {
+                if (clock.Elapsed.TotalSeconds > seconds)
+                {
+                    lock (logs) Assert.Fail("timed out in scene " + SceneManager.GetActiveScene().name + ", last logs:\n" + string.Join("\n", logs.Skip(logs.Count - 12)));
+                }
+                EngineLoop.Step();
+                Thread.Sleep(0);
+            }
+        }
+
+        public static void Scene(string name) => Until(() => SceneManager.GetActiveScene().name == name);
+
+        /// <summary>The media scene of that name is loaded and open.</summary>
+        public static MediaSceneScriptBase Opened(string scene = "30VideoScene")
+        {
+            Scene(scene);
+            Until(() => MediaSceneScriptBase.currentScene != null && MediaSceneScriptBase.currentScene.isOpened);
+            return MediaSceneScriptBase.currentScene;
+        }
+
+        /// <summary>Confirms the object of that name as soon as it takes a confirm (dialogs open animated).</summary>
+        public static void Click(string name) => Until(() => Player.Program.Click(name));
+
+        /// <summary>Reveals the world HUD bar and confirms a command button on it, e.g. "forward".</summary>
+        public static void Command(string type)
+        {
+            Click("BottomTrigger");
+            EngineLoop.Step();
+            Click("Command:" + type);
+        }
+
+        public static GameObject Find(string name) => Player.Program.ActiveObjects().FirstOrDefault(go => go.name == name || go.name == name + "(Clone)");
+
+        /// <summary>The text shown on the active object of that name, or null.</summary>
+        public static string Text(string name) => Text(Find(name));
+
+        public static string Text(GameObject go) => go == null ? null : go.GetComponent<TMPro.TMP_Text>()?.text ?? go.GetComponent<UnityEngine.UI.Text>()?.text ?? go.GetComponent<TextMesh>()?.text;
+
+        public static bool Shown(string text) => Player.Program.ActiveObjects().Any(go => Text(go) == text);
+
+        public static bool Logged(string part)
+        {
+            lock (logs) return logs.Any(l => l.Contains(part));
+        }
+
+        public static string[] Requests(string prefix)
+        {
+            lock (server.Log) return server.Log.Where(l => l.StartsWith(prefix)).ToArray();
+        }
+
+        public static string DataFile(params string[] parts) => Path.Combine(data, Path.Combine(parts));
+
+        public static SceneDataManagerBase Scenes => DataContainer.instance.sceneDataManager;
+    }
+}

@@ -1,0 +1,424 @@
+// Jobs D1-D13: media scenes and navigation, each from the program's start (D13: the scene test path without AppManager).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using PanoramaVideoDemo;
+using PanoramaVideoDemo.MediaMesh;
+using PanoramaVideoDemo.Model;
+using PanoramaVideoDemo.SceneImage;
+using PanoramaVideoDemo.SceneTest;
+using TBE;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using Xunit;
+
+namespace Tests.App
+{
+    public class SceneTests
+    {
+        private static JObject Scene(JObject root, int id) => (JObject)root["scenes"].First(s => (int)s["sceneId"] == id);
+
+        private static JObject Media(JObject root, int id) => (JObject)root["media"].First(m => (int)m["mediaId"] == id);
+
+        private static VideoPlayer Video => Player.Program.Active<VideoPlayer>().Single();
+
+        private static Texture MediaTexture => UnityEngine.Object.FindObjectOfType<MediaMeshController>().GetMainRenderer().material.mainTexture;
+
+        private static void Key(KeyCode key)
+        {
+            Input.SimulateKey(key);
+            EngineLoop.RunFrames(2);
+        }
+
+        [Fact]
+        public void D1_Navigation_SceneLinkOpensTheStereoSceneTurnsTheUserAndUnknownIdsAreRefused()
+        {
+            App.Start();
+            App.Opened();
+            float yaw = UnityEngine.Object.FindObjectOfType<UserRigManager>().transform.eulerAngles.y;
+            App.Click("mediaLink");
+            App.Opened("31VideoStereoScene");
+            Assert.Equal(102, DataContainer.instance.selectedSceneId);
+            Assert.Equal(yaw - 90f + 360f, UnityEngine.Object.FindObjectOfType<UserRigManager>().transform.eulerAngles.y, 3);
+
+            NavigationManager.StartLoadScene(999);
+            EngineLoop.RunFrames(5);
+            Assert.True(App.Logged("sceneId doesn't exist! id=999"));
+            Assert.Equal("31VideoStereoScene", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void D1_Navigation_ViewParam3DTBSendsAMonoVideoToTheStereoScene()
+        {
+            App.Start(root => Scene(root, 101)["meta"]["NewViewParam"] = "3DTB");
+            App.Opened("31VideoStereoScene");
+            Assert.Equal(101, DataContainer.instance.selectedSceneId);
+        }
+
+        [Fact]
+        public void D2_BackKey_ReturnsThroughHistoryThenAsksToQuitOnTheFirstScene()
+        {
+            App.Start();
+            App.Opened();
+            App.Command("forward");
+            App.Opened("31VideoStereoScene");
+            Key(KeyCode.Escape);
+            App.Opened("30VideoScene");
+            Assert.Equal(101, DataContainer.instance.selectedSceneId);
+
+            Key(KeyCode.Escape);
+            App.Until(() => App.Text("Question") == "Quit the app?");
+            Assert.Equal("30VideoScene", SceneManager.GetActiveScene().name);
+            App.Click("OK");
+            App.Until(() => EngineLoop.quitRequested);
+        }
+
+        [Fact]
+        public void D3_Commands_ForwardPreviousAndHomeFromTheHudJumpToTheirTargets()
+        {
+            App.Start();
+            App.Opened();
+            App.Command("forward");
+            App.Opened("31VideoStereoScene");
+            App.Command("previous");
+            App.Opened("30VideoScene");
+            App.Command("forward");
+            App.Opened("31VideoStereoScene");
+            App.Command("home");
+            App.Opened("30VideoScene");
+            Assert.Equal(101, DataContainer.instance.selectedSceneId);
+            Assert.Equal(3, App.Scenes.GetSceneData(101).watchCount);
+        }
+
+        [Theory]
+        [InlineData(false, 1)]
+        [InlineData(true, 0)]
+        public void D3_Commands_ResetHiddenScenesClearsWatchCountsAtSceneStart(bool reset, int count)
+        {
+            App.Start(root => Scene(root, 101)["meta"]["resetHiddenScenes"] = reset ? "true" : "false");
+            App.Opened();
+            Assert.Equal(count, App.Scenes.GetSceneData(101).watchCount);
+        }
+
+        [Fact]
+        public void D4_RestartHub_ClosesTheSceneAndRunsTheLoadingAgain()
+        {
+            App.Start();
+            App.Opened();
+            CommandExecuter.ExecuteCommand(CommandType.reStart);
+            App.Scene("10Prepare");
+            App.Opened();
+            Assert.Equal(2, App.Requests("GET /api/v5/media").Length);
+        }
+
+        [Fact]
+        public void D4_LibraryReturn_HudButtonAndBackKeyLeadToTheProjectLibrary()
+        {
+            App.Start(setting: s => s["enableMultiHub"] = true);
+            App.Click("HubItem");
+            App.Opened();
+            App.Command("backToLibrary");
+            App.Scene("05ProjectLibrary");
+            App.Click("HubItem");
+            App.Opened();
+            Key(KeyCode.Escape);
+            App.Scene("05ProjectLibrary");
+            Assert.Equal(0, DataContainer.instance.selectedSceneId);
+        }
+
+        [Fact]
+        public void D4_ExhibitionRestart_FocusLostLongerThanTheResetTimerRestarts()
+        {
+            App.Start(root => root["settings"]["resetTimer"] = 50, setting: s => s["exhibitionMode"] = true);
+            App.Opened();
+            AppManager.instance.FireAppFocusChangeEvent(false);
+            AppManager.instance.FireAppFocusChangeEvent(true);
+            EngineLoop.RunFrames(5);
+            Assert.Equal("30VideoScene", SceneManager.GetActiveScene().name);
+            AppManager.instance.FireAppFocusChangeEvent(false);
+            System.Threading.Thread.Sleep(100);
+            AppManager.instance.FireAppFocusChangeEvent(true);
+            App.Scene("10Prepare");
+            App.Opened();
+            Assert.Equal(2, App.Requests("GET /api/v5/media").Length);
+        }
+
+        [Fact]
+        public void D5_MediaScene_SceneVariablesLiveWithTheSceneAndItsEndCommandRuns()
+        {
+            App.Start();
+            App.Opened();
+            Assert.False(AppLogicCenter.IsKeyExist("quizTries"));
+            App.Command("forward");
+            App.Opened("31VideoStereoScene");
+            Assert.True(AppLogicCenter.IsKeyExist("quizTries"));
+            App.Opened("30VideoScene");
+            Assert.True(App.Logged("OnSceneEnd() triggered. current scene id=102, cmd type=back"));
+            Assert.False(AppLogicCenter.IsKeyExist("quizTries"));
+        }
+
+        [Fact]
+        public void D6_VideoScene_LinkStartTimeSeeksAndAnEndActionToItselfLoops()
+        {
+            App.Start(root =>
+            {
+                Scene(root, 101)["hotspots"][0]["attributes"]["startTime"] = 1.2;
+                Scene(root, 102)["meta"]["endAction"] = "102";
+            });
+            App.Opened();
+            Assert.Equal(App.DataFile("Projects", "127", "Contents", "1_res4k_video_mono.mp4"), Video.url);
+            App.Click("mediaLink");
+            App.Opened("31VideoStereoScene");
+            Assert.True(Video.time >= 1.1, "started at " + Video.time);
+            Assert.True(Video.isLooping && Video.isPlaying);
+            EngineLoop.RunSeconds(3f);
+            Assert.Equal("31VideoStereoScene", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void D6_VideoScene_UnplayableFileIsReportedWithThePlayersMessage()
+        {
+            App.Start(folder: f => File.WriteAllText(Path.Combine(f, "media", "video_mono.mp4"), "not a video"));
+            App.Opened();
+            App.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=522 ")));
+            string report = App.Requests("POST /api/device/report").First(r => r.Contains("errorCode=522 "));
+            Assert.Contains("userMsg=This video cannot be played.", report);
+            Assert.Matches("error=VideoPlayer cannot play url", report);
+            App.Until(() => App.Shown("This video cannot be played."));
+        }
+
+        [Theory]
+        [InlineData("360", "20ImageScene", true)]
+        [InlineData("3DTB", "21ImageStereoScene", true)]
+        [InlineData("3DTB", "21ImageStereoScene", false)]
+        public void D7_ImageScene_MonoAndStereoImagesShowTheTexture(string vrType, string scene, bool stereoSetter)
+        {
+            App.Start(root =>
+            {
+                root["settings"]["startScene"] = 103;
+                Media(root, 3)["vrType"] = vrType;
+            });
+            App.Scene(scene);
+            if (!stereoSetter)
+            {
+                UnityEngine.Object.FindObjectOfType<Image3DSceneScript>().Set("stereoMatSetter", null);
+            }
+            App.Opened(scene);
+            App.Until(() => MediaTexture != null && MediaTexture.name != "DefaultBackground");
+            Assert.Equal(64, MediaTexture.width);
+            Assert.False(App.Logged("errorId=510") || App.logs.Any(l => l.StartsWith("Exception")));
+        }
+
+        [Theory]
+        [InlineData(false, "Error_Image_NotPlayable")]
+        [InlineData(true, "image size too big")]
+        public void D7_ImageScene_UndecodableOrTooBigImageShowsTheDefaultBackground(bool tooBig, string reason)
+        {
+            App.Start(root => root["settings"]["startScene"] = 103, folder: f =>
+            {
+                string image = Path.Combine(f, "media", "image_360.jpg");
+                if (!tooBig)
+                {
+                    File.WriteAllText(image, "not an image");
+                    return;
+                }
+                const int width = 8193, row = (width * 3 + 3) / 4 * 4;
+                byte[] bmp = new byte[54 + row];
+                "BM"u8.CopyTo(bmp);
+                BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);
+                BitConverter.GetBytes(54).CopyTo(bmp, 10);
+                BitConverter.GetBytes(40).CopyTo(bmp, 14);
+                BitConverter.GetBytes(width).CopyTo(bmp, 18);
+                BitConverter.GetBytes(1).CopyTo(bmp, 22);
+                BitConverter.GetBytes((short)1).CopyTo(bmp, 26);
+                BitConverter.GetBytes((short)24).CopyTo(bmp, 28);
+                File.WriteAllBytes(image, bmp);
+            });
+            App.Opened("20ImageScene");
+            Assert.Equal("DefaultBackground", MediaTexture.name);
+            App.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=510 ")));
+            Assert.Contains(reason == "Error_Image_NotPlayable" ? "userMsg=This image cannot be shown." : "reason=" + reason, App.Requests("POST /api/device/report").First(r => r.Contains("errorCode=510 ")));
+        }
+
+        [Fact]
+        public void D8_UnityNativeScene_BundleObjectPlacedFromCustomData()
+        {
+            App.Start(root =>
+            {
+                ((JArray)root["media"]).Add(new JObject
+                {
+                    ["mediaId"] = 8, ["name"] = "scene", ["mime"] = "application/bundle", ["vrType"] = "2D",
+                    ["urls"] = new JObject { ["raw"] = "{base}/media/scene.bundle" }, ["filesizes"] = new JObject { ["raw"] = 20 },
+                });
+                JObject s104 = (JObject)Scene(root, 103).DeepClone();
+                s104["sceneId"] = 104;
+                s104["contentMedia"] = 8;
+                s104["hotspots"] = new JArray();
+                s104["meta"] = new JObject { ["endAction"] = "0", ["MainObjName"] = "Cube", ["InstantiatePosition"] = "1,2,3" };
+                ((JArray)root["scenes"]).Add(s104);
+                Scene(root, 101)["controls"][2]["attr"]["targetMediaId"] = 104;
+            }, folder: f => File.WriteAllText(Path.Combine(f, "media", "scene.bundle"), "{\"assets\":[\"Cube\"]}"));
+            App.Opened();
+            App.Command("forward");
+            App.Opened("40UnityNativeScene");
+            Assert.Equal(new Vector3(1f, 2f, 3f), App.Find("Cube").transform.position);
+            Key(KeyCode.Escape);
+            App.Opened("30VideoScene");
+            App.Command("forward");
+            App.Opened("40UnityNativeScene");
+            Assert.NotNull(App.Find("Cube"));
+        }
+
+        [Theory]
+        [InlineData("360", "MediaSphere", "viewAngle=(360.00, 180.00)")]
+        [InlineData("180", "MediaSphere", "viewAngle=(180.00, 180.00)")]
+        [InlineData("CUBE32", "MediaCube", "viewAngle=(0.00, 0.00)")]
+        public void D9_MediaMesh_ViewTypeChoosesTheMeshAndItsSpan(string vrType, string mesh, string span)
+        {
+            App.Start(root => Media(root, 1)["vrType"] = vrType);
+            App.Opened();
+            Assert.NotNull(App.Find(mesh));
+            App.Until(() => App.Logged("SetMediaMeshParameter(): textureSize=(64.00, 32.00) " + span));
+            Assert.Same(Video.texture, MediaTexture);
+        }
+
+        [Fact]
+        public void D10_SceneFade_OpenShowsTheMediaAndCloseFadesToBlack()
+        {
+            App.Start();
+            App.Opened();
+            App.Until(() => App.Find("SceneOpenCloseAnim").GetComponent<Light>().intensity >= 1f);
+            MeshRenderer blocker = UnityEngine.Object.FindObjectOfType<MediaMeshController>().GetMediaBlockerRenderer();
+            Assert.Equal(0f, blocker.material.color.a);
+            Assert.Equal(1f, App.Find("IssueCanvas").GetComponent<CanvasGroup>().alpha);
+
+            App.Command("forward");
+            float darkest = 0f;
+            App.Until(() =>
+            {
+                if (blocker != null)
+                {
+                    darkest = Math.Max(darkest, blocker.material.color.a);
+                }
+                return SceneManager.GetActiveScene().name == "31VideoStereoScene";
+            });
+            Assert.Equal(1f, darkest);
+        }
+
+        [Fact]
+        public void D11_Playback_VolumeFromTheSceneHudPlayPauseAndFocusPause()
+        {
+            App.Start();
+            App.Opened();
+            App.Command("forward");
+            App.Opened("31VideoStereoScene");
+            Assert.Equal(0.8f, Video.GetDirectAudioVolume(0), 3);
+            Assert.Equal(0.8f, Video.GetComponent<AudioSource>().volume, 3);
+            App.Until(() => Video.isPlaying);
+            App.Click("BottomTrigger");
+            App.Click("Command_PlayPause:playPause");
+            App.Until(() => !Video.isPlaying);
+            App.Click("Command_PlayPause:playPause");
+            App.Until(() => Video.isPlaying);
+            AppManager.instance.FireAppFocusChangeEvent(false);
+            App.Until(() => !Video.isPlaying);
+            AppManager.instance.FireAppFocusChangeEvent(true);
+            App.Until(() => Video.isPlaying);
+        }
+
+        [Fact]
+        public void D12_SpatialAudio_DecoderFollowsTheVideoAndThePlayersTrackIsMuted()
+        {
+            App.Start(root =>
+            {
+                ((JArray)root["media"]).Add(new JObject
+                {
+                    ["mediaId"] = 9, ["name"] = "spatial", ["mime"] = "audio/tbe", ["vrType"] = "2D",
+                    ["urls"] = new JObject { ["raw"] = "{base}/media/spatial.tbe" }, ["filesizes"] = new JObject { ["raw"] = 8 },
+                });
+                Scene(root, 101)["spatialAudioMedia"] = 9;
+            }, folder: f => File.WriteAllText(Path.Combine(f, "media", "spatial.tbe"), "TBE-DATA"));
+            App.Opened();
+            SpatDecoderFile decoder = App.Find("FBSpatialAudioGroup").GetComponent<SpatDecoderFile>();
+            Assert.True(App.Logged("open file status=True"));
+            Assert.True(Video.GetDirectAudioMute(0));
+            App.Until(() => decoder.getPlayState() == PlayState.PLAY);
+            App.Until(() => decoder.getPlayState() == PlayState.STOP);
+            Assert.Equal("30VideoScene", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void D13_TestHarness_ApiCheckSimulatedDownloadAndSceneWithoutAppManager()
+        {
+            App.Start();
+            EngineLoop.Reset();
+            SceneManager.RegisterScene("ApiV5Test", () =>
+            {
+                GameObject go = new GameObject("ApiV5Test");
+                go.AddComponent<ApiV5TestScript>()
+                    .Set("apiInput", new GameObject("ApiInput").AddComponent<InputField>())
+                    .Set("startButton", new GameObject("StartButton").AddComponent<Button>())
+                    .Set("apiResponseOutput", new GameObject("Response").AddComponent<Text>())
+                    .Set("apiDeserializeOutput", new GameObject("Result").AddComponent<Text>());
+            });
+            SceneManager.LoadScene("ApiV5Test");
+            EngineLoop.Step();
+            App.Find("ApiInput").GetComponent<InputField>().text = App.server.BaseUrl + "/api/v5/media";
+            App.Click("StartButton");
+            App.Until(() => App.Text("Result") != null && App.Text("Result").Length > 0);
+            Assert.Equal("looks good, no error\r\n", App.Text("Result"));
+            Assert.Null(AppManager.instance);
+
+            ConvertedRootDataModel root = (ConvertedRootDataModel)Player.Build.Get(App.Find("ApiV5Test").GetComponent<ApiV5TestScript>(), "convertedRootModel");
+            SceneDataManagerTest manager = SceneDataManagerTest.CreateInstance("test");
+            DataContainer.instance.InitSceneDataManager(manager);
+            manager.SetNewSceneCollectionData(root.sceneDataList, root.startSceneId, root.mediaSourceDict);
+            Assert.False(manager.IsScenePlayable(manager.GetSceneData(101, true)));
+            manager.DownloadScene(101, null);
+            Assert.True(manager.IsScenePlayable(manager.GetSceneData(101)));
+
+            string dir = Path.Combine(Path.GetTempPath(), "tests_app", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "scene.json"), "{\"id\":1,\"name\":\"Harness\",\"mediaSourceId\":1,\"audioVolume\":50,\"commandWithUI\":[]}");
+            TestSceneDataAsset data = ScriptableObject.CreateInstance<TestSceneDataAsset>();
+            data.sceneDataPath = Path.Combine(dir, "scene.json");
+            data.mainSourceData = new TestSceneDataAsset.SourceData
+            {
+                id = 1, sourceType = MediaSourceType.video, viewType = MediaViewType.sphere,
+                uri = Path.Combine(AppContext.BaseDirectory, "Content", "media", "video_mono.mp4"), customDataKey = new string[0], customDataValue = new string[0],
+            };
+            data.sourceDataCollection = new TestSceneDataAsset.SourceData[0];
+            data.autoPlay = true;
+            using (EngineLoop.BuildAsset())
+            {
+                Player.Prefabs.BuildAll(App.server.BaseUrl);
+            }
+            SceneManager.RegisterScene("VideoTest", () =>
+            {
+                Player.Build.Set(Player.Build.Go("UserRig", null, typeof(UserRigManager)).GetComponent<UserRigManager>(), "cameraDefineAsset", Player.Prefabs.cameraDefine);
+                Player.Scenes.UserHUD();
+                Player.Scenes.VideoScene(false);
+            });
+            SceneManager.LoadScene("VideoTest");
+            EngineLoop.Step();
+            UnityEngine.Object.FindObjectOfType<MediaSceneScriptBase>().Set("sceneTestData", data);
+            App.Until(() => MediaSceneScriptBase.currentScene.isOpened && Video.isPlaying);
+            Assert.Null(AppManager.instance);
+            Assert.EndsWith("video_mono.mp4", Video.url);
+            Assert.Equal(0.5f, Video.GetDirectAudioVolume(0), 3);
+        }
+    }
+
+    internal static class Fields
+    {
+        public static T Set<T>(this T target, string field, object value)
+        {
+            Player.Build.Set(target, field, value);
+            return target;
+        }
+    }
+}

@@ -1,0 +1,391 @@
+// Jobs C1-C18: start, settings, server data, download and the loading screen, each from the program's start.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using PanoramaVideoDemo;
+using PanoramaVideoDemo.Model;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests.App
+{
+    public class StartTests
+    {
+        private static JObject Scene(JObject root, int id) => (JObject)root["scenes"].First(s => (int)s["sceneId"] == id);
+
+        private static JObject Media(JObject root, int id) => (JObject)root["media"].First(m => (int)m["mediaId"] == id);
+
+        private static string Content(string file) => App.DataFile("Projects", "127", "Contents", file);
+
+        [Fact]
+        public void C1_Bootstrap_SettingsQualityAndEventsFromAppManager()
+        {
+            App.Start();
+            App.Opened();
+            Assert.Equal("DontDestroyOnLoad", AppManager.instance.gameObject.scene.name);
+            Assert.True(App.Logged("AppManager.SetQuality(): quality set to"));
+            Assert.Equal("1.7.0", DataContainer.instance.appDeviceInfo.appVersion);
+            bool? paused = null;
+            AppManager.onAppPauseEvent += p => paused = p;
+            EngineLoop.SendApplicationPause(true);
+            Assert.True(paused);
+            Debug.LogException(new InvalidOperationException("C1 test exception"));
+            App.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("C1 test exception")));
+        }
+
+        [Fact]
+        public void C2_FirstScene_SplashOpensPrepareThenTheStartScene()
+        {
+            App.Start();
+            List<string> scenes = new List<string>();
+            SceneManager.activeSceneChanged += (from, to) => scenes.Add(to.name);
+            App.Opened();
+            Assert.Equal(new[] { "03SplashSphere", "10Prepare", "30VideoScene" }, scenes);
+        }
+
+        [Fact]
+        public void C3_ProjectLibrary_RegistersListsHubsTakesSerialAndOpensTheHub()
+        {
+            App.Start(setting: s => s["enableMultiHub"] = true);
+            App.Scene("05ProjectLibrary");
+            App.Until(() => App.Find("HubItem") != null);
+            Assert.Equal("Demo tour", App.Text("HubItem"));
+            Assert.Equal("Choose a project", App.Text("Description1"));
+            string code = DataContainer.instance.registryData.registrationCode;
+            Assert.StartsWith("DEV-", code);
+            Assert.Contains(code, File.ReadAllText(App.DataFile("Registry.json")));
+
+            App.Find("SerialInput").GetComponent<TMPro.TMP_InputField>().text = "DEMO-KEY-0001";
+            App.Click("SerialSubmit");
+            App.Until(() => App.Requests("POST /api/device ").Length == 2);
+            Assert.Contains("devices=" + code + " selfServiceKey=DEMO-KEY-0001", App.Requests("POST /api/devices").Single());
+
+            App.Click("HubItem");
+            App.Opened();
+            Assert.Single(App.Requests("GET /api/v5/debug/media"));
+            Assert.Empty(App.Requests("GET /api/v5/media"));
+        }
+
+        [Fact]
+        public void C4_SettingsStore_SavedFilesAreReadBackByTheNextStart()
+        {
+            App.Start();
+            App.Opened();
+            string data = App.data;
+            foreach (string file in new[] { "UserSetting.json", "HubSetting.json", "Registry.json", "HubList.json", "Projects/127/SceneList.json", "Projects/127/MediaSourceList.json" })
+            {
+                Assert.True(File.Exists(App.DataFile(file)), file);
+            }
+
+            App.Start(dataPath: data);
+            App.Scene("10Prepare");
+            Assert.Equal("Demo data policy: nothing is collected.", DataContainer.instance.hubSetting.dataPolicy);
+            Assert.Equal(MediaQualityType.res4k, DataContainer.instance.userSettingData.maxVideoType);
+            Assert.True(App.Scenes.IsScenePlayable(App.Scenes.GetSceneData(101)));
+            App.Opened();
+            Assert.DoesNotContain(App.logs, l => l.Contains("data does not exist") && !l.Contains("LogicSaveData"));
+            Assert.Empty(App.Requests("GET /media/"));
+        }
+
+        [Theory]
+        [InlineData("{\"success\":false,\"code\":911,\"reason\":\"licence expired\"}", 120)]
+        [InlineData("{\"success\":false,\"code\":500}", 100)]
+        [InlineData("{}", 102)]
+        public void C5_ApiClient_EnvelopeErrorsGiveTheRetryDialog(string answer, int error)
+        {
+            App.Start(folder: f => File.WriteAllText(Path.Combine(f, "Root.json"), answer));
+            App.Until(() => App.Text("Question") != null);
+            Assert.Equal("No internet connection, and the content is not downloaded yet.", App.Text("Question"));
+            Assert.Equal("Try again", App.Text(App.Find("OK").transform.Find("Text").gameObject));
+            Assert.True(DataContainer.instance.offlineMode);
+            App.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=" + error + " ")));
+            Assert.Equal("10Prepare", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void C6_RootFetch_ImportedRootAndMediaAreUsedAndTheirFilesDeleted()
+        {
+            App.Start();
+            string url = App.server.BaseUrl;
+            string import = Path.Combine(Environment.CurrentDirectory, "Player360ImportData");
+            Directory.CreateDirectory(import);
+            try
+            {
+                JObject root = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Content", "Root.json")).Replace("{base}", url));
+                root["success"] = true;
+                root["settings"]["imprintString"] = "Imported imprint.";
+                File.WriteAllText(Path.Combine(import, "root.json"), root.ToString());
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "Content", "media", "video_mono.mp4"), Path.Combine(import, "mono.mp4"));
+                File.WriteAllText(Path.Combine(import, "LocalProxyDict.json"),
+                    new JObject { [url + "/api/v5/media"] = "root.json", [url + "/media/video_mono.mp4"] = "mono.mp4" }.ToString());
+
+                App.Opened();
+                Assert.Equal("Imported imprint.", DataContainer.instance.hubSetting.imprint);
+                Assert.Empty(App.Requests("GET /api/v5/media"));
+                Assert.Empty(App.Requests("GET /media/video_mono.mp4"));
+                Assert.True(File.Exists(Content("1_res4k_video_mono.mp4")));
+                Assert.Empty(Directory.GetFiles(import));
+            }
+            finally
+            {
+                Directory.Delete(import, true);
+            }
+        }
+
+        [Fact]
+        public void C7_ServerJson_ScenesMediaCommandsVariablesAndTextsConverted()
+        {
+            App.Start(root => ((JArray)Scene(root, 101)["hotspots"]).Add(new JObject
+            {
+                ["type"] = "imageBox",
+                ["marker"] = Scene(root, 101)["hotspots"][3]["marker"],
+                ["attributes"] = new JObject { ["imgUrl"] = 99, ["sizeValue"] = 20 },
+            }));
+            App.Opened();
+            SceneDataModel s101 = App.Scenes.GetSceneData(101), s102 = App.Scenes.GetSceneData(102);
+            Assert.Equal(101, App.Scenes.GetStartSceneData().id);
+            Assert.Equal(7, s101.mediaInteractions.Length);
+            Assert.DoesNotContain(99, s101.requiredResourcesDict.Keys);
+            Assert.Null(App.Scenes.GetMediaSource(99));
+            Assert.Equal(MediaStereoType.topBottom, App.Scenes.GetMediaSource(2).stereoType);
+            Assert.Equal(s101.commandWithUI.Select(c => (int)c.type).OrderBy(t => t), s101.commandWithUI.Select(c => (int)c.type));
+            Assert.Equal(102, s101.commandWithUI.Single(c => c.type == CommandType.forward).parameters.targetSceneEntry.targetSceneId);
+            Assert.Contains(102, s101.linkedScenes);
+            Assert.Equal(-90, s102.defaultOrientation);
+            Assert.Equal(80, s102.audioVolume);
+            Assert.Equal(CommandType.back, s102.endSceneCommand.type);
+            Assert.Equal("0", s102.sceneLogicVariable["quizTries"]);
+            Assert.Equal(new[] { "Loading the demo tour...", "Look around: hotspots wait in every scene." }, DataContainer.instance.loadingRollingText.Select(t => t.textContent));
+        }
+
+        [Theory]
+        [InlineData("2020-01-01T00:00:00+00:00", false)]
+        [InlineData("2030-01-01T00:00:00+00:00", true)]
+        public void C8_LogicValues_NewerOfServerAndLocalWinsAndNewKeysAreSavedAndSent(string localTime, bool localWins)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "tests_app", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(data, "Projects", "127"));
+            File.WriteAllText(Path.Combine(data, "Projects", "127", "LogicSaveData.json"),
+                "{\"updatedTime\":\"" + localTime + "\",\"permanentVariableDict\":{\"visitedImage\":\"1\"}}");
+            App.Start(root => ((JArray)root["variables"]).Add(new JObject { ["var"] = "score", ["value"] = "7", ["scope"] = "persistent", ["scopeObjectId"] = 0 }), data);
+            App.Opened();
+            Assert.Equal(localWins, AppLogicCenter.IsConditionTrue(new LogicConditionTokenModel { valName = "visitedImage", operString = "==", targetValue = "1" }));
+            Assert.True(AppLogicCenter.IsConditionTrue(new LogicConditionTokenModel { valName = "score", operString = ">", targetValue = "6" }));
+            App.Until(() => App.Requests("POST /api/device/variables").Any());
+            string sent = App.Requests("POST /api/device/variables").Single();
+            Assert.Contains("\"var\":\"score\",\"value\":\"7\"", sent);
+            Assert.Contains("\"var\":\"visitedImage\",\"value\":\"" + (localWins ? "1" : "0") + "\"", sent);
+            App.Until(() => File.ReadAllText(App.DataFile("Projects", "127", "LogicSaveData.json")).Contains("score"));
+        }
+
+        [Fact]
+        public void C9_MediaQuality_VideoFallsBackToTheNextLowerUrlAndAudioToOgg()
+        {
+            App.Start(root => Media(root, 1)["urls"] = new JObject
+            {
+                ["raw"] = "{base}/media/video_mono.mp4", ["fullHD"] = "{base}/media/video_mono.mp4", ["HD"] = "{base}/media/video_mono.mp4",
+            });
+            App.Opened();
+            Assert.Equal(Content("1_resFullHD_video_mono.mp4"), Player.Program.Active<UnityEngine.Video.VideoPlayer>().Single().url);
+            Assert.True(File.Exists(Content("5_typeOgg_audio")));
+        }
+
+        [Fact]
+        public void C10_SceneCatalogue_ChangedSceneUpdatedRemovedSceneAndStaleFilesDeleted()
+        {
+            App.Start();
+            App.Opened();
+            Assert.True(File.Exists(Content("2_res4k_video_stereo.mp4")) && File.Exists(Content("6_raw_model.fbx")));
+
+            App.Start(root =>
+            {
+                JObject scene = Scene(root, 102);
+                scene["lastUpdate"] = "2024-06-01 10:00:00";
+                scene["contentMedia"] = 7;
+                JObject media = (JObject)Media(root, 2).DeepClone();
+                media["mediaId"] = 7;
+                media["name"] = "video_new";
+                ((JArray)root["media"]).Add(media);
+                Scene(root, 103).Remove();
+            }, App.data);
+            App.Opened();
+            Assert.Equal(7, App.Scenes.GetSceneData(102).mediaSourceId);
+            Assert.False(App.Scenes.SceneExist(103));
+            Assert.True(File.Exists(Content("7_res4k_video_new.mp4")));
+            Assert.False(File.Exists(Content("2_res4k_video_stereo.mp4")));
+            Assert.False(File.Exists(Content("6_raw_model.fbx")));
+            Assert.False(File.Exists(App.DataFile("Projects", "127", "SceneData", "Scene_103_True.json")));
+            Assert.Single(App.Requests("GET /media/video_stereo.mp4"));
+        }
+
+        [Fact]
+        public void C11_SceneDownload_ProgressSuccessDeleteAndCancel()
+        {
+            App.Start(root =>
+            {
+                JObject s101 = Scene(root, 101);
+                s101["hotspots"] = new JArray(s101["hotspots"].Where(h => (string)h["type"] != "mediaLink"));
+                s101["controls"] = new JArray(s101["controls"].Where(c => (string)c["type"] != "forward"));
+            });
+            App.Opened();
+            Assert.False(File.Exists(Content("2_res4k_video_stereo.mp4")));
+            SceneDataModel s102 = App.Scenes.GetSceneData(102);
+            Assert.False(App.Scenes.IsScenePlayable(s102));
+
+            bool done = false;
+            List<int> progress = new List<int>();
+            App.Scenes.RetrieveFullFileSize(AppManager.instance, s102, null);
+            App.Scenes.DownloadScene(102, () => done = true, (code, user, tech, stack) => Assert.Fail(tech));
+            App.Until(() => { progress.Add(App.Scenes.DownloadScene_GetProgress(102)); return done; });
+            Assert.Equal(100, progress.Max());
+            Assert.True(App.Scenes.IsScenePlayable(s102) && s102.userDownloaded);
+            Assert.True(File.Exists(Content("2_res4k_video_stereo.mp4")));
+
+            App.Scenes.DeleteScene(102);
+            Assert.False(s102.userDownloaded);
+            Assert.False(File.Exists(Content("2_res4k_video_stereo.mp4")));
+            Assert.True(File.Exists(Content("1_res4k_video_mono.mp4")));
+
+            App.Scenes.DownloadScene(102, () => done = false);
+            App.Until(() => App.Scenes.IsSceneDownloading(102));
+            EngineLoop.Step();
+            App.Scenes.CancelDownloadScene(102);
+            Assert.False(App.Scenes.IsSceneDownloading(102));
+            EngineLoop.RunSeconds(1f);
+            Assert.True(done);
+        }
+
+        [Fact]
+        public void C11_SceneDownload_MissingMediaFileGivesTheRetryDialog()
+        {
+            App.Start(folder: f => File.Delete(Path.Combine(f, "media", "video_mono.mp4")));
+            App.Until(() => App.Text("Question") != null);
+            Assert.Equal("10Prepare", SceneManager.GetActiveScene().name);
+            App.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=203 ")));
+            Assert.False(File.Exists(Content("1_res4k_video_mono.mp4")));
+        }
+
+        [Fact]
+        public void C12_CacheIndex_PerHubListPrunesMissingFiles()
+        {
+            App.Start();
+            App.Opened();
+            JObject list = JObject.Parse(File.ReadAllText(App.DataFile("Projects", "127", "CachedList.json")));
+            Assert.Equal(Content("1_res4k_video_mono.mp4"), (string)list["1"]["res4k"]);
+            Assert.Empty(Directory.GetFiles(App.DataFile("Projects", "127", "Contents"), "*.fishtemp").Select(Path.GetFileName));
+
+            File.Delete(Content("1_res4k_video_mono.mp4"));
+            App.Start(dataPath: App.data);
+            App.Opened();
+            Assert.Single(App.Requests("GET /media/video_mono.mp4"));
+            Assert.Empty(App.Requests("GET /media/video_stereo.mp4"));
+        }
+
+        [Fact]
+        public void C13_ErrorReport_AnUnplayableStartSceneIsReportedWithDeviceFields()
+        {
+            App.Start(root => Media(root, 1)["mime"] = "model/fbx");
+            App.Until(() => App.Text("Question") != null);
+            App.Until(() => App.Requests("POST /api/device/report").Any());
+            string report = App.Requests("POST /api/device/report").First();
+            foreach (string field in new[] { "deviceName=", "deviceOS=", "appVersion=1.7.0", "apiUrl=" + App.server.BaseUrl, "errorCode=411", "userMsg=Something went wrong.", "techMsg=Start Scene can't be started" })
+            {
+                Assert.Contains(field, report);
+            }
+        }
+
+        [Fact]
+        public void C14_VideoCheck_OpenVRDeviceGets4kSaved()
+        {
+            App.Start();
+            App.Scene("10Prepare");
+            App.Until(() => DataContainer.instance.userSettingData.maxVideoType != MediaQualityType.raw);
+            Assert.Equal(MediaQualityType.res4k, DataContainer.instance.userSettingData.maxVideoType);
+            App.Until(() => File.ReadAllText(App.DataFile("UserSetting.json")).Contains("res4k"));
+        }
+
+        [Fact]
+        public void C15_LoadingFlow_DownloadsWaitsThreeSecondsThenOpensAndFallsBackOffline()
+        {
+            App.Start();
+            App.Scene("10Prepare");
+            float start = Time.time;
+            App.Opened();
+            Assert.True(Time.time - start >= 3f, "loading screen shown " + (Time.time - start) + " s");
+            Assert.False(DataContainer.instance.offlineMode);
+
+            App.Start(dataPath: App.data);
+            App.server.Stop();
+            App.Opened();
+            Assert.True(DataContainer.instance.offlineMode);
+            App.Until(() => App.Shown("Offline mode: showing downloaded content."));
+        }
+
+        [Fact]
+        public void C15_LoadingFlow_FailedFirstStartOffersRetryThatRestarts()
+        {
+            App.Start();
+            App.server.Stop();
+            App.Until(() => App.Text("Question") != null);
+            Assert.True(App.Logged("errorId=103"));
+            App.Click("OK");
+            App.Until(() => App.Text("Question") == null && SceneManager.GetActiveScene().name == "10Prepare" && App.Logged("PrepareSceneScript.OnPrepareErrorAction") && App.logs.Count(l => l.Contains("App starts, APIUpdater")) == 2);
+        }
+
+        [Fact]
+        public void C16_LoadingScreen_ProgressPercentAndRollingTextsWithMacros()
+        {
+            App.Start(root => root["loadingStory"][0]["text"] = "Loading [targetmb], [percent] done");
+            App.Scene("10Prepare");
+            List<string> rolling = new List<string>(), percent = new List<string>();
+            App.Until(() =>
+            {
+                rolling.Add(App.Text("RollingText"));
+                percent.Add(App.Text("ProgressText"));
+                return SceneManager.GetActiveScene().name == "30VideoScene";
+            });
+            Assert.Contains(rolling, t => t != null && t.StartsWith("Loading 1 MB, ") && t.EndsWith(" done"));
+            Assert.Contains(percent, t => t != null && t.EndsWith("%"));
+        }
+
+        [Theory]
+        [InlineData("Download", false)]
+        [InlineData("Stream", true)]
+        public void C17_DownloadDialog_OverTheSizeLimitAsksDownloadOrStream(string answer, bool streaming)
+        {
+            App.Start(root =>
+            {
+                root["settings"]["enableStreaming"] = true;
+                Media(root, 1)["filesizes"] = new JObject { ["raw"] = 62914560, ["4k"] = 62914560 };
+            });
+            App.Until(() => App.Find("DownloadDialog") != null);
+            Assert.Equal("Download size: 60 MB", App.Text("FileSize"));
+            App.Click(answer);
+            App.Opened();
+            Assert.Equal(streaming, DataContainer.instance.selectedSceneStreaming);
+            Assert.Equal(streaming, Player.Program.Active<UnityEngine.Video.VideoPlayer>().Single().url.StartsWith("http://"));
+            Assert.Equal(streaming, !File.Exists(Content("1_res4k_video_mono.mp4")));
+        }
+
+        [Fact]
+        public void C18_Housekeeping_LegacyFilesRemovedAndSleepHeld()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "tests_app", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(data, "Videos"));
+            string[] legacy = { "Setting.json", "CachedList.dat", "root.json", "SceneEntryStatus.json", "MenuDownloadStatus.json" };
+            foreach (string file in legacy)
+            {
+                File.WriteAllText(Path.Combine(data, file), "{}");
+            }
+            App.Start(dataPath: data);
+            App.Opened();
+            Assert.DoesNotContain(legacy, f => File.Exists(Path.Combine(data, f)));
+            Assert.False(Directory.Exists(Path.Combine(data, "Videos")));
+            Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
+            Assert.True(AppManager.GetAvailableStorageSpaceMB() > 0);
+        }
+    }
+}

@@ -1,0 +1,73 @@
+// Jobs C16-C17: the loading screen and the prepare scene's dialogs, run from the start.
+using System.Linq;
+using GalvaRio;
+using Newtonsoft.Json.Linq;
+using PanoramaVideoDemo.MediaInteractive.UserControl;
+using PanoramaVideoDemo.SceneVideo;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Keys = GalvaRio.LocalizeReader.LCKeys;
+
+namespace Tests.Hud
+{
+    public class PrepareTests
+    {
+        /// <summary>Every media file counts 10 MB in the server's sizes: the start scene's files make 70 MB.</summary>
+        private static void Sized(JObject root)
+        {
+            foreach (JProperty size in root["media"].SelectMany(m => ((JObject)m["filesizes"]).Properties()))
+            {
+                size.Value = 10485760;
+            }
+        }
+
+        private static string TextOf(string name) => Hud.Find(name)?.GetComponent<Text>().text;
+
+        [Fact]
+        public void C16_LoadingScreenRollsTheTipsWithTheirMacrosOverTheDownloadProgress()
+        {
+            Hud.Start(r =>
+            {
+                Sized(r);
+                r["loadingStory"] = JArray.Parse("[{pos:0,text:'[percent]% of [targetmb] loaded',duration:500,next:1},{pos:1,text:'[mb] so far, [other] tag',duration:500,next:0}]");
+            });
+            Hud.Scene("10Prepare");
+            Hud.Until(() => TextOf("RollingText") == "100% of 70 MB loaded");
+            Assert.Equal("100%", TextOf("ProgressText"));
+            Assert.Equal(new Vector2(1f, 1f), Hud.Find("ProgressBar").GetComponent<RectTransform>().anchorMax);
+            Assert.NotNull(Hud.Find("LoadingAnim"));
+            Assert.Null(Hud.Find("ErrorArea"));
+            Hud.Run(0.5f);
+            Assert.Equal("70 MB so far, other tag", TextOf("RollingText"));
+            Hud.Run(0.5f);
+            Assert.Equal("100% of 70 MB loaded", TextOf("RollingText"));
+            Hud.Opened();
+            Assert.Empty(Hud.exceptions);
+        }
+
+        [Fact]
+        public void C17_BigStartSceneAsksDownloadOrStreamAndStreamingOpensItWithTheStallIndicator()
+        {
+            Hud.Start(r =>
+            {
+                Sized(r);
+                r["settings"]["enableStreaming"] = true;
+            });
+            Hud.Scene("10Prepare");
+            Hud.Until(() => Hud.Find("FileSize") != null);
+            Hud.Run(0.5f);
+            Assert.Equal(LocalizeReader.GetString(Keys.PrepareScene_DownloadFile_Notify_WithStreaming), Hud.Find("Question").GetComponent<TMPro.TextMeshPro>().text);
+            Assert.Equal(LocalizeReader.GetString(Keys.PrepareScene_DownloadFile_Size, "70"), Hud.Find("FileSize").GetComponent<TMPro.TextMeshPro>().text);
+            Assert.Equal(LocalizeReader.GetString(Keys.Menu_Streaming), Hud.Find("Stream").GetComponentInChildren<TMPro.TextMeshPro>().text);
+            Assert.Equal(LocalizeReader.GetString(Keys.Menu_Download), Hud.Find("Download").GetComponentInChildren<TMPro.TextMeshPro>().text);
+            Hud.Click("Stream");
+            Hud.Opened();
+            Assert.StartsWith("http://127.0.0.1:", VideoSceneScriptBase.GetCurrentPlayer().uri);
+            Control_VideoStallLoading stall = Hud.Find("BottomArea").GetComponentInChildren<Control_VideoStallLoading>();
+            Assert.False(stall.transform.GetChild(0).gameObject.activeSelf);
+            Assert.Null(Hud.Find("DownloadDialog(Clone)"));
+            Assert.Empty(Hud.exceptions);
+        }
+    }
+}
