@@ -31,9 +31,10 @@ namespace Player
         /// <summary>
         /// Starts the player: apiUrl null starts the content server on a free port (content: its folder,
         /// null = the sample); dataPath null uses a fresh temp folder; appSetting: the app-setting JSON
-        /// file (null = the shipped one). The first scene loads in the first frame. Returns the api url.
+        /// file (null = the shipped one); port 0 = a free one. The first scene loads in the first frame.
+        /// Returns the api url.
         /// </summary>
-        public static string Start(string apiUrl = null, string dataPath = null, string content = null, string appSetting = null)
+        public static string Start(string apiUrl = null, string dataPath = null, string content = null, string appSetting = null, int port = 0)
         {
             if (started)
             {
@@ -47,7 +48,7 @@ namespace Player
             if (apiUrl == null)
             {
                 server = new ContentServer(content ?? Build.DataFile("Content"));
-                apiUrl = server.Start();
+                apiUrl = server.Start(port);
             }
             Boot.apiUrl = apiUrl;
 
@@ -124,6 +125,7 @@ namespace Player
             ClearStatic(typeof(AppLogicCenter), "permanentKeySet");
             SetStatic(typeof(AppLogicCenter), "isLocked", false);
             ClearStatic(typeof(VRSystemManager), "vrModeChangedListenerList");
+            ClearStatic(typeof(VRSystemManager), "<xrNodeList>k__BackingField");
             SetStatic(typeof(LocalizeReader), "_instance", null);
             SetStatic(typeof(HotspotElementBase), "currentShowHotspot", null);
             SetStatic(typeof(HotspotElementBase), "newShowHotspot", null);

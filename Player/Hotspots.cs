@@ -47,7 +47,7 @@ namespace Player
                 Build.Set(audioPoint, "spotAudioSource", audioPoint.GetComponent<AudioSource>());
 
                 return Prefabs.Define("MIList",
-                    "mediaLink", MeshHotspot<Hotspot_SceneLinkMarkMesh>(),
+                    "mediaLink", MeshHotspot<Hotspot_SceneLinkMarkMesh>(false),
                     "textBox", TextBox(),
                     "imageBox", ImageBox(),
                     "videoBox", VideoBox(),
@@ -64,19 +64,22 @@ namespace Player
 
         #region Mesh hotspots
         /// <summary>
-        /// Root with the hotspot and its marker/content switch, a marker area and a content area.
+        /// Root with the hotspot, a marker area and a content area, and the marker/content switch
+        /// unless the hotspot has no content (an audio mark keeps its pulsing icon while it plays).
         /// </summary>
-        private static T MeshHotspot<T>() where T : HotspotElementMeshBase
+        private static T MeshHotspot<T>(bool withContent = true) where T : HotspotElementMeshBase
         {
-            GameObject root = Build.Go(typeof(T).Name, null, typeof(HotspotMeshOnOffAnimation), typeof(T));
+            GameObject root = Build.Go(typeof(T).Name, null, typeof(T));
             T hotspot = root.GetComponent<T>();
             Build.Set(hotspot,
                 "parentContainer", root.transform,
                 "triggerIconPrefab", Prefabs.meshButton,
                 "triggerLabelPrefab", label,
-                "contentSwitcher", root.GetComponent<HotspotMeshOnOffAnimation>(),
-                "markerArea", Build.Go("MarkerArea", root.transform).transform,
-                "contentArea", Build.Go("ContentArea", root.transform).transform);
+                "markerArea", Build.Go("MarkerArea", root.transform).transform);
+            if (withContent)
+            {
+                Build.Set(hotspot, "contentSwitcher", Build.Add<HotspotMeshOnOffAnimation>(root), "contentArea", Build.Go("ContentArea", root.transform).transform);
+            }
             return hotspot;
         }
 
@@ -139,7 +142,7 @@ namespace Player
 
         private static Hotspot_AudioMarkMesh AudioMark()
         {
-            Hotspot_AudioMarkMesh hotspot = MeshHotspot<Hotspot_AudioMarkMesh>();
+            Hotspot_AudioMarkMesh hotspot = MeshHotspot<Hotspot_AudioMarkMesh>(false);
             Build.Set(hotspot, "audioPointPrefab", audioPoint);
             return hotspot;
         }
@@ -306,10 +309,35 @@ namespace Player
         }
         #endregion
 
-        #region Settings (canvas hotspot)
-        private static Hotspot_SettingBoxUI SettingBox()
+        #region Canvas hotspots
+        /// <summary>
+        /// The list with the canvas twins where a hotspot has one (text, image, audio mark, scene
+        /// link), as a MIManager prefab may map them instead of the mesh ones.
+        /// </summary>
+        public static MIDefineObject BuildCanvasHotspotDefine()
         {
-            RectTransform root = Prefabs.UIChild(null, "Hotspot_SettingBoxUI", typeof(Canvas), typeof(HotspotOnOffAnimation), typeof(Hotspot_SettingBoxUI));
+            using (EngineLoop.BuildAsset())
+            {
+                MIDefineObject define = BuildHotspotDefine();
+                List<string> keys = (List<string>)Build.Get(define, "keys");
+                MIElementBase[] elements = (MIElementBase[])Build.Get(define, "elements");
+                elements[keys.IndexOf("mediaLink")] = UIHotspot<Hotspot_SceneLinkMarkUI>();
+                elements[keys.IndexOf("textBox")] = TextBoxUI();
+                elements[keys.IndexOf("imageBox")] = ImageBoxUI();
+                Hotspot_AudioMarkUI audio = UIHotspot<Hotspot_AudioMarkUI>();
+                Build.Set(audio, "audioPointPrefab", audioPoint);
+                elements[keys.IndexOf("audio")] = audio;
+                return define;
+            }
+        }
+
+        /// <summary>
+        /// A world-space canvas with the hotspot, its icon button (collider, ray reaction, streamed
+        /// icon), its label and the icon/content switch.
+        /// </summary>
+        private static T UIHotspot<T>() where T : HotspotElementUIBase
+        {
+            RectTransform root = Prefabs.UIChild(null, typeof(T).Name, typeof(Canvas), typeof(HotspotOnOffAnimation), typeof(T));
             root.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
             root.localScale = Vector3.one * 0.01f;
             RectTransform icon = Prefabs.UIChild(root, "TriggerIcon", typeof(Image), typeof(Button), typeof(BoxCollider), typeof(RayInputReaction));
@@ -322,14 +350,57 @@ namespace Player
             labelText.rectTransform.anchoredPosition = new Vector2(0f, -80f);
 
             Build.Set(root.GetComponent<HotspotOnOffAnimation>(), "iconTransform", icon);
-            Hotspot_SettingBoxUI hotspot = root.GetComponent<Hotspot_SettingBoxUI>();
+            T hotspot = root.GetComponent<T>();
             Build.Set(hotspot,
                 "parentContainer", root,
                 "contentSwitcher", root.GetComponent<HotspotOnOffAnimation>(),
                 "triggerIcon", icon.GetComponent<Button>(),
                 "triggerIconStreamer", streamer,
-                "triggerLabel", labelText,
-                "settingPanelPrefab", SettingPanel());
+                "triggerLabel", labelText);
+            return hotspot;
+        }
+
+        private static Hotspot_SettingBoxUI SettingBox()
+        {
+            Hotspot_SettingBoxUI hotspot = UIHotspot<Hotspot_SettingBoxUI>();
+            Build.Set(hotspot, "settingPanelPrefab", SettingPanel());
+            return hotspot;
+        }
+
+        /// <summary>
+        /// A content box root (box view on a background image) with its close button.
+        /// </summary>
+        private static T BoxUI<T>(string name) where T : BaseBoxUIView
+        {
+            RectTransform root = Prefabs.UIChild(null, name, typeof(Image), typeof(T));
+            Button close = UIText<Button>(root, "CloseButton", "Close");
+            close.targetGraphic = close.GetComponent<Image>();
+            T box = root.GetComponent<T>();
+            Build.Set(box, "closeButton", close, "closeGameObject", close.gameObject, "boxRectTransform", root);
+            return box;
+        }
+
+        private static Hotspot_TextBoxUI TextBoxUI()
+        {
+            TextBoxUIView box = BoxUI<TextBoxUIView>("TextBoxUIView");
+            Build.Set(box,
+                "textBackground", box.GetComponent<Image>(),
+                "titleText", Prefabs.UIChild(box.transform, "Title", typeof(Text)).GetComponent<Text>(),
+                "contentText", Prefabs.UIChild(box.transform, "Content", typeof(Text)).GetComponent<Text>());
+            Hotspot_TextBoxUI hotspot = UIHotspot<Hotspot_TextBoxUI>();
+            Build.Set(hotspot, "textBoxUIPrefab", box, "audioPointPrefab", audioPoint);
+            return hotspot;
+        }
+
+        private static Hotspot_ImageBoxUI ImageBoxUI()
+        {
+            ImageBoxUIView box = BoxUI<ImageBoxUIView>("ImageBoxUIView");
+            RawImage image = Prefabs.UIChild(box.transform, "Image", typeof(RawImage)).GetComponent<RawImage>();
+            StreamerUIRawImage streamer = Build.Add<StreamerUIRawImage>(image.gameObject);
+            Build.Set(streamer, "targetImage", image, "defaultColor", Color.white);
+            Build.Set(box, "imageStreamer", streamer);
+            Hotspot_ImageBoxUI hotspot = UIHotspot<Hotspot_ImageBoxUI>();
+            Build.Set(hotspot, "imageBoxUIPrefab", box, "audioPointPrefab", audioPoint);
             return hotspot;
         }
 

@@ -4,10 +4,12 @@
 //   click NAME     gaze/controller confirm on the active object of that name, or on an interactive
 //                  element as show labels it, e.g. Command:home (uGUI: a pointer click)
 //   wait SECONDS   let the frames run that long before the next command
+//   head YAW [PITCH]  turn the headset to these angles (degrees; pitch down positive)
 //   show           the scene, active objects with their texts, the playing media and its time
 //   quit           end (the end of input ends too, after the pending wait)
 // Options: --api URL (use this content server instead of the built-in one), --data DIR (data folder),
-// --content DIR (the built-in server's content folder), --app-setting FILE (the app-setting JSON).
+// --content DIR (the built-in server's content folder), --port N (its port, e.g. the same one for a
+// second run on the same data), --app-setting FILE (the app-setting JSON).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -39,6 +41,7 @@ namespace Player
             string data = null;
             string content = null;
             string appSetting = null;
+            int port = 0;
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--api")
@@ -57,6 +60,10 @@ namespace Player
                 {
                     appSetting = args[++i];
                 }
+                else if (args[i] == "--port")
+                {
+                    port = int.Parse(args[++i]);
+                }
             }
 
             BlockingCollection<string> commands = new BlockingCollection<string>();
@@ -71,7 +78,7 @@ namespace Player
             });
             reader.IsBackground = true;
 
-            Boot.Start(api, data, content, appSetting);
+            Boot.Start(api, data, content, appSetting, port);
             reader.Start();
 
             Stopwatch clock = Stopwatch.StartNew();
@@ -152,11 +159,21 @@ namespace Player
                 case "click":
                     Click(argument);
                     return true;
+                case "head":
+                    float[] angles = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+                        .Select(a => float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
+                    if (angles.Length == 0 || angles.Length > 2 || angles.Any(float.IsNaN))
+                    {
+                        Print("head: YAW [PITCH] in degrees: {0}", argument);
+                        return true;
+                    }
+                    UnityEngine.XR.InputTracking.SetLocalPose(UnityEngine.XR.XRNode.Head, Vector3.zero, Quaternion.Euler(angles.Length > 1 ? angles[1] : 0f, angles[0], 0f));
+                    return true;
                 case "show":
                     Show();
                     return true;
                 default:
-                    Print("unknown command: {0} (key NAME, click NAME, wait SECONDS, show, quit)", command);
+                    Print("unknown command: {0} (key NAME, click NAME, wait SECONDS, head YAW [PITCH], show, quit)", command);
                     return true;
             }
         }
@@ -252,6 +269,10 @@ namespace Player
                     text.AppendFormat("  {0}{1}{2}{3}", PathOf(go), clickable ? " [click]" : string.Empty, label == null ? string.Empty : " <" + label + ">",
                         string.Concat(texts.Select(t => " \"" + t.Replace("\n", "\\n") + "\""))).AppendLine();
                 }
+            }
+            foreach (RayInputDevice ray in Active<RayInputDevice>().Where(d => d.isActiveAndEnabled))
+            {
+                text.AppendFormat("[Player] ray {0}: {1}", PathOf(ray.gameObject), ray.GetStatusInfo()).AppendLine();
             }
             text.AppendLine("[Player] media:");
             foreach (VideoPlayer video in Active<VideoPlayer>())

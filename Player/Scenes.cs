@@ -180,6 +180,8 @@ namespace Player
                 hubItem = Prefabs.UIChild(null, "HubItem", typeof(Image), typeof(Button), typeof(Text)).GetComponent<Text>();
             }
             GameObject serial = Build.Go("SerialInput", canvas, typeof(BoxCollider), typeof(RayInputReaction), typeof(TMPro.TMP_InputField_Modified), typeof(TextInputController));
+            // A confirm on the field binds it again after a submit or deselect released it (the device keeps it bound).
+            serial.GetComponent<RayInputReaction>().duplicateBind = true;
             Build.Set(serial.GetComponent<TextInputController>(),
                 "inputField", serial.GetComponent<TMPro.TMP_InputField_Modified>(),
                 "rayInputReaction", serial.GetComponent<RayInputReaction>(),

@@ -51,11 +51,9 @@ namespace Tests.App
                 Edit(settingFile, setting);
             }
             data = dataPath ?? Path.Combine(temp, "data");
-            server?.Stop();
-            server = new ContentServer(content ?? Path.Combine(AppContext.BaseDirectory, "Content"));
-            string api = server.Start(dataPath == null ? 0 : port);
-            port = new Uri(api).Port;
-            Player.Boot.Start(api, data, null, settingFile);
+            Player.Boot.Start(null, data, content, settingFile, dataPath == null ? 0 : port);
+            server = Player.Boot.server;
+            port = new Uri(server.BaseUrl).Port;
             logs.Clear();
             Application.logMessageReceived += (c, s, t) => { lock (logs) logs.Add(t + " " + c); };
         }

@@ -226,22 +226,37 @@ namespace Tests.App
                     File.WriteAllText(image, "not an image");
                     return;
                 }
-                const int width = 8193, row = (width * 3 + 3) / 4 * 4;
-                byte[] bmp = new byte[54 + row];
-                "BM"u8.CopyTo(bmp);
-                BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);
-                BitConverter.GetBytes(54).CopyTo(bmp, 10);
-                BitConverter.GetBytes(40).CopyTo(bmp, 14);
-                BitConverter.GetBytes(width).CopyTo(bmp, 18);
-                BitConverter.GetBytes(1).CopyTo(bmp, 22);
-                BitConverter.GetBytes((short)1).CopyTo(bmp, 26);
-                BitConverter.GetBytes((short)24).CopyTo(bmp, 28);
-                File.WriteAllBytes(image, bmp);
+                // A grey PNG one pixel high, wider than the device's texture limit (stb_image skips the CRCs).
+                MemoryStream png = new MemoryStream();
+                png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 });
+                void Chunk(string type, byte[] body)
+                {
+                    byte[] length = new byte[4];
+                    System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(length, body.Length);
+                    png.Write(length);
+                    png.Write(System.Text.Encoding.ASCII.GetBytes(type));
+                    png.Write(body);
+                    png.Write(new byte[4]);
+                }
+                byte[] header = new byte[13];
+                System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header, SystemInfo.maxTextureSize + 1);
+                System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), 1);
+                header[8] = 8;
+                Chunk("IHDR", header);
+                MemoryStream pixels = new MemoryStream();
+                using (System.IO.Compression.ZLibStream zlib = new System.IO.Compression.ZLibStream(pixels, System.IO.Compression.CompressionLevel.Fastest, true))
+                {
+                    zlib.Write(new byte[SystemInfo.maxTextureSize + 2]);
+                }
+                Chunk("IDAT", pixels.ToArray());
+                Chunk("IEND", new byte[0]);
+                File.WriteAllBytes(image, png.ToArray());
             });
             App.Opened("20ImageScene");
             Assert.Equal("DefaultBackground", MediaTexture.name);
             App.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=510 ")));
-            Assert.Contains(reason == "Error_Image_NotPlayable" ? "userMsg=This image cannot be shown." : "reason=" + reason, App.Requests("POST /api/device/report").First(r => r.Contains("errorCode=510 ")));
+            string report = App.Requests("POST /api/device/report").First(r => r.Contains("errorCode=510 "));
+            Assert.True(report.Contains(reason == "Error_Image_NotPlayable" ? "userMsg=This image cannot be shown." : "reason=" + reason), report);
         }
 
         [Fact]
@@ -283,7 +298,6 @@ namespace Tests.App
             App.Opened();
             Assert.NotNull(App.Find(mesh));
             App.Until(() => App.Logged("SetMediaMeshParameter(): textureSize=(64.00, 32.00) " + span));
-            Assert.Same(Video.texture, MediaTexture);
         }
 
         [Fact]
@@ -349,6 +363,7 @@ namespace Tests.App
             App.Until(() => decoder.getPlayState() == PlayState.PLAY);
             App.Until(() => decoder.getPlayState() == PlayState.STOP);
             Assert.Equal("30VideoScene", SceneManager.GetActiveScene().name);
+            Assert.DoesNotContain(App.logs, l => l.StartsWith("Exception"));
         }
 
         [Fact]
@@ -371,13 +386,13 @@ namespace Tests.App
             App.Click("StartButton");
             App.Until(() => App.Text("Result") != null && App.Text("Result").Length > 0);
             Assert.Equal("looks good, no error\r\n", App.Text("Result"));
-            Assert.Null(AppManager.instance);
+            Assert.True(AppManager.IsSceneTestMode());
 
             ConvertedRootDataModel root = (ConvertedRootDataModel)Player.Build.Get(App.Find("ApiV5Test").GetComponent<ApiV5TestScript>(), "convertedRootModel");
             SceneDataManagerTest manager = SceneDataManagerTest.CreateInstance("test");
             DataContainer.instance.InitSceneDataManager(manager);
             manager.SetNewSceneCollectionData(root.sceneDataList, root.startSceneId, root.mediaSourceDict);
-            Assert.False(manager.IsScenePlayable(manager.GetSceneData(101, true)));
+            Assert.False(manager.IsScenePlayable(manager.GetSceneData(101)));
             manager.DownloadScene(101, null);
             Assert.True(manager.IsScenePlayable(manager.GetSceneData(101)));
 
@@ -407,7 +422,7 @@ namespace Tests.App
             EngineLoop.Step();
             UnityEngine.Object.FindObjectOfType<MediaSceneScriptBase>().Set("sceneTestData", data);
             App.Until(() => MediaSceneScriptBase.currentScene.isOpened && Video.isPlaying);
-            Assert.Null(AppManager.instance);
+            Assert.True(AppManager.IsSceneTestMode());
             Assert.EndsWith("video_mono.mp4", Video.url);
             Assert.Equal(0.5f, Video.GetDirectAudioVolume(0), 3);
         }

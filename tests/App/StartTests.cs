@@ -335,6 +335,27 @@ namespace Tests.App
             App.Until(() => App.Text("Question") == null && SceneManager.GetActiveScene().name == "10Prepare" && App.Logged("PrepareSceneScript.OnPrepareErrorAction") && App.logs.Count(l => l.Contains("App starts, APIUpdater")) == 2);
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void C15_LoadingFlow_DownloadAllAndExhibitionModesFetchEveryScene(bool exhibition)
+        {
+            App.Start(root =>
+            {
+                JObject s101 = Scene(root, 101);
+                s101["hotspots"] = new JArray(s101["hotspots"].Where(h => (string)h["type"] != "mediaLink"));
+                s101["controls"] = new JArray(s101["controls"].Where(c => (string)c["type"] != "forward"));
+                root["settings"]["optionAutoDownload"] = !exhibition;
+                root["settings"]["enableStreaming"] = exhibition;
+                Media(root, 1)["filesizes"] = new JObject { ["raw"] = 62914560, ["4k"] = 62914560 };
+            }, setting: exhibition ? s => s["exhibitionMode"] = true : null);
+            App.Opened();
+            Assert.Null(App.Find("DownloadDialog"));
+            Assert.True(App.Scenes.AreAllScenesPlayable());
+            Assert.True(File.Exists(Content("2_res4k_video_stereo.mp4")));
+            Assert.Equal(exhibition, DataContainer.instance.userSettingData.enableStreaming && !DataContainer.instance.enableStreaming);
+        }
+
         [Fact]
         public void C16_LoadingScreen_ProgressPercentAndRollingTextsWithMacros()
         {

@@ -5,6 +5,7 @@ using GalvaRio.Network;
 using Newtonsoft.Json.Linq;
 using PanoramaVideoDemo;
 using PanoramaVideoDemo.MediaInteractive;
+using PanoramaVideoDemo.Menu;
 using PanoramaVideoDemo.MediaInteractive.BasicElement;
 using PanoramaVideoDemo.MediaInteractive.Hotspot;
 using PanoramaVideoDemo.MediaInteractive.SimpleMarker;
@@ -16,6 +17,7 @@ using UnityEngine;
 using Xunit;
 using static Tests.Hotspots.Spots;
 using H = Tests.Hud.Hud;
+using Status = PanoramaVideoDemo.Menu.MenuItemViewBase.MenuMediaItemStatus;
 
 namespace Tests.Hotspots
 {
@@ -71,7 +73,7 @@ namespace Tests.Hotspots
         }
 
         [Fact]
-        public void E4_OneContentAtATimePauseVideoAndOnActivateSetsAVariable()
+        public void E4_OneContentAtATimeAndPauseVideoUntilClosed()
         {
             Start(101, root => Hotspot(root, 101, 1)["attributes"]["pauseVideo"] = true);
             PlaybackControllerBase player = VideoSceneScriptBase.GetCurrentPlayer();
@@ -173,6 +175,7 @@ namespace Tests.Hotspots
             Assert.Equal("5_typeOgg_audio", source.clip.name);
             Assert.Equal(0.8f, source.volume, 3);
             Assert.True(Get<Transform>(Icon(audio), "buttonBody").localScale.x > 1f);
+            Assert.True(Icon(audio).gameObject.activeInHierarchy);
             LookAway();
             Look(audio, 0.1f);
             Assert.True(source.isPlaying);
@@ -331,23 +334,42 @@ namespace Tests.Hotspots
         }
 
         [Fact]
-        public void E15_MenuTilesShowTheirScenesAndATileStartsItsScene()
+        public void E15_MenuTilesDownloadDeleteAndPlayTheirScenes()
         {
             Start(103);
             HotspotElementBase menu = Spot("menu");
             Look(menu, 1f);
             LookAway();
-            PanoramaVideoDemo.Menu.MenuItemMeshView[] tiles = menu.GetComponentsInChildren<PanoramaVideoDemo.Menu.MenuItemMeshView>();
+            MenuItemMeshView[] tiles = menu.GetComponentsInChildren<MenuItemMeshView>();
             Assert.Equal(new[] { "Mono video", "Stereo video" }, tiles.Select(t => t.name));
-            Assert.All(tiles, t => Assert.Equal(PanoramaVideoDemo.Menu.MenuItemViewBase.MenuMediaItemStatus.NotDownloaded, t.currentStatus));
+            Assert.All(tiles, t => Assert.Equal(Status.NotDownloaded, t.currentStatus));
             Assert.Equal("Download", H.Find("ActionRight").GetComponentInChildren<TextMeshPro>().text);
             Click("ActionRight", 0.1f);
-            Assert.Equal(PanoramaVideoDemo.Menu.MenuItemViewBase.MenuMediaItemStatus.Downloading, tiles[0].currentStatus);
-            H.Until(() => tiles[0].currentStatus == PanoramaVideoDemo.Menu.MenuItemViewBase.MenuMediaItemStatus.Downloaded);
+            Assert.Equal(Status.Downloading, tiles[0].currentStatus);
+            H.Until(() => tiles[0].currentStatus == Status.Downloaded);
+            Click("Delete", 0.1f);
+            H.Until(() => tiles[0].currentStatus == Status.NotDownloaded);
+            Assert.False(tiles[0].sceneObj.userDownloaded);
+            Click("ActionRight", 0.1f);
+            H.Until(() => tiles[0].currentStatus == Status.Downloaded);
             Assert.Equal("Play", H.Find("ActionLeft").GetComponentInChildren<TextMeshPro>().text);
             Click("ActionLeft");
             H.Opened("30VideoScene");
             Assert.Equal(101, DataContainer.instance.selectedSceneId);
+            Assert.False(DataContainer.instance.selectedSceneStreaming);
+            Assert.Empty(H.exceptions);
+        }
+
+        [Fact]
+        public void E15_MenuTileStreamsWhenStreamingIsOn()
+        {
+            Start(103, root => root["settings"]["enableStreaming"] = true);
+            Look(Spot("menu"), 1f);
+            LookAway();
+            Assert.Equal("Stream", H.Find("ActionLeft").GetComponentInChildren<TextMeshPro>().text);
+            Click("ActionLeft");
+            H.Opened("30VideoScene");
+            Assert.True(DataContainer.instance.selectedSceneStreaming);
             Assert.Empty(H.exceptions);
         }
 
@@ -367,7 +389,7 @@ namespace Tests.Hotspots
             var paging = Spot("menu").GetComponentInChildren<PanoramaVideoDemo.MediaInteractive.PagingSystem.StandardPagingManager>();
             var pages = Get<System.Collections.Generic.List<PanoramaVideoDemo.MediaInteractive.PagingSystem.PagingItemBase>>(paging, "pageItemList");
             Assert.Equal(2, pages.Count);
-            Assert.Equal(new[] { 6, 2 }, pages.Select(p => p.GetComponentsInChildren<PanoramaVideoDemo.Menu.MenuItemMeshView>(true).Length));
+            Assert.Equal(new[] { 6, 2 }, pages.Select(p => p.GetComponentsInChildren<MenuItemMeshView>(true).Length));
             Assert.Equal(2, H.Find("Indicators").transform.childCount);
             Assert.True(pages[0].gameObject.activeSelf && !pages[1].gameObject.activeSelf);
             Click("NextPage", 1f);
@@ -375,6 +397,35 @@ namespace Tests.Hotspots
             Assert.Equal(Vector3.zero, pages[1].transform.localPosition);
             Click("PreviousPage", 1f);
             Assert.True(pages[0].gameObject.activeSelf && !pages[1].gameObject.activeSelf);
+            Assert.Empty(H.exceptions);
+        }
+
+        [Fact]
+        public void E5_E7_E8_E10_E6_CanvasTwinsOpenTheirContentAndLink()
+        {
+            Start(101, root => Hotspot(root, 101, 3)["attributes"]["audioUrl"] = 5, canvas: true);
+            HotspotElementBase text = Spot("textBox", "About");
+            Assert.IsType<Hotspot_TextBoxUI>(text);
+            Assert.False(text.GetComponentInChildren<TextBoxUIView>(true).gameObject.activeSelf);
+            Look(text);
+            LookAway();
+            Assert.Equal(new[] { "Welcome", "A short demo tour in three scenes." }, text.GetComponentInChildren<TextBoxUIView>()
+                .GetComponentsInChildren<UnityEngine.UI.Text>().Skip(1).Select(t => t.text));
+            Click("CloseButton");
+            Assert.False(text.contentActivated);
+            Assert.False(text.GetComponentInChildren<TextBoxUIView>(true).gameObject.activeSelf);
+
+            HotspotElementBase image = Spot("imageBox");
+            Look(image);
+            LookAway();
+            Assert.Equal(64, image.GetComponentInChildren<ImageBoxUIView>().GetComponentInChildren<UnityEngine.UI.RawImage>().texture.width);
+            H.Until(() => image.GetComponentInChildren<AudioSource>().isPlaying, 5f);
+            HotspotElementBase audio = Spot("audio");
+            Look(audio);
+            Assert.True(audio.GetComponentInChildren<AudioSource>().isPlaying);
+            Assert.False(image.contentActivated);
+            Click("mediaLink");
+            H.Opened("31VideoStereoScene");
             Assert.Empty(H.exceptions);
         }
     }

@@ -17,13 +17,18 @@ namespace Tests.Hotspots
         public static readonly string[] SceneNames = { "30VideoScene", "31VideoStereoScene", "20ImageScene" };
 
         /// <summary>Starts the program in scene 101, 102 or 103 (edit changes the sample Root.json) until its hotspots are loaded.</summary>
-        public static void Start(int scene = 101, Action<JObject> edit = null)
+        public static void Start(int scene = 101, Action<JObject> edit = null, bool canvas = false)
         {
             H.Start(root =>
             {
                 root["settings"]["startScene"] = scene;
                 edit?.Invoke(root);
             });
+            if (canvas)
+            {
+                MIDefineObject twins = Player.Hotspots.BuildCanvasHotspotDefine();
+                Player.Build.Set(Player.Prefabs.miDefine, "keys", Get<object>(twins, "keys"), "elements", Get<object>(twins, "elements"));
+            }
             H.Opened(SceneNames[scene - 101]);
             H.Until(() => MIManager.instance != null && MIManager.instance.isAllMILoaded);
             H.Run(0.5f);

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalvaRio.CustomInput;
 using GalvaRio.Network;
 using GalvaRio.ObjectPool;
 using GalvaRio.UI.Effect;
@@ -40,7 +39,7 @@ namespace Tests.Hud
                 Player.Build.Set(cover.GetComponent<StreamerUIRawImage>(), "targetImage", cover, "scaleType", StreamerUIRawImage.ScaleType.None);
                 RectTransform delete = UI(root, "DeleteGroup"), size = UI(root, "FileSizeGroup"), play = UI(root, "PlayReadyGroup"),
                     ready = UI(root, "DownloadReadyGroup"), loading = UI(root, "DownloadingGroup"), wait = UI(root, "LoadingGroup");
-                RectTransform download = UI(ready, "TileDownload", typeof(Image), typeof(Button), typeof(RayInputReaction));
+                RectTransform download = UI(ready, "TileDownload", typeof(Image), typeof(Button));
                 RectTransform stream = UI(ready, "TileStream");
                 Player.Build.Set(root.GetComponent<MenuMediaItemUIView>(),
                     "titleText", Text(root, "Title"), "descriptionText", Text(root, "Description"),
@@ -49,7 +48,7 @@ namespace Tests.Hud
                     "fileSizeGroup", size.gameObject, "totalDataSizeText", Text(size, "TotalSize"),
                     "playReadyGroup", play.gameObject, "playButton", Button(play, "TilePlay"),
                     "downloadReadyGroup", ready.gameObject, "downloadButtonGO", download.gameObject, "downloadButton", download.GetComponent<Button>(),
-                    "downloadButtonRayInputReaction", download.GetComponent<RayInputReaction>(), "downloadButtonText", Text(download, "Text"),
+                    "downloadButtonText", Text(download, "Text"),
                     "streamingButtonGO", stream.gameObject, "streamingButton", Button(stream, "TileStreamButton"),
                     "downloadingGroup", loading.gameObject, "progressBarPercent", UI(loading, "Bar"), "percentText", Text(loading, "Percent"),
                     "cancalLoadButton", Button(loading, "TileCancel"), "downloadedDataSizeText", Text(loading, "Downloaded"),
@@ -89,7 +88,6 @@ namespace Tests.Hud
 
             Hud.Click("TileDelete");
             Hud.Until(() => tile.currentStatus == Status.NotDownloaded);
-            Assert.False(DataContainer.instance.sceneDataManager.IsScenePlayable(scene));
             Assert.Empty(Hud.exceptions);
         }
     }

@@ -38,10 +38,13 @@ namespace Tests.Hud
             Assert.Equal(new Vector2(1f, 1f), Hud.Find("ProgressBar").GetComponent<RectTransform>().anchorMax);
             Assert.NotNull(Hud.Find("LoadingAnim"));
             Assert.Null(Hud.Find("ErrorArea"));
-            Hud.Run(0.5f);
-            Assert.Equal("70 MB so far, other tag", TextOf("RollingText"));
-            Hud.Run(0.5f);
-            Assert.Equal("100% of 70 MB loaded", TextOf("RollingText"));
+            Hud.Until(() => TextOf("RollingText") == "70 MB so far, other tag");
+            int frames = 0;
+            for (; TextOf("RollingText") != "100% of 70 MB loaded"; frames++)
+            {
+                EngineLoop.Step();
+            }
+            Assert.InRange(frames, 29, 31);
             Hud.Opened();
             Assert.Empty(Hud.exceptions);
         }
@@ -67,6 +70,29 @@ namespace Tests.Hud
             Control_VideoStallLoading stall = Hud.Find("BottomArea").GetComponentInChildren<Control_VideoStallLoading>();
             Assert.False(stall.transform.GetChild(0).gameObject.activeSelf);
             Assert.Null(Hud.Find("DownloadDialog(Clone)"));
+            Assert.Empty(Hud.exceptions);
+        }
+    
+        [Fact]
+        public void C17_WithoutServerOrDownloadsTheErrorDialogRetriesOrClosesTheApp()
+        {
+            Hud.Start(api: "http://127.0.0.1:9");
+            Hud.Until(() => Hud.Find("Question") != null);
+            Assert.Equal(LocalizeReader.GetString(Keys.Error_Internet_NotAvailable_MissingContent), Hud.Find("Question").GetComponent<TMPro.TextMeshPro>().text);
+            Assert.Equal(LocalizeReader.GetString(Keys.Try_Again), Hud.Find("OK").GetComponentInChildren<TMPro.TextMeshPro>().text);
+            Assert.Equal(LocalizeReader.GetString(Keys.Close_App), Hud.Find("Cancel").GetComponentInChildren<TMPro.TextMeshPro>().text);
+            Assert.Null(Hud.Find("Progress"));
+            Assert.Null(Hud.Find("RollingTextArea"));
+            Assert.Null(Hud.Find("ErrorArea"));
+            Hud.Run(0.5f);
+            Hud.Click("OK");
+            Hud.Until(() => Hud.Find("Question") == null);
+            Hud.Until(() => Hud.Find("Question") != null);
+            Assert.Equal("10Prepare", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Hud.Run(0.5f);
+            Hud.Click("Cancel");
+            Hud.Run(0.1f);
+            Assert.True(EngineLoop.quitRequested);
             Assert.Empty(Hud.exceptions);
         }
     }

@@ -416,17 +416,9 @@ namespace Tests.Library
             Assert.Equal((new Vector3(0f, 0f, 4f), Vector3.up), (ball.targetRigidbody.velocity, ball.targetRigidbody.angularVelocity));
             hand.transform.position = Vector3.zero;
             EngineLoop.RunSeconds(0.5f);
-            Assert.Equal(new Vector3(1f, 2f, 5f), ball.transform.position, new Vector3Tolerance(0.15f));
+            Assert.InRange((ball.transform.position - new Vector3(1f, 2f, 5f)).magnitude, 0f, 0.15f);
             Assert.Equal(new[] { "grab", "release" }, log);
             Assert.Empty(Lib.exceptions);
-        }
-
-        private class Vector3Tolerance : IEqualityComparer<Vector3>
-        {
-            private readonly float tolerance;
-            public Vector3Tolerance(float tolerance) { this.tolerance = tolerance; }
-            public bool Equals(Vector3 a, Vector3 b) => (a - b).magnitude <= tolerance;
-            public int GetHashCode(Vector3 v) => 0;
         }
 
         private static VRControllerInputCombinerBase BuildController(GameObject model, SimpleSwitchAnimationBase onOffAnim = null)

@@ -56,9 +56,10 @@ namespace Tests.Library
         {
             string dir = Lib.Reset();
             Host host = Lib.Host();
-            GameObject prefab, loaded = null, missing = new GameObject();
+            GameObject prefab, loaded = null;
             using (EngineLoop.BuildAsset())
                 prefab = new GameObject("Thing");
+            GameObject missing = prefab, none = prefab;
             Resources.Register("Prefabs/Thing", prefab);
 
             var sync = new ResourceLoader<GameObject>("Prefabs/Thing", g => loaded = g);
@@ -77,7 +78,7 @@ namespace Tests.Library
             string bundle = "bundle" + Guid.NewGuid().ToString("N");
             Directory.CreateDirectory(NetworkConstant.PATH_ASSETBUNDLE);
             File.WriteAllText(Path.Combine(NetworkConstant.PATH_ASSETBUNDLE, bundle), "{\"assets\":[\"Cube\"]}");
-            GameObject cube = null, cubeAsync = null, none = new GameObject();
+            GameObject cube = null, cubeAsync = null;
             new AssetBundleLoader<GameObject>(bundle, "Cube", g => cube = g);
             var bundleAsync = new AssetBundleLoader<GameObject>(host, bundle, "Cube", g => cubeAsync = g);
             new AssetBundleLoader<GameObject>(bundle, "Sphere", g => none = g);

@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using GalvaRio;
 using GalvaRio.Network;
 using Newtonsoft.Json;
 using UnityEngine;

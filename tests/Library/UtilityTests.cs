@@ -114,17 +114,12 @@ namespace Tests.Library
         [Fact] // A28
         public void TextHelpers_ParseColoursNamesAndPaths()
         {
-            Assert.Equal(new Color(1f, 0f, 0f, 0.5f), GalvaRioUtility.ParseHtmlString("#FF000080"), new ColorTolerance());
+            Color parsed = GalvaRioUtility.ParseHtmlString("#FF000080");
+            Assert.Equal((1f, 0f, 0f, 0.502f), (parsed.r, parsed.g, parsed.b, Mathf.Round(parsed.a * 1000f) / 1000f));
             Assert.Equal(new Color(0f, 0f, 0f, 0f), GalvaRioUtility.ParseHtmlString("not a colour"));
             Assert.Equal("clip_(1).mp4", GalvaRioUtility.GetFileNameFromUrl("http://host/media/clip (1).mp4"));
             Assert.Equal("http_host_a_jpg", GalvaRioUtility.GetFileNameFromUrl("http://host/a.jpg", true));
             Assert.Equal("Localization/en-US", GalvaRioUtility.UnityPathCombiner("Localization/", "/en-US"));
-        }
-
-        private class ColorTolerance : IEqualityComparer<Color>
-        {
-            public bool Equals(Color a, Color b) => Mathf.Abs(a.r - b.r) + Mathf.Abs(a.g - b.g) + Mathf.Abs(a.b - b.b) + Mathf.Abs(a.a - b.a) < 0.01f;
-            public int GetHashCode(Color c) => 0;
         }
 
         [Fact] // A28

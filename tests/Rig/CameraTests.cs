@@ -1,13 +1,11 @@
 // Jobs G5–G6: the camera rig for each head device type; desktop, phone, cardboard and editor looking.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using GalvaRio.CustomInput;
 using PanoramaVideoDemo;
 using PanoramaVideoDemo.UserRig.VRCamera;
 using PanoramaVideoDemo.VRSystem;
 using UnityEngine;
-using UnityEngine.Events;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -86,13 +84,16 @@ namespace Tests.Rig
             // VR view off: the phone turns the camera itself, by device pose and screen drag.
             cardboard.OnVRModeChanged(false);
             Rig.Head(30f);
-            EngineLoop.Step();
             Assert.Equal(30f, cardboard.transform.eulerAngles.y, 1);
+            // Calibration: the finger pose takes the device's yaw out, the view faces forward again.
+            cardboard.LookAtCenterForward();
+            EngineLoop.Step();
+            Assert.Equal(0f, Mathf.DeltaAngle(0f, cardboard.transform.eulerAngles.y), 1);
 
+            // A drag of 100 px right pans the view 20° per inch to the left.
             Drag(new Vector2(960f, 540f), new Vector2(10f, 0f), 12);
-            float fingerYaw = Mathf.DeltaAngle(0f, finger.localEulerAngles.y);
-            Assert.Equal(-20f * 100f / Screen.dpi, fingerYaw, 1);
-            Assert.Equal(30f + fingerYaw, Mathf.DeltaAngle(0f, cardboard.transform.eulerAngles.y), 1);
+            Assert.Equal(-20f * 100f / Screen.dpi, Mathf.DeltaAngle(0f, cardboard.transform.eulerAngles.y), 1);
+            Assert.Equal(-30f - 20f * 100f / Screen.dpi, Mathf.DeltaAngle(0f, finger.localEulerAngles.y), 1);
 
             // However far the finger pitches, the view stops 5° short of straight down.
             Drag(new Vector2(960f, 100f), new Vector2(0f, 60f), 14);

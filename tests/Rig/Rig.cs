@@ -54,15 +54,22 @@ namespace Tests.Rig
             }
         }
 
-        /// <summary>A ray target (box collider, RayInputReaction) placed in the running scene, as a loaded prefab; counts its confirms.</summary>
-        public static GalvaRio.CustomInput.RayInputReaction Target(Vector3 position, Vector3 size, List<string> confirms)
+        /// <summary>An object placed in the running scene as a loaded prefab (serialized fields filled).</summary>
+        public static GameObject Spawn(string name, Vector3 position, params Type[] components)
         {
             GameObject prefab;
             using (EngineLoop.BuildAsset())
             {
-                prefab = new GameObject("Target", typeof(BoxCollider), typeof(GalvaRio.CustomInput.RayInputReaction));
+                prefab = new GameObject(name, components);
             }
-            GalvaRio.CustomInput.RayInputReaction target = UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity).GetComponent<GalvaRio.CustomInput.RayInputReaction>();
+            return UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity);
+        }
+
+        /// <summary>A ray target (box collider, RayInputReaction) that notes its confirms.</summary>
+        public static GalvaRio.CustomInput.RayInputReaction Target(Vector3 position, Vector3 size, List<string> confirms)
+        {
+            GalvaRio.CustomInput.RayInputReaction target = Spawn("Target", position, typeof(BoxCollider), typeof(GalvaRio.CustomInput.RayInputReaction))
+                .GetComponent<GalvaRio.CustomInput.RayInputReaction>();
             target.GetComponent<BoxCollider>().size = size;
             target.onConfirmEvent.AddListener(() => confirms.Add("confirm"));
             return target;

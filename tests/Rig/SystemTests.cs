@@ -91,6 +91,8 @@ namespace Tests.Rig
             Assert.False(cursor.gameObject.activeSelf);
             UserRigManager.ShowVisualObjects(true);
             Assert.True(cursor.gameObject.activeSelf);
+            UserRigManager.SetInputPause(true);
+            Assert.True(cursor.GetComponentInParent<GalvaRio.CustomInput.RayInputDevice>().isPause);
             Rig.NoExceptions();
         }
 

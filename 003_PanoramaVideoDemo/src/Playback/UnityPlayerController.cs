@@ -68,6 +68,12 @@ namespace PanoramaVideoDemo.Playback
         {
             get
             {
+                // Before the player is prepared, frame is -1 and frameRate 0: no time yet.
+                if (!player.isPrepared)
+                {
+                    return 0;
+                }
+
                 // Example: frame 300 at 30 fps gives 10000 ms.
                 return (int)(player.frame / player.frameRate * 1000f);
             }

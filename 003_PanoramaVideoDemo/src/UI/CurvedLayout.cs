@@ -223,7 +223,7 @@ namespace PanoramaVideoDemo.UI
 
                 //plane center
                 Vector3 planeCenter = 
-                    rectTransform.TransformPoint(rectTransform.localPosition.SetOneValue(CoordinateAxis.Y, t.localPosition.y));
+                    rectTransform.TransformPoint(Vector3.zero.SetOneValue(CoordinateAxis.Y, t.localPosition.y));
 
                 //sphere center
                 Vector3 sphereCenter =

@@ -151,7 +151,7 @@ namespace UnityEngine.Networking
             {
                 if (decoded == null)
                 {
-                    decoded = new Texture2D(2, 2);
+                    decoded = new Texture2D(2, 2, TextureFormat.RGBA32, false);
                     if (!decoded.LoadImage(buffer.ToArray()))
                         decoded.MakeQuestionMark();
                     if (!readable) decoded.Apply(false, true);

@@ -29,6 +29,11 @@ namespace PanoramaVideoDemo.MediaInteractive.BasicElement
 			focusIndicator.SetActive(false);
 		}
 
+		// A field disabled or destroyed while bound (e.g. its scene closes) releases the rig input too.
+		void OnDisable() {
+			if (focusIndicator.activeSelf) OnRayUnbind();
+		}
+
 		void OnTextChanged(string arg0) {
 			textChanged?.Invoke();
 		}

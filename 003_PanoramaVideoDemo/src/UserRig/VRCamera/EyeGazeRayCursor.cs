@@ -137,14 +137,14 @@ namespace PanoramaVideoDemo.UserRig.VRCamera
 
         public override void StartGazeClickDelay(int customDelayTimeMS)
         {
+            // Delays under 500 ms fall back to the default dwell time.
+            if (customDelayTimeMS < 500)
+            {
+                customDelayTimeMS = defaultGazeTimeMS;
+            }
+
             if (gazeClickCDAnimator != null && gazeClickCDAnimator.isActiveAndEnabled)
             {
-                // Delays under 500 ms fall back to the default dwell time.
-                if (customDelayTimeMS < 500)
-                {
-                    customDelayTimeMS = defaultGazeTimeMS;
-                }
-
                 if (customDelayTimeMS != defaultGazeTimeMS)
                 {
                     // Scales animator speed to fit the requested time: with a 2000 ms default,
