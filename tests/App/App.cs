@@ -126,6 +126,28 @@ namespace Tests.App
 
         public static string DataFile(params string[] parts) => Path.Combine(data, Path.Combine(parts));
 
+        /// <summary>A downloaded media file of the hub, e.g. "1_res4k_video_mono.mp4".</summary>
+        public static string Content(string file) => DataFile("Projects", "127", "Contents", file);
+
+        public static JObject SceneJson(JObject root, int id) => (JObject)root["scenes"].First(s => (int)s["sceneId"] == id);
+
+        public static JObject MediaJson(JObject root, int id) => (JObject)root["media"].First(m => (int)m["mediaId"] == id);
+
+        /// <summary>Adds a 2D media entry with only a raw url, served from media/file.</summary>
+        public static void AddMedia(JObject root, int id, string mime, string file, long size) => ((JArray)root["media"]).Add(new JObject
+        {
+            ["mediaId"] = id, ["name"] = Path.GetFileNameWithoutExtension(file), ["mime"] = mime, ["vrType"] = "2D",
+            ["urls"] = new JObject { ["raw"] = "{base}/media/" + file }, ["filesizes"] = new JObject { ["raw"] = size },
+        });
+
+        /// <summary>Scene 101 without its links to 102 (scene link hotspot, forward control): the start downloads 101 alone.</summary>
+        public static void Unlink101(JObject root)
+        {
+            JObject scene = SceneJson(root, 101);
+            scene["hotspots"] = new JArray(scene["hotspots"].Where(h => (string)h["type"] != "mediaLink"));
+            scene["controls"] = new JArray(scene["controls"].Where(c => (string)c["type"] != "forward"));
+        }
+
         public static SceneDataManagerBase Scenes => DataContainer.instance.sceneDataManager;
     }
 }

@@ -1,6 +1,5 @@
 // Jobs D1-D13: media scenes and navigation, each from the program's start (D13: the scene test path without AppManager).
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -20,10 +19,6 @@ namespace Tests.App
 {
     public class SceneTests
     {
-        private static JObject Scene(JObject root, int id) => (JObject)root["scenes"].First(s => (int)s["sceneId"] == id);
-
-        private static JObject Media(JObject root, int id) => (JObject)root["media"].First(m => (int)m["mediaId"] == id);
-
         private static VideoPlayer Video => Player.Program.Active<VideoPlayer>().Single();
 
         private static Texture MediaTexture => UnityEngine.Object.FindObjectOfType<MediaMeshController>().GetMainRenderer().material.mainTexture;
@@ -43,7 +38,7 @@ namespace Tests.App
             App.Click("mediaLink");
             App.Opened("31VideoStereoScene");
             Assert.Equal(102, DataContainer.instance.selectedSceneId);
-            Assert.Equal(yaw - 90f + 360f, UnityEngine.Object.FindObjectOfType<UserRigManager>().transform.eulerAngles.y, 3);
+            Assert.Equal((yaw + 270f) % 360f, UnityEngine.Object.FindObjectOfType<UserRigManager>().transform.eulerAngles.y, 3);
 
             NavigationManager.StartLoadScene(999);
             EngineLoop.RunFrames(5);
@@ -54,7 +49,7 @@ namespace Tests.App
         [Fact]
         public void D1_Navigation_ViewParam3DTBSendsAMonoVideoToTheStereoScene()
         {
-            App.Start(root => Scene(root, 101)["meta"]["NewViewParam"] = "3DTB");
+            App.Start(root => App.SceneJson(root, 101)["meta"]["NewViewParam"] = "3DTB");
             App.Opened("31VideoStereoScene");
             Assert.Equal(101, DataContainer.instance.selectedSceneId);
         }
@@ -99,7 +94,7 @@ namespace Tests.App
         [InlineData(true, 0)]
         public void D3_Commands_ResetHiddenScenesClearsWatchCountsAtSceneStart(bool reset, int count)
         {
-            App.Start(root => Scene(root, 101)["meta"]["resetHiddenScenes"] = reset ? "true" : "false");
+            App.Start(root => App.SceneJson(root, 101)["meta"]["resetHiddenScenes"] = reset ? "true" : "false");
             App.Opened();
             Assert.Equal(count, App.Scenes.GetSceneData(101).watchCount);
         }
@@ -166,11 +161,11 @@ namespace Tests.App
         {
             App.Start(root =>
             {
-                Scene(root, 101)["hotspots"][0]["attributes"]["startTime"] = 1.2;
-                Scene(root, 102)["meta"]["endAction"] = "102";
+                App.SceneJson(root, 101)["hotspots"][0]["attributes"]["startTime"] = 1.2;
+                App.SceneJson(root, 102)["meta"]["endAction"] = "102";
             });
             App.Opened();
-            Assert.Equal(App.DataFile("Projects", "127", "Contents", "1_res4k_video_mono.mp4"), Video.url);
+            Assert.Equal(App.Content("1_res4k_video_mono.mp4"), Video.url);
             App.Click("mediaLink");
             App.Opened("31VideoStereoScene");
             Assert.True(Video.time >= 1.1, "started at " + Video.time);
@@ -187,7 +182,7 @@ namespace Tests.App
             App.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=522 ")));
             string report = App.Requests("POST /api/device/report").First(r => r.Contains("errorCode=522 "));
             Assert.Contains("userMsg=This video cannot be played.", report);
-            Assert.Matches("error=VideoPlayer cannot play url", report);
+            Assert.Contains("error=VideoPlayer cannot play url", report);
             App.Until(() => App.Shown("This video cannot be played."));
         }
 
@@ -200,7 +195,7 @@ namespace Tests.App
             App.Start(root =>
             {
                 root["settings"]["startScene"] = 103;
-                Media(root, 3)["vrType"] = vrType;
+                App.MediaJson(root, 3)["vrType"] = vrType;
             });
             App.Scene(scene);
             if (!stereoSetter)
@@ -210,12 +205,12 @@ namespace Tests.App
             App.Opened(scene);
             App.Until(() => MediaTexture != null && MediaTexture.name != "DefaultBackground");
             Assert.Equal(64, MediaTexture.width);
-            Assert.False(App.Logged("errorId=510") || App.logs.Any(l => l.StartsWith("Exception")));
+            Assert.DoesNotContain(App.logs, l => l.Contains("SceneErrorReceived") || l.StartsWith("Exception"));
         }
 
         [Theory]
-        [InlineData(false, "Error_Image_NotPlayable")]
-        [InlineData(true, "image size too big")]
+        [InlineData(false, "reason=DataLoader_Texture")]
+        [InlineData(true, "reason=image size too big")]
         public void D7_ImageScene_UndecodableOrTooBigImageShowsTheDefaultBackground(bool tooBig, string reason)
         {
             App.Start(root => root["settings"]["startScene"] = 103, folder: f =>
@@ -256,7 +251,8 @@ namespace Tests.App
             Assert.Equal("DefaultBackground", MediaTexture.name);
             App.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=510 ")));
             string report = App.Requests("POST /api/device/report").First(r => r.Contains("errorCode=510 "));
-            Assert.True(report.Contains(reason == "Error_Image_NotPlayable" ? "userMsg=This image cannot be shown." : "reason=" + reason), report);
+            Assert.Contains("userMsg=This image cannot be shown.", report);
+            Assert.Contains(reason, report);
         }
 
         [Fact]
@@ -264,18 +260,14 @@ namespace Tests.App
         {
             App.Start(root =>
             {
-                ((JArray)root["media"]).Add(new JObject
-                {
-                    ["mediaId"] = 8, ["name"] = "scene", ["mime"] = "application/bundle", ["vrType"] = "2D",
-                    ["urls"] = new JObject { ["raw"] = "{base}/media/scene.bundle" }, ["filesizes"] = new JObject { ["raw"] = 20 },
-                });
-                JObject s104 = (JObject)Scene(root, 103).DeepClone();
+                App.AddMedia(root, 8, "application/bundle", "scene.bundle", 20);
+                JObject s104 = (JObject)App.SceneJson(root, 103).DeepClone();
                 s104["sceneId"] = 104;
                 s104["contentMedia"] = 8;
                 s104["hotspots"] = new JArray();
                 s104["meta"] = new JObject { ["endAction"] = "0", ["MainObjName"] = "Cube", ["InstantiatePosition"] = "1,2,3" };
                 ((JArray)root["scenes"]).Add(s104);
-                Scene(root, 101)["controls"][2]["attr"]["targetMediaId"] = 104;
+                App.SceneJson(root, 101)["controls"][2]["attr"]["targetMediaId"] = 104;
             }, folder: f => File.WriteAllText(Path.Combine(f, "media", "scene.bundle"), "{\"assets\":[\"Cube\"]}"));
             App.Opened();
             App.Command("forward");
@@ -294,7 +286,7 @@ namespace Tests.App
         [InlineData("CUBE32", "MediaCube", "viewAngle=(0.00, 0.00)")]
         public void D9_MediaMesh_ViewTypeChoosesTheMeshAndItsSpan(string vrType, string mesh, string span)
         {
-            App.Start(root => Media(root, 1)["vrType"] = vrType);
+            App.Start(root => App.MediaJson(root, 1)["vrType"] = vrType);
             App.Opened();
             Assert.NotNull(App.Find(mesh));
             App.Until(() => App.Logged("SetMediaMeshParameter(): textureSize=(64.00, 32.00) " + span));
@@ -349,12 +341,8 @@ namespace Tests.App
         {
             App.Start(root =>
             {
-                ((JArray)root["media"]).Add(new JObject
-                {
-                    ["mediaId"] = 9, ["name"] = "spatial", ["mime"] = "audio/tbe", ["vrType"] = "2D",
-                    ["urls"] = new JObject { ["raw"] = "{base}/media/spatial.tbe" }, ["filesizes"] = new JObject { ["raw"] = 8 },
-                });
-                Scene(root, 101)["spatialAudioMedia"] = 9;
+                App.AddMedia(root, 9, "audio/tbe", "spatial.tbe", 8);
+                App.SceneJson(root, 101)["spatialAudioMedia"] = 9;
             }, folder: f => File.WriteAllText(Path.Combine(f, "media", "spatial.tbe"), "TBE-DATA"));
             App.Opened();
             SpatDecoderFile decoder = App.Find("FBSpatialAudioGroup").GetComponent<SpatDecoderFile>();
@@ -408,10 +396,7 @@ namespace Tests.App
             };
             data.sourceDataCollection = new TestSceneDataAsset.SourceData[0];
             data.autoPlay = true;
-            using (EngineLoop.BuildAsset())
-            {
-                Player.Prefabs.BuildAll(App.server.BaseUrl);
-            }
+            Player.Prefabs.BuildAll(App.server.BaseUrl);
             SceneManager.RegisterScene("VideoTest", () =>
             {
                 Player.Build.Set(Player.Build.Go("UserRig", null, typeof(UserRigManager)).GetComponent<UserRigManager>(), "cameraDefineAsset", Player.Prefabs.cameraDefine);

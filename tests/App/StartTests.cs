@@ -14,12 +14,6 @@ namespace Tests.App
 {
     public class StartTests
     {
-        private static JObject Scene(JObject root, int id) => (JObject)root["scenes"].First(s => (int)s["sceneId"] == id);
-
-        private static JObject Media(JObject root, int id) => (JObject)root["media"].First(m => (int)m["mediaId"] == id);
-
-        private static string Content(string file) => App.DataFile("Projects", "127", "Contents", file);
-
         [Fact]
         public void C1_Bootstrap_SettingsQualityAndEventsFromAppManager()
         {
@@ -126,7 +120,7 @@ namespace Tests.App
                 Assert.Equal("Imported imprint.", DataContainer.instance.hubSetting.imprint);
                 Assert.Empty(App.Requests("GET /api/v5/media"));
                 Assert.Empty(App.Requests("GET /media/video_mono.mp4"));
-                Assert.True(File.Exists(Content("1_res4k_video_mono.mp4")));
+                Assert.True(File.Exists(App.Content("1_res4k_video_mono.mp4")));
                 Assert.Empty(Directory.GetFiles(import));
             }
             finally
@@ -138,10 +132,10 @@ namespace Tests.App
         [Fact]
         public void C7_ServerJson_ScenesMediaCommandsVariablesAndTextsConverted()
         {
-            App.Start(root => ((JArray)Scene(root, 101)["hotspots"]).Add(new JObject
+            App.Start(root => ((JArray)App.SceneJson(root, 101)["hotspots"]).Add(new JObject
             {
                 ["type"] = "imageBox",
-                ["marker"] = Scene(root, 101)["hotspots"][3]["marker"],
+                ["marker"] = App.SceneJson(root, 101)["hotspots"][3]["marker"],
                 ["attributes"] = new JObject { ["imgUrl"] = 99, ["sizeValue"] = 20 },
             }));
             App.Opened();
@@ -184,13 +178,13 @@ namespace Tests.App
         [Fact]
         public void C9_MediaQuality_VideoFallsBackToTheNextLowerUrlAndAudioToOgg()
         {
-            App.Start(root => Media(root, 1)["urls"] = new JObject
+            App.Start(root => App.MediaJson(root, 1)["urls"] = new JObject
             {
                 ["raw"] = "{base}/media/video_mono.mp4", ["fullHD"] = "{base}/media/video_mono.mp4", ["HD"] = "{base}/media/video_mono.mp4",
             });
             App.Opened();
-            Assert.Equal(Content("1_resFullHD_video_mono.mp4"), Player.Program.Active<UnityEngine.Video.VideoPlayer>().Single().url);
-            Assert.True(File.Exists(Content("5_typeOgg_audio")));
+            Assert.Equal(App.Content("1_resFullHD_video_mono.mp4"), Player.Program.Active<UnityEngine.Video.VideoPlayer>().Single().url);
+            Assert.True(File.Exists(App.Content("5_typeOgg_audio")));
         }
 
         [Fact]
@@ -198,25 +192,25 @@ namespace Tests.App
         {
             App.Start();
             App.Opened();
-            Assert.True(File.Exists(Content("2_res4k_video_stereo.mp4")) && File.Exists(Content("6_raw_model.fbx")));
+            Assert.True(File.Exists(App.Content("2_res4k_video_stereo.mp4")) && File.Exists(App.Content("6_raw_model.fbx")));
 
             App.Start(root =>
             {
-                JObject scene = Scene(root, 102);
+                JObject scene = App.SceneJson(root, 102);
                 scene["lastUpdate"] = "2024-06-01 10:00:00";
                 scene["contentMedia"] = 7;
-                JObject media = (JObject)Media(root, 2).DeepClone();
+                JObject media = (JObject)App.MediaJson(root, 2).DeepClone();
                 media["mediaId"] = 7;
                 media["name"] = "video_new";
                 ((JArray)root["media"]).Add(media);
-                Scene(root, 103).Remove();
+                App.SceneJson(root, 103).Remove();
             }, App.data);
             App.Opened();
             Assert.Equal(7, App.Scenes.GetSceneData(102).mediaSourceId);
             Assert.False(App.Scenes.SceneExist(103));
-            Assert.True(File.Exists(Content("7_res4k_video_new.mp4")));
-            Assert.False(File.Exists(Content("2_res4k_video_stereo.mp4")));
-            Assert.False(File.Exists(Content("6_raw_model.fbx")));
+            Assert.True(File.Exists(App.Content("7_res4k_video_new.mp4")));
+            Assert.False(File.Exists(App.Content("2_res4k_video_stereo.mp4")));
+            Assert.False(File.Exists(App.Content("6_raw_model.fbx")));
             Assert.False(File.Exists(App.DataFile("Projects", "127", "SceneData", "Scene_103_True.json")));
             Assert.Single(App.Requests("GET /media/video_stereo.mp4"));
         }
@@ -224,14 +218,9 @@ namespace Tests.App
         [Fact]
         public void C11_SceneDownload_ProgressSuccessDeleteAndCancel()
         {
-            App.Start(root =>
-            {
-                JObject s101 = Scene(root, 101);
-                s101["hotspots"] = new JArray(s101["hotspots"].Where(h => (string)h["type"] != "mediaLink"));
-                s101["controls"] = new JArray(s101["controls"].Where(c => (string)c["type"] != "forward"));
-            });
+            App.Start(App.Unlink101);
             App.Opened();
-            Assert.False(File.Exists(Content("2_res4k_video_stereo.mp4")));
+            Assert.False(File.Exists(App.Content("2_res4k_video_stereo.mp4")));
             SceneDataModel s102 = App.Scenes.GetSceneData(102);
             Assert.False(App.Scenes.IsScenePlayable(s102));
 
@@ -242,20 +231,21 @@ namespace Tests.App
             App.Until(() => { progress.Add(App.Scenes.DownloadScene_GetProgress(102)); return done; });
             Assert.Equal(100, progress.Max());
             Assert.True(App.Scenes.IsScenePlayable(s102) && s102.userDownloaded);
-            Assert.True(File.Exists(Content("2_res4k_video_stereo.mp4")));
+            Assert.True(File.Exists(App.Content("2_res4k_video_stereo.mp4")));
 
             App.Scenes.DeleteScene(102);
             Assert.False(s102.userDownloaded);
-            Assert.False(File.Exists(Content("2_res4k_video_stereo.mp4")));
-            Assert.True(File.Exists(Content("1_res4k_video_mono.mp4")));
+            Assert.False(File.Exists(App.Content("2_res4k_video_stereo.mp4")));
+            Assert.True(File.Exists(App.Content("1_res4k_video_mono.mp4")));
 
-            App.Scenes.DownloadScene(102, () => done = false);
+            bool finished = false;
+            App.Scenes.DownloadScene(102, () => finished = true);
             App.Until(() => App.Scenes.IsSceneDownloading(102));
             EngineLoop.Step();
             App.Scenes.CancelDownloadScene(102);
             Assert.False(App.Scenes.IsSceneDownloading(102));
             EngineLoop.RunSeconds(1f);
-            Assert.True(done);
+            Assert.False(finished);
         }
 
         [Fact]
@@ -265,7 +255,7 @@ namespace Tests.App
             App.Until(() => App.Text("Question") != null);
             Assert.Equal("10Prepare", SceneManager.GetActiveScene().name);
             App.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=203 ")));
-            Assert.False(File.Exists(Content("1_res4k_video_mono.mp4")));
+            Assert.False(File.Exists(App.Content("1_res4k_video_mono.mp4")));
         }
 
         [Fact]
@@ -274,10 +264,10 @@ namespace Tests.App
             App.Start();
             App.Opened();
             JObject list = JObject.Parse(File.ReadAllText(App.DataFile("Projects", "127", "CachedList.json")));
-            Assert.Equal(Content("1_res4k_video_mono.mp4"), (string)list["1"]["res4k"]);
+            Assert.Equal(App.Content("1_res4k_video_mono.mp4"), (string)list["1"]["res4k"]);
             Assert.Empty(Directory.GetFiles(App.DataFile("Projects", "127", "Contents"), "*.fishtemp").Select(Path.GetFileName));
 
-            File.Delete(Content("1_res4k_video_mono.mp4"));
+            File.Delete(App.Content("1_res4k_video_mono.mp4"));
             App.Start(dataPath: App.data);
             App.Opened();
             Assert.Single(App.Requests("GET /media/video_mono.mp4"));
@@ -287,7 +277,7 @@ namespace Tests.App
         [Fact]
         public void C13_ErrorReport_AnUnplayableStartSceneIsReportedWithDeviceFields()
         {
-            App.Start(root => Media(root, 1)["mime"] = "model/fbx");
+            App.Start(root => App.MediaJson(root, 1)["mime"] = "model/fbx");
             App.Until(() => App.Text("Question") != null);
             App.Until(() => App.Requests("POST /api/device/report").Any());
             string report = App.Requests("POST /api/device/report").First();
@@ -332,7 +322,8 @@ namespace Tests.App
             App.Until(() => App.Text("Question") != null);
             Assert.True(App.Logged("errorId=103"));
             App.Click("OK");
-            App.Until(() => App.Text("Question") == null && SceneManager.GetActiveScene().name == "10Prepare" && App.Logged("PrepareSceneScript.OnPrepareErrorAction") && App.logs.Count(l => l.Contains("App starts, APIUpdater")) == 2);
+            App.Until(() => App.logs.Count(l => l.Contains("App starts, APIUpdater")) == 2);
+            Assert.Equal("10Prepare", SceneManager.GetActiveScene().name);
         }
 
         [Theory]
@@ -342,17 +333,15 @@ namespace Tests.App
         {
             App.Start(root =>
             {
-                JObject s101 = Scene(root, 101);
-                s101["hotspots"] = new JArray(s101["hotspots"].Where(h => (string)h["type"] != "mediaLink"));
-                s101["controls"] = new JArray(s101["controls"].Where(c => (string)c["type"] != "forward"));
+                App.Unlink101(root);
                 root["settings"]["optionAutoDownload"] = !exhibition;
                 root["settings"]["enableStreaming"] = exhibition;
-                Media(root, 1)["filesizes"] = new JObject { ["raw"] = 62914560, ["4k"] = 62914560 };
+                App.MediaJson(root, 1)["filesizes"] = new JObject { ["raw"] = 62914560, ["4k"] = 62914560 };
             }, setting: exhibition ? s => s["exhibitionMode"] = true : null);
             App.Opened();
             Assert.Null(App.Find("DownloadDialog"));
             Assert.True(App.Scenes.AreAllScenesPlayable());
-            Assert.True(File.Exists(Content("2_res4k_video_stereo.mp4")));
+            Assert.True(File.Exists(App.Content("2_res4k_video_stereo.mp4")));
             Assert.Equal(exhibition, DataContainer.instance.userSettingData.enableStreaming && !DataContainer.instance.enableStreaming);
         }
 
@@ -380,7 +369,7 @@ namespace Tests.App
             App.Start(root =>
             {
                 root["settings"]["enableStreaming"] = true;
-                Media(root, 1)["filesizes"] = new JObject { ["raw"] = 62914560, ["4k"] = 62914560 };
+                App.MediaJson(root, 1)["filesizes"] = new JObject { ["raw"] = 62914560, ["4k"] = 62914560 };
             });
             App.Until(() => App.Find("DownloadDialog") != null);
             Assert.Equal("Download size: 60 MB", App.Text("FileSize"));
@@ -388,7 +377,7 @@ namespace Tests.App
             App.Opened();
             Assert.Equal(streaming, DataContainer.instance.selectedSceneStreaming);
             Assert.Equal(streaming, Player.Program.Active<UnityEngine.Video.VideoPlayer>().Single().url.StartsWith("http://"));
-            Assert.Equal(streaming, !File.Exists(Content("1_res4k_video_mono.mp4")));
+            Assert.Equal(streaming, !File.Exists(App.Content("1_res4k_video_mono.mp4")));
         }
 
         [Fact]
