@@ -312,7 +312,7 @@ namespace Player
         #region Canvas hotspots
         /// <summary>
         /// The list with the canvas twins where a hotspot has one (text, image, audio mark, scene
-        /// link), as a MIManager prefab may map them instead of the mesh ones.
+        /// link, quiz), as a MIManager prefab may map them instead of the mesh ones.
         /// </summary>
         public static MIDefineObject BuildCanvasHotspotDefine()
         {
@@ -327,6 +327,7 @@ namespace Player
                 Hotspot_AudioMarkUI audio = UIHotspot<Hotspot_AudioMarkUI>();
                 Build.Set(audio, "audioPointPrefab", audioPoint);
                 elements[keys.IndexOf("audio")] = audio;
+                elements[keys.IndexOf("quiz")] = QuizUI();
                 return define;
             }
         }
@@ -401,6 +402,32 @@ namespace Player
             Build.Set(box, "imageStreamer", streamer);
             Hotspot_ImageBoxUI hotspot = UIHotspot<Hotspot_ImageBoxUI>();
             Build.Set(hotspot, "imageBoxUIPrefab", box, "audioPointPrefab", audioPoint);
+            return hotspot;
+        }
+
+        private static Hotspot_QuizBoxUI QuizUI()
+        {
+            QuizBoxUIView box = BoxUI<QuizBoxUIView>("QuizBoxUIView");
+            RectTransform question = Prefabs.UIChild(box.transform, "Question", typeof(Image));
+            RectTransform grid = Prefabs.UIChild(box.transform, "Answers", typeof(GridLayoutGroup), typeof(CanvasGroup));
+            List<QuizBoxUIAnswer> answers = new List<QuizBoxUIAnswer>();
+            for (int i = 0; i < 4; i++)
+            {
+                Button button = UIText<Button>(grid, "Answer" + (i + 1), string.Empty);
+                QuizBoxUIAnswer answer = Build.Add<QuizBoxUIAnswer>(button.gameObject);
+                Build.Set(answer, "answerButton", button, "answerButtonCollider", Build.Add<BoxCollider>(button.gameObject),
+                    "answerText", button.GetComponentInChildren<Text>(), "answerImage", button.GetComponent<Image>());
+                answers.Add(answer);
+            }
+            Build.Set(box,
+                "questionText", Prefabs.UIChild(question, "Text", typeof(Text)).GetComponent<Text>(),
+                "questionTextBackground", question.GetComponent<Image>(),
+                "questionContainer", question,
+                "answerGridLayoutGroup", grid.GetComponent<GridLayoutGroup>(),
+                "answerScripts", answers,
+                "answerCanvasGroup", grid.GetComponent<CanvasGroup>());
+            Hotspot_QuizBoxUI hotspot = UIHotspot<Hotspot_QuizBoxUI>();
+            Build.Set(hotspot, "quizBoxUIPrefab", box, "audioPointPrefab", audioPoint);
             return hotspot;
         }
 

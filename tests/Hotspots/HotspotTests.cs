@@ -187,7 +187,19 @@ namespace Tests.Hotspots
         [Fact]
         public void E11_WebLinkOpensTheUrlOrCancels()
         {
-            Start();
+            Start(101, root =>
+            {
+                root["scenes"][1]["meta"]["endAction"] = "0";
+                JObject link = (JObject)Hotspot(root, 101, 5).DeepClone(), other = (JObject)link.DeepClone(), bare = (JObject)link.DeepClone();
+                bare["marker"]["hideCloseBtn"] = true;
+                other["marker"]["label"] = "Other";
+                other["marker"]["posLon"] = 120;
+                other["attributes"]["url"] = "{base}/media/icon.png";
+                link["marker"]["posLon"] = -120;
+                ((JArray)root["scenes"][1]["hotspots"]).Add(bare);
+                ((JArray)root["scenes"][2]["hotspots"]).Add(link);
+                ((JArray)root["scenes"][2]["hotspots"]).Add(other);
+            });
             HotspotElementBase web = Spot("externalLink");
             Look(web);
             Assert.Equal(new[] { "Open link", "Cancel" }, web.GetComponentsInChildren<LabelTextMesh>()
@@ -203,16 +215,42 @@ namespace Tests.Hotspots
             H.Run(0.5f);
             Assert.False(web.contentActivated);
             Assert.Single(Application.openedURLs);
+
+            // The pooled panel serves a link without close button, then two links at once: each
+            // opens its own URL.
+            Go("31VideoStereoScene");
+            Go("20ImageScene");
+            Look(Spot("externalLink", "Website"));
+            LookAway();
+            Click("WebLinkButton");
+            Assert.Equal(Enumerable.Repeat(Player.Boot.apiUrl + "/media/image_360.jpg", 2), Application.openedURLs);
             Assert.Empty(H.exceptions);
         }
 
-        private static void Start102(System.Action<JObject> edit = null)
+        private static void Start102(System.Action<JObject> edit = null, bool canvas = false)
         {
             Start(102, root =>
             {
                 root["scenes"][1]["meta"]["endAction"] = "0";
                 edit?.Invoke(root);
-            });
+            }, canvas);
+        }
+
+        /// <summary>Takes the open scene's link to the next scene; its elements come from the pool.</summary>
+        private static void Go(string scene)
+        {
+            Click("mediaLink");
+            H.Opened(scene);
+            H.Until(() => MIManager.instance != null && MIManager.instance.isAllMILoaded);
+        }
+
+        /// <summary>Round the tour back to scene 102: its elements and their pooled views are reused.</summary>
+        private static void Round()
+        {
+            foreach (string scene in new[] { "20ImageScene", "30VideoScene", "31VideoStereoScene" })
+            {
+                Go(scene);
+            }
         }
 
         private static Color Background(string answer) => Get<Color>(H.Find(answer).GetComponentInChildren<RendererController>(), "textureColor");
@@ -222,7 +260,14 @@ namespace Tests.Hotspots
         [Fact]
         public void E9_VideoBoxPlaysWithItsControlBarAndClosesAfterPlay()
         {
-            Start102(root => Hotspot(root, 102, 1)["attributes"]["closeAfterPlay"] = true);
+            Start102(root =>
+            {
+                Hotspot(root, 102, 1)["attributes"]["closeAfterPlay"] = true;
+                JObject clip = (JObject)Hotspot(root, 102, 1).DeepClone();
+                clip["attributes"]["showControls"] = false;
+                clip["marker"]["hideCloseBtn"] = true;
+                ((JArray)root["scenes"][2]["hotspots"]).Add(clip);
+            });
             HotspotElementBase video = Spot("videoBox");
             RenderHeads.Media.AVProVideo.MediaPlayer player = video.GetComponentInChildren<RenderHeads.Media.AVProVideo.MediaPlayer>(true);
             Assert.EndsWith("video_mono.mp4", player.m_VideoPath);
@@ -240,6 +285,16 @@ namespace Tests.Hotspots
             Assert.True(player.Control.IsPlaying());
             H.Until(() => !video.contentActivated);
             Assert.Equal(2000f, player.Control.GetCurrentTimeMs(), 0);
+
+            // The pooled box serves a clip without controls and close button in the image scene;
+            // back at the start each box still has its own close button.
+            Go("20ImageScene");
+            Go("30VideoScene");
+            HotspotElementBase welcome = Spot("textBox", "Welcome back");
+            Look(welcome);
+            LookAway();
+            Click("CloseButton");
+            Assert.False(welcome.contentActivated);
             Assert.Empty(H.exceptions);
         }
 
@@ -247,6 +302,7 @@ namespace Tests.Hotspots
         public void E12_QuizStylesAChoiceWrongThenRightAndCloses()
         {
             Start102();
+            Round();
             HotspotElementBase quiz = Spot("quiz");
             Look(quiz);
             LookAway();
@@ -254,6 +310,7 @@ namespace Tests.Hotspots
                 .Select(a => a.GetComponentInChildren<TextMeshPro>().text));
             Color idle = Background("Answer1");
             Click("Answer1", 0.2f);
+            Assert.Single(Get<System.Collections.Generic.List<int>>(quiz, "choseAnswer"));
             Assert.NotEqual(idle, Background("Answer1"));
             Assert.False(Clickable("Answer1"));
             H.Run(1f);
@@ -291,6 +348,25 @@ namespace Tests.Hotspots
             H.Run(3f);
             Assert.True(quiz.contentActivated);
             Assert.True(Get<InteractiveMeshButton>(quiz, "closeButton").GetComponent<BoxCollider>().enabled);
+            Assert.Empty(H.exceptions);
+        }
+
+        [Fact]
+        public void E12_CanvasQuizReusedOnALaterVisitAnswersOnce()
+        {
+            Start102(canvas: true);
+            Round();
+            HotspotElementBase quiz = Spot("quiz");
+            Assert.IsType<Hotspot_QuizBoxUI>(quiz);
+            Look(quiz);
+            LookAway();
+            var view = quiz.GetComponentInChildren<PanoramaVideoDemo.MediaInteractive.Hotspot.Quiz.QuizBoxUIView>();
+            Assert.Single(Get<System.Delegate>(view, "OnUserAnsweredEvent").GetInvocationList());
+            int answered = 0;
+            view.OnUserAnsweredEvent += (index, right) => answered++;
+            Click("Answer1", 1.2f);
+            Assert.Equal(1, answered);
+            Assert.Equal(new Color(0xEE / 255f, 0x88 / 255f, 0x88 / 255f), H.Find("Answer1").GetComponent<UnityEngine.UI.Image>().color);
             Assert.Empty(H.exceptions);
         }
 
