@@ -165,13 +165,13 @@ namespace Player
             List<QuizBoxAnswerMesh> answers = new List<QuizBoxAnswerMesh>();
             for (int i = 0; i < 4; i++)
             {
-                RayInputReaction reaction = Prefabs.RayButton(view.transform, "Answer" + (i + 1), Vector3.zero, new Vector2(3f, 1.7f), out RendererController background);
+                RayInputReaction reaction = Prefabs.RayButton(view.transform, "Answer" + (i + 1), Vector3.zero, new Vector2(3f, 1.7f), out RendererController background, out TextMeshPro text);
                 QuizBoxAnswerMesh answer = Build.Add<QuizBoxAnswerMesh>(reaction.gameObject);
                 Build.Set(answer,
                     "answerBackgroundMesh", background.GetComponent<RoundCornerQuad>(),
                     "answerInputCollider", reaction.GetComponent<BoxCollider>(),
                     "answerInputReaction", reaction,
-                    "answerText", Prefabs.Label(reaction.transform, "Text", new Vector3(0f, 0f, -0.01f)),
+                    "answerText", text,
                     "answerBackground", background);
                 answers.Add(answer);
             }
@@ -255,8 +255,7 @@ namespace Player
             RendererController barBottom = Prefabs.Quad(downloading.transform, "ProgressBottom", new Vector2(2.4f, 0.08f), -0.01f);
             RendererController barTop = Prefabs.Quad(downloading.transform, "ProgressTop", new Vector2(0f, 0.08f), -0.02f);
             TextMeshPro percent = Prefabs.Label(downloading.transform, "Percent", new Vector3(0f, 0.2f, -0.01f));
-            RayInputReaction cancel = Prefabs.RayButton(downloading.transform, "CancelDownload", new Vector3(0f, -0.4f, -0.01f), new Vector2(1f, 0.3f), out RendererController cancelBackground);
-            TextMeshPro cancelText = Prefabs.Label(cancel.transform, "Text", new Vector3(0f, 0f, -0.01f));
+            RayInputReaction cancel = Prefabs.RayButton(downloading.transform, "CancelDownload", new Vector3(0f, -0.4f, -0.01f), new Vector2(1f, 0.3f), out RendererController cancelBackground, out TextMeshPro cancelText);
             GameObject delete = Build.Go("DeleteGroup", root.transform);
             InteractiveMeshButton deleteButton = Prefabs.MeshButton();
             deleteButton.name = "Delete";
@@ -265,10 +264,8 @@ namespace Player
             GameObject size = Build.Go("SizeGroup", root.transform);
             TextMeshPro sizeText = Prefabs.Label(size.transform, "Size", new Vector3(1.2f, -1.1f, -0.01f));
 
-            RayInputReaction left = Prefabs.RayButton(root.transform, "ActionLeft", Vector3.zero, new Vector2(1.2f, 0.4f), out RendererController leftBackground);
-            RayInputReaction right = Prefabs.RayButton(root.transform, "ActionRight", Vector3.zero, new Vector2(1.2f, 0.4f), out RendererController rightBackground);
-            TextMeshPro leftText = Prefabs.Label(left.transform, "Text", new Vector3(0f, 0f, -0.01f));
-            TextMeshPro rightText = Prefabs.Label(right.transform, "Text", new Vector3(0f, 0f, -0.01f));
+            RayInputReaction left = Prefabs.RayButton(root.transform, "ActionLeft", Vector3.zero, new Vector2(1.2f, 0.4f), out RendererController leftBackground, out TextMeshPro leftText);
+            RayInputReaction right = Prefabs.RayButton(root.transform, "ActionRight", Vector3.zero, new Vector2(1.2f, 0.4f), out RendererController rightBackground, out TextMeshPro rightText);
 
             MenuItemMeshView item = root.GetComponent<MenuItemMeshView>();
             Build.Set(item,

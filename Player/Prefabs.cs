@@ -114,14 +114,15 @@ namespace Player
         }
 
         /// <summary>
-        /// A gaze/controller target: box collider, RayInputReaction (dwell confirm) and a background quad.
+        /// A gaze/controller target: box collider, RayInputReaction (dwell confirm), a background quad and a text on it.
         /// </summary>
-        public static RayInputReaction RayButton(Transform parent, string name, Vector3 localPosition, Vector2 size, out RendererController background)
+        public static RayInputReaction RayButton(Transform parent, string name, Vector3 localPosition, Vector2 size, out RendererController background, out TextMeshPro text)
         {
             GameObject go = Build.Go(name, parent, typeof(BoxCollider), typeof(RayInputReaction));
             go.transform.localPosition = localPosition;
             go.GetComponent<BoxCollider>().size = new Vector3(size.x, size.y, 0.02f);
             background = Quad(go.transform, "Background", size);
+            text = Label(go.transform, "Text", new Vector3(0f, 0f, -0.01f));
             RayInputReaction reaction = go.GetComponent<RayInputReaction>();
             reaction.gazeDelayClickConfirm = true;
             return reaction;
@@ -296,10 +297,8 @@ namespace Player
             Transform body = Build.Go("Body", root.transform).transform;
             RendererController background = Quad(body, "Background", new Vector2(1.2f, 0.7f));
             TextMeshPro question = Label(body, "Question", new Vector3(0f, 0.12f, -0.01f));
-            RayInputReaction ok = RayButton(body, "OK", new Vector3(0.25f, -0.2f, -0.01f), new Vector2(0.4f, 0.12f), out RendererController okBackground);
-            RayInputReaction cancel = RayButton(body, "Cancel", new Vector3(-0.25f, -0.2f, -0.01f), new Vector2(0.4f, 0.12f), out RendererController cancelBackground);
-            TextMeshPro okText = Label(ok.transform, "Text", new Vector3(0f, 0f, -0.01f));
-            TextMeshPro cancelText = Label(cancel.transform, "Text", new Vector3(0f, 0f, -0.01f));
+            RayInputReaction ok = RayButton(body, "OK", new Vector3(0.25f, -0.2f, -0.01f), new Vector2(0.4f, 0.12f), out RendererController okBackground, out TextMeshPro okText);
+            RayInputReaction cancel = RayButton(body, "Cancel", new Vector3(-0.25f, -0.2f, -0.01f), new Vector2(0.4f, 0.12f), out RendererController cancelBackground, out TextMeshPro cancelText);
             Build.Set(root.GetComponent<DialogMeshOnOffAnim>(),
                 "targetTransform", body,
                 "renderControllerGroup", new[] { background, okBackground, cancelBackground },
@@ -326,10 +325,8 @@ namespace Player
             RendererController background = Quad(body, "Background", new Vector2(1.2f, 0.8f));
             TextMeshPro question = Label(body, "Question", new Vector3(0f, 0.2f, -0.01f));
             TextMeshPro fileSize = Label(body, "FileSize", new Vector3(0f, 0.05f, -0.01f));
-            RayInputReaction download = RayButton(body, "Download", new Vector3(0.25f, -0.22f, -0.01f), new Vector2(0.4f, 0.12f), out RendererController downloadBackground);
-            RayInputReaction stream = RayButton(body, "Stream", new Vector3(-0.25f, -0.22f, -0.01f), new Vector2(0.4f, 0.12f), out RendererController streamBackground);
-            TextMeshPro downloadText = Label(download.transform, "Text", new Vector3(0f, 0f, -0.01f));
-            TextMeshPro streamText = Label(stream.transform, "Text", new Vector3(0f, 0f, -0.01f));
+            RayInputReaction download = RayButton(body, "Download", new Vector3(0.25f, -0.22f, -0.01f), new Vector2(0.4f, 0.12f), out RendererController downloadBackground, out TextMeshPro downloadText);
+            RayInputReaction stream = RayButton(body, "Stream", new Vector3(-0.25f, -0.22f, -0.01f), new Vector2(0.4f, 0.12f), out RendererController streamBackground, out TextMeshPro streamText);
             Build.Set(root.GetComponent<DialogMeshOnOffAnim>(),
                 "targetTransform", body,
                 "renderControllerGroup", new[] { background, downloadBackground, streamBackground },

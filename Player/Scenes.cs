@@ -170,10 +170,7 @@ namespace Player
         /// </summary>
         public static void ProjectLibrary()
         {
-            RectTransform canvas = Prefabs.UIChild(null, "LibraryCanvas", typeof(Canvas), typeof(ProjectLibrarySceneScript));
-            canvas.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
-            canvas.localPosition = new Vector3(0f, 0f, 2f);
-            canvas.localScale = Vector3.one * 0.002f;
+            RectTransform canvas = ViewCanvas("LibraryCanvas", typeof(Canvas), typeof(ProjectLibrarySceneScript));
             Text hubItem;
             using (EngineLoop.BuildAsset())
             {
@@ -195,6 +192,18 @@ namespace Player
                 "serialInput", serial.GetComponent<TextInputController>(),
                 "serialSubmitButton", Prefabs.UIChild(canvas, "SerialSubmit", typeof(Image), typeof(Button)).GetComponent<Button>());
         }
+
+        /// <summary>
+        /// A world-space canvas 2 m ahead of the view, 2 mm a unit.
+        /// </summary>
+        private static RectTransform ViewCanvas(string name, params System.Type[] components)
+        {
+            RectTransform canvas = Prefabs.UIChild(null, name, components);
+            canvas.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
+            canvas.localPosition = new Vector3(0f, 0f, 2f);
+            canvas.localScale = Vector3.one * 0.002f;
+            return canvas;
+        }
         #endregion
 
         #region 10Prepare
@@ -213,10 +222,7 @@ namespace Player
             Build.Set(sphere.GetComponent<DefaultSphereTextureSetter>(), "meshRenderer", sphereRenderer);
 
             // Loading screen: animation, rolling tips, progress bar and percent, error text.
-            RectTransform canvas = Prefabs.UIChild(null, "LoadingCanvas", typeof(Canvas), typeof(CanvasGroup), typeof(PrepareStatusController));
-            canvas.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
-            canvas.localPosition = new Vector3(0f, 0f, 2f);
-            canvas.localScale = Vector3.one * 0.002f;
+            RectTransform canvas = ViewCanvas("LoadingCanvas", typeof(Canvas), typeof(CanvasGroup), typeof(PrepareStatusController));
             RectTransform loadingAnim = Prefabs.UIChild(canvas, "LoadingAnim", typeof(Image));
             RectTransform rollingArea = Prefabs.UIChild(canvas, "RollingTextArea");
             RollingTextScript rolling = Prefabs.UIChild(rollingArea, "RollingText", typeof(Text), typeof(RollingTextScript)).GetComponent<RollingTextScript>();
@@ -275,10 +281,7 @@ namespace Player
         {
             GameObject root = Build.Go(name, null, extra);
             T script = Build.Add<T>(root);
-            RectTransform canvas = Prefabs.UIChild(null, "IssueCanvas", typeof(Canvas), typeof(CanvasGroup));
-            canvas.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
-            canvas.localPosition = new Vector3(0f, 0f, 2f);
-            canvas.localScale = Vector3.one * 0.002f;
+            RectTransform canvas = ViewCanvas("IssueCanvas", typeof(Canvas), typeof(CanvasGroup));
             Text errorText = Prefabs.UIChild(canvas, "IssueText", typeof(Text)).GetComponent<Text>();
             MediaSceneOnOffAnim fade = SceneFade(false, new List<CanvasGroup> { canvas.GetComponent<CanvasGroup>() });
             Build.Set(script, "mediaMeshAssetObject", Prefabs.mediaMeshAsset, "sceneOpenCloseAnim", fade, "errorText", errorText);

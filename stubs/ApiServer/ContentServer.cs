@@ -87,9 +87,9 @@ namespace ApiServer
                     {
                         Handle(context);
                     }
-                    catch (Exception) when (!running.IsListening)
+                    catch (Exception)
                     {
-                        // Stopped mid-request: the response is gone with the listener.
+                        // The client went away or the server stopped mid-request: nothing is left to answer.
                     }
                 });
             }

@@ -1,23 +1,17 @@
 // Shared joins of the app tests: a fresh start of the program (content, data folder and app setting
-// variants), frames until a condition, the program's own click, the app's log and the server's log.
+// variants), the program's own click, the app's log and the server's log.
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using ApiServer;
 using Newtonsoft.Json.Linq;
 using PanoramaVideoDemo;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using Xunit;
 
 namespace Tests.App
 {
     internal static class App
     {
-        public static readonly List<string> logs = new List<string>();
         public static string data;
         public static ContentServer server;
         private static int port;
@@ -34,13 +28,7 @@ namespace Tests.App
             if (root != null || folder != null)
             {
                 content = Path.Combine(temp, "Content");
-                foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Content"), "*", SearchOption.AllDirectories))
-                {
-                    string to = content + file.Substring(Path.Combine(AppContext.BaseDirectory, "Content").Length);
-                    Directory.CreateDirectory(Path.GetDirectoryName(to));
-                    File.Copy(file, to);
-                }
-                Edit(Path.Combine(content, "Root.json"), root);
+                Play.CopyContent(content, root);
                 folder?.Invoke(content);
             }
             if (setting != null)
@@ -48,54 +36,17 @@ namespace Tests.App
                 settingFile = Path.Combine(temp, "AppSetting.json");
                 Directory.CreateDirectory(temp);
                 File.Copy(Path.Combine(AppContext.BaseDirectory, "Settings", "AppSetting.json"), settingFile);
-                Edit(settingFile, setting);
+                Play.Edit(settingFile, setting);
             }
             data = dataPath ?? Path.Combine(temp, "data");
             Player.Boot.Start(null, data, content, settingFile, dataPath == null ? 0 : port);
             server = Player.Boot.server;
             port = new Uri(server.BaseUrl).Port;
-            logs.Clear();
-            Application.logMessageReceived += (c, s, t) => { lock (logs) logs.Add(t + " " + c); };
-        }
-
-        public static void Edit(string jsonFile, Action<JObject> edit)
-        {
-            if (edit == null)
-            {
-                return;
-            }
-            JObject json = JObject.Parse(File.ReadAllText(jsonFile));
-            edit(json);
-            File.WriteAllText(jsonFile, json.ToString());
-        }
-
-        /// <summary>Runs frames until done (downloads and requests run on threads: real time passes too).</summary>
-        public static void Until(Func<bool> done, float seconds = 30f)
-        {
-            Stopwatch clock = Stopwatch.StartNew();
-            while (!done())
-            {
-                if (clock.Elapsed.TotalSeconds > seconds)
-                {
-                    lock (logs) Assert.Fail("timed out in scene " + SceneManager.GetActiveScene().name + ", last logs:\n" + string.Join("\n", logs.Skip(logs.Count - 12)));
-                }
-                EngineLoop.Step();
-                Thread.Sleep(0);
-            }
-        }
-
-        public static void Scene(string name) => Until(() => SceneManager.GetActiveScene().name == name);
-
-        /// <summary>The media scene of that name is loaded and open.</summary>
-        public static MediaSceneScriptBase Opened(string scene = "30VideoScene")
-        {
-            Scene(scene);
-            Until(() => MediaSceneScriptBase.currentScene != null && MediaSceneScriptBase.currentScene.isOpened);
-            return MediaSceneScriptBase.currentScene;
+            Play.Watch();
         }
 
         /// <summary>Confirms the object of that name as soon as it takes a confirm (dialogs open animated).</summary>
-        public static void Click(string name) => Until(() => Player.Program.Click(name));
+        public static void Click(string name) => Play.Until(() => Player.Program.Click(name));
 
         /// <summary>Reveals the world HUD bar and confirms a command button on it, e.g. "forward".</summary>
         public static void Command(string type)
@@ -116,7 +67,7 @@ namespace Tests.App
 
         public static bool Logged(string part)
         {
-            lock (logs) return logs.Any(l => l.Contains(part));
+            lock (Play.logs) return Play.logs.Any(l => l.Contains(part));
         }
 
         public static string[] Requests(string prefix)

@@ -33,10 +33,10 @@ namespace Tests.App
         public void D1_Navigation_SceneLinkOpensTheStereoSceneTurnsTheUserAndUnknownIdsAreRefused()
         {
             App.Start();
-            App.Opened();
+            Play.Opened();
             float yaw = UnityEngine.Object.FindObjectOfType<UserRigManager>().transform.eulerAngles.y;
             App.Click("mediaLink");
-            App.Opened("31VideoStereoScene");
+            Play.Opened("31VideoStereoScene");
             Assert.Equal(102, DataContainer.instance.selectedSceneId);
             Assert.Equal((yaw + 270f) % 360f, UnityEngine.Object.FindObjectOfType<UserRigManager>().transform.eulerAngles.y, 3);
 
@@ -50,7 +50,7 @@ namespace Tests.App
         public void D1_Navigation_ViewParam3DTBSendsAMonoVideoToTheStereoScene()
         {
             App.Start(root => App.SceneJson(root, 101)["meta"]["NewViewParam"] = "3DTB");
-            App.Opened("31VideoStereoScene");
+            Play.Opened("31VideoStereoScene");
             Assert.Equal(101, DataContainer.instance.selectedSceneId);
         }
 
@@ -58,33 +58,33 @@ namespace Tests.App
         public void D2_BackKey_ReturnsThroughHistoryThenAsksToQuitOnTheFirstScene()
         {
             App.Start();
-            App.Opened();
+            Play.Opened();
             App.Command("forward");
-            App.Opened("31VideoStereoScene");
+            Play.Opened("31VideoStereoScene");
             Key(KeyCode.Escape);
-            App.Opened("30VideoScene");
+            Play.Opened("30VideoScene");
             Assert.Equal(101, DataContainer.instance.selectedSceneId);
 
             Key(KeyCode.Escape);
-            App.Until(() => App.Text("Question") == "Quit the app?");
+            Play.Until(() => App.Text("Question") == "Quit the app?");
             Assert.Equal("30VideoScene", SceneManager.GetActiveScene().name);
             App.Click("OK");
-            App.Until(() => EngineLoop.quitRequested);
+            Play.Until(() => EngineLoop.quitRequested);
         }
 
         [Fact]
         public void D3_Commands_ForwardPreviousAndHomeFromTheHudJumpToTheirTargets()
         {
             App.Start();
-            App.Opened();
+            Play.Opened();
             App.Command("forward");
-            App.Opened("31VideoStereoScene");
+            Play.Opened("31VideoStereoScene");
             App.Command("previous");
-            App.Opened("30VideoScene");
+            Play.Opened("30VideoScene");
             App.Command("forward");
-            App.Opened("31VideoStereoScene");
+            Play.Opened("31VideoStereoScene");
             App.Command("home");
-            App.Opened("30VideoScene");
+            Play.Opened("30VideoScene");
             Assert.Equal(101, DataContainer.instance.selectedSceneId);
             Assert.Equal(3, App.Scenes.GetSceneData(101).watchCount);
         }
@@ -95,7 +95,7 @@ namespace Tests.App
         public void D3_Commands_ResetHiddenScenesClearsWatchCountsAtSceneStart(bool reset, int count)
         {
             App.Start(root => App.SceneJson(root, 101)["meta"]["resetHiddenScenes"] = reset ? "true" : "false");
-            App.Opened();
+            Play.Opened();
             Assert.Equal(count, App.Scenes.GetSceneData(101).watchCount);
         }
 
@@ -103,10 +103,10 @@ namespace Tests.App
         public void D4_RestartHub_ClosesTheSceneAndRunsTheLoadingAgain()
         {
             App.Start();
-            App.Opened();
+            Play.Opened();
             CommandExecuter.ExecuteCommand(CommandType.reStart);
-            App.Scene("10Prepare");
-            App.Opened();
+            Play.Scene("10Prepare");
+            Play.Opened();
             Assert.Equal(2, App.Requests("GET /api/v5/media").Length);
         }
 
@@ -115,13 +115,13 @@ namespace Tests.App
         {
             App.Start(setting: s => s["enableMultiHub"] = true);
             App.Click("HubItem");
-            App.Opened();
+            Play.Opened();
             App.Command("backToLibrary");
-            App.Scene("05ProjectLibrary");
+            Play.Scene("05ProjectLibrary");
             App.Click("HubItem");
-            App.Opened();
+            Play.Opened();
             Key(KeyCode.Escape);
-            App.Scene("05ProjectLibrary");
+            Play.Scene("05ProjectLibrary");
             Assert.Equal(0, DataContainer.instance.selectedSceneId);
         }
 
@@ -129,7 +129,7 @@ namespace Tests.App
         public void D4_ExhibitionRestart_FocusLostLongerThanTheResetTimerRestarts()
         {
             App.Start(root => root["settings"]["resetTimer"] = 50, setting: s => s["exhibitionMode"] = true);
-            App.Opened();
+            Play.Opened();
             AppManager.instance.FireAppFocusChangeEvent(false);
             AppManager.instance.FireAppFocusChangeEvent(true);
             EngineLoop.RunFrames(5);
@@ -137,8 +137,8 @@ namespace Tests.App
             AppManager.instance.FireAppFocusChangeEvent(false);
             System.Threading.Thread.Sleep(100);
             AppManager.instance.FireAppFocusChangeEvent(true);
-            App.Scene("10Prepare");
-            App.Opened();
+            Play.Scene("10Prepare");
+            Play.Opened();
             Assert.Equal(2, App.Requests("GET /api/v5/media").Length);
         }
 
@@ -146,12 +146,12 @@ namespace Tests.App
         public void D5_MediaScene_SceneVariablesLiveWithTheSceneAndItsEndCommandRuns()
         {
             App.Start();
-            App.Opened();
+            Play.Opened();
             Assert.False(AppLogicCenter.IsKeyExist("quizTries"));
             App.Command("forward");
-            App.Opened("31VideoStereoScene");
+            Play.Opened("31VideoStereoScene");
             Assert.True(AppLogicCenter.IsKeyExist("quizTries"));
-            App.Opened("30VideoScene");
+            Play.Opened("30VideoScene");
             Assert.True(App.Logged("OnSceneEnd() triggered. current scene id=102, cmd type=back"));
             Assert.False(AppLogicCenter.IsKeyExist("quizTries"));
         }
@@ -164,10 +164,10 @@ namespace Tests.App
                 App.SceneJson(root, 101)["hotspots"][0]["attributes"]["startTime"] = 1.2;
                 App.SceneJson(root, 102)["meta"]["endAction"] = "102";
             });
-            App.Opened();
+            Play.Opened();
             Assert.Equal(App.Content("1_res4k_video_mono.mp4"), Video.url);
             App.Click("mediaLink");
-            App.Opened("31VideoStereoScene");
+            Play.Opened("31VideoStereoScene");
             Assert.True(Video.time >= 1.1, "started at " + Video.time);
             Assert.True(Video.isLooping && Video.isPlaying);
             EngineLoop.RunSeconds(3f);
@@ -178,12 +178,12 @@ namespace Tests.App
         public void D6_VideoScene_UnplayableFileIsReportedWithThePlayersMessage()
         {
             App.Start(folder: f => File.WriteAllText(Path.Combine(f, "media", "video_mono.mp4"), "not a video"));
-            App.Opened();
-            App.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=522 ")));
+            Play.Opened();
+            Play.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=522 ")));
             string report = App.Requests("POST /api/device/report").First(r => r.Contains("errorCode=522 "));
             Assert.Contains("userMsg=This video cannot be played.", report);
             Assert.Contains("error=VideoPlayer cannot play url", report);
-            App.Until(() => App.Shown("This video cannot be played."));
+            Play.Until(() => App.Shown("This video cannot be played."));
         }
 
         [Theory]
@@ -197,15 +197,15 @@ namespace Tests.App
                 root["settings"]["startScene"] = 103;
                 App.MediaJson(root, 3)["vrType"] = vrType;
             });
-            App.Scene(scene);
+            Play.Scene(scene);
             if (!stereoSetter)
             {
                 UnityEngine.Object.FindObjectOfType<Image3DSceneScript>().Set("stereoMatSetter", null);
             }
-            App.Opened(scene);
-            App.Until(() => MediaTexture != null && MediaTexture.name != "DefaultBackground");
+            Play.Opened(scene);
+            Play.Until(() => MediaTexture != null && MediaTexture.name != "DefaultBackground");
             Assert.Equal(64, MediaTexture.width);
-            Assert.DoesNotContain(App.logs, l => l.Contains("SceneErrorReceived") || l.StartsWith("Exception"));
+            Assert.DoesNotContain(Play.logs, l => l.Contains("SceneErrorReceived") || l.StartsWith("Exception"));
         }
 
         [Theory]
@@ -247,9 +247,9 @@ namespace Tests.App
                 Chunk("IEND", new byte[0]);
                 File.WriteAllBytes(image, png.ToArray());
             });
-            App.Opened("20ImageScene");
+            Play.Opened("20ImageScene");
             Assert.Equal("DefaultBackground", MediaTexture.name);
-            App.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=510 ")));
+            Play.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=510 ")));
             string report = App.Requests("POST /api/device/report").First(r => r.Contains("errorCode=510 "));
             Assert.Contains("userMsg=This image cannot be shown.", report);
             Assert.Contains(reason, report);
@@ -269,14 +269,14 @@ namespace Tests.App
                 ((JArray)root["scenes"]).Add(s104);
                 App.SceneJson(root, 101)["controls"][2]["attr"]["targetMediaId"] = 104;
             }, folder: f => File.WriteAllText(Path.Combine(f, "media", "scene.bundle"), "{\"assets\":[\"Cube\"]}"));
-            App.Opened();
+            Play.Opened();
             App.Command("forward");
-            App.Opened("40UnityNativeScene");
+            Play.Opened("40UnityNativeScene");
             Assert.Equal(new Vector3(1f, 2f, 3f), App.Find("Cube").transform.position);
             Key(KeyCode.Escape);
-            App.Opened("30VideoScene");
+            Play.Opened("30VideoScene");
             App.Command("forward");
-            App.Opened("40UnityNativeScene");
+            Play.Opened("40UnityNativeScene");
             Assert.NotNull(App.Find("Cube"));
         }
 
@@ -287,24 +287,24 @@ namespace Tests.App
         public void D9_MediaMesh_ViewTypeChoosesTheMeshAndItsSpan(string vrType, string mesh, string span)
         {
             App.Start(root => App.MediaJson(root, 1)["vrType"] = vrType);
-            App.Opened();
+            Play.Opened();
             Assert.NotNull(App.Find(mesh));
-            App.Until(() => App.Logged("SetMediaMeshParameter(): textureSize=(64.00, 32.00) " + span));
+            Play.Until(() => App.Logged("SetMediaMeshParameter(): textureSize=(64.00, 32.00) " + span));
         }
 
         [Fact]
         public void D10_SceneFade_OpenShowsTheMediaAndCloseFadesToBlack()
         {
             App.Start();
-            App.Opened();
-            App.Until(() => App.Find("SceneOpenCloseAnim").GetComponent<Light>().intensity >= 1f);
+            Play.Opened();
+            Play.Until(() => App.Find("SceneOpenCloseAnim").GetComponent<Light>().intensity >= 1f);
             MeshRenderer blocker = UnityEngine.Object.FindObjectOfType<MediaMeshController>().GetMediaBlockerRenderer();
             Assert.Equal(0f, blocker.material.color.a);
             Assert.Equal(1f, App.Find("IssueCanvas").GetComponent<CanvasGroup>().alpha);
 
             App.Command("forward");
             float darkest = 0f;
-            App.Until(() =>
+            Play.Until(() =>
             {
                 if (blocker != null)
                 {
@@ -319,21 +319,21 @@ namespace Tests.App
         public void D11_Playback_VolumeFromTheSceneHudPlayPauseAndFocusPause()
         {
             App.Start();
-            App.Opened();
+            Play.Opened();
             App.Command("forward");
-            App.Opened("31VideoStereoScene");
+            Play.Opened("31VideoStereoScene");
             Assert.Equal(0.8f, Video.GetDirectAudioVolume(0), 3);
             Assert.Equal(0.8f, Video.GetComponent<AudioSource>().volume, 3);
-            App.Until(() => Video.isPlaying);
+            Play.Until(() => Video.isPlaying);
             App.Click("BottomTrigger");
             App.Click("Command_PlayPause:playPause");
-            App.Until(() => !Video.isPlaying);
+            Play.Until(() => !Video.isPlaying);
             App.Click("Command_PlayPause:playPause");
-            App.Until(() => Video.isPlaying);
+            Play.Until(() => Video.isPlaying);
             AppManager.instance.FireAppFocusChangeEvent(false);
-            App.Until(() => !Video.isPlaying);
+            Play.Until(() => !Video.isPlaying);
             AppManager.instance.FireAppFocusChangeEvent(true);
-            App.Until(() => Video.isPlaying);
+            Play.Until(() => Video.isPlaying);
         }
 
         [Fact]
@@ -344,14 +344,14 @@ namespace Tests.App
                 App.AddMedia(root, 9, "audio/tbe", "spatial.tbe", 8);
                 App.SceneJson(root, 101)["spatialAudioMedia"] = 9;
             }, folder: f => File.WriteAllText(Path.Combine(f, "media", "spatial.tbe"), "TBE-DATA"));
-            App.Opened();
+            Play.Opened();
             SpatDecoderFile decoder = App.Find("FBSpatialAudioGroup").GetComponent<SpatDecoderFile>();
             Assert.True(App.Logged("open file status=True"));
             Assert.True(Video.GetDirectAudioMute(0));
-            App.Until(() => decoder.getPlayState() == PlayState.PLAY);
-            App.Until(() => decoder.getPlayState() == PlayState.STOP);
+            Play.Until(() => decoder.getPlayState() == PlayState.PLAY);
+            Play.Until(() => decoder.getPlayState() == PlayState.STOP);
             Assert.Equal("30VideoScene", SceneManager.GetActiveScene().name);
-            Assert.DoesNotContain(App.logs, l => l.StartsWith("Exception"));
+            Assert.DoesNotContain(Play.logs, l => l.StartsWith("Exception"));
         }
 
         [Fact]
@@ -372,7 +372,7 @@ namespace Tests.App
             EngineLoop.Step();
             App.Find("ApiInput").GetComponent<InputField>().text = App.server.BaseUrl + "/api/v5/media";
             App.Click("StartButton");
-            App.Until(() => App.Text("Result") != null && App.Text("Result").Length > 0);
+            Play.Until(() => App.Text("Result") != null && App.Text("Result").Length > 0);
             Assert.Equal("looks good, no error\r\n", App.Text("Result"));
             Assert.True(AppManager.IsSceneTestMode());
 
@@ -406,7 +406,7 @@ namespace Tests.App
             SceneManager.LoadScene("VideoTest");
             EngineLoop.Step();
             UnityEngine.Object.FindObjectOfType<MediaSceneScriptBase>().Set("sceneTestData", data);
-            App.Until(() => MediaSceneScriptBase.currentScene.isOpened && Video.isPlaying);
+            Play.Until(() => MediaSceneScriptBase.currentScene.isOpened && Video.isPlaying);
             Assert.True(AppManager.IsSceneTestMode());
             Assert.EndsWith("video_mono.mp4", Video.url);
             Assert.Equal(0.5f, Video.GetDirectAudioVolume(0), 3);

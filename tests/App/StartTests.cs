@@ -18,7 +18,7 @@ namespace Tests.App
         public void C1_Bootstrap_SettingsQualityAndEventsFromAppManager()
         {
             App.Start();
-            App.Opened();
+            Play.Opened();
             Assert.Equal("DontDestroyOnLoad", AppManager.instance.gameObject.scene.name);
             Assert.True(App.Logged("AppManager.SetQuality(): quality set to"));
             Assert.Equal("1.7.0", DataContainer.instance.appDeviceInfo.appVersion);
@@ -27,7 +27,7 @@ namespace Tests.App
             EngineLoop.SendApplicationPause(true);
             Assert.True(paused);
             Debug.LogException(new InvalidOperationException("C1 test exception"));
-            App.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("C1 test exception")));
+            Play.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("C1 test exception")));
         }
 
         [Fact]
@@ -36,16 +36,22 @@ namespace Tests.App
             App.Start();
             List<string> scenes = new List<string>();
             SceneManager.activeSceneChanged += (from, to) => scenes.Add(to.name);
-            App.Opened();
+            Play.Opened();
             Assert.Equal(new[] { "03SplashSphere", "10Prepare", "30VideoScene" }, scenes);
+            UnityEngine.Video.VideoPlayer video = Player.Program.Active<UnityEngine.Video.VideoPlayer>().Single();
+            Assert.Equal(App.Content("1_res4k_video_mono.mp4"), video.url);
+            Assert.True(File.Exists(video.url));
+            double time = video.time;
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(video.time > time, "the start video plays");
         }
 
         [Fact]
         public void C3_ProjectLibrary_RegistersListsHubsTakesSerialAndOpensTheHub()
         {
             App.Start(setting: s => s["enableMultiHub"] = true);
-            App.Scene("05ProjectLibrary");
-            App.Until(() => App.Find("HubItem") != null);
+            Play.Scene("05ProjectLibrary");
+            Play.Until(() => App.Find("HubItem") != null);
             Assert.Equal("Demo tour", App.Text("HubItem"));
             Assert.Equal("Choose a project", App.Text("Description1"));
             string code = DataContainer.instance.registryData.registrationCode;
@@ -54,11 +60,11 @@ namespace Tests.App
 
             App.Find("SerialInput").GetComponent<TMPro.TMP_InputField>().text = "DEMO-KEY-0001";
             App.Click("SerialSubmit");
-            App.Until(() => App.Requests("POST /api/device ").Length == 2);
+            Play.Until(() => App.Requests("POST /api/device ").Length == 2);
             Assert.Contains("devices=" + code + " selfServiceKey=DEMO-KEY-0001", App.Requests("POST /api/devices").Single());
 
             App.Click("HubItem");
-            App.Opened();
+            Play.Opened();
             Assert.Single(App.Requests("GET /api/v5/debug/media"));
             Assert.Empty(App.Requests("GET /api/v5/media"));
         }
@@ -67,7 +73,7 @@ namespace Tests.App
         public void C4_SettingsStore_SavedFilesAreReadBackByTheNextStart()
         {
             App.Start();
-            App.Opened();
+            Play.Opened();
             string data = App.data;
             foreach (string file in new[] { "UserSetting.json", "HubSetting.json", "Registry.json", "HubList.json", "Projects/127/SceneList.json", "Projects/127/MediaSourceList.json" })
             {
@@ -75,12 +81,12 @@ namespace Tests.App
             }
 
             App.Start(dataPath: data);
-            App.Scene("10Prepare");
+            Play.Scene("10Prepare");
             Assert.Equal("Demo data policy: nothing is collected.", DataContainer.instance.hubSetting.dataPolicy);
             Assert.Equal(MediaQualityType.res4k, DataContainer.instance.userSettingData.maxVideoType);
             Assert.True(App.Scenes.IsScenePlayable(App.Scenes.GetSceneData(101)));
-            App.Opened();
-            Assert.DoesNotContain(App.logs, l => l.Contains("data does not exist") && !l.Contains("LogicSaveData"));
+            Play.Opened();
+            Assert.DoesNotContain(Play.logs, l => l.Contains("data does not exist") && !l.Contains("LogicSaveData"));
             Assert.Empty(App.Requests("GET /media/"));
         }
 
@@ -91,11 +97,11 @@ namespace Tests.App
         public void C5_ApiClient_EnvelopeErrorsGiveTheRetryDialog(string answer, int error)
         {
             App.Start(folder: f => File.WriteAllText(Path.Combine(f, "Root.json"), answer));
-            App.Until(() => App.Text("Question") != null);
+            Play.Until(() => App.Text("Question") != null);
             Assert.Equal("No internet connection, and the content is not downloaded yet.", App.Text("Question"));
             Assert.Equal("Try again", App.Text(App.Find("OK").transform.Find("Text").gameObject));
             Assert.True(DataContainer.instance.offlineMode);
-            App.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=" + error + " ")));
+            Play.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=" + error + " ")));
             Assert.Equal("10Prepare", SceneManager.GetActiveScene().name);
         }
 
@@ -116,7 +122,7 @@ namespace Tests.App
                 File.WriteAllText(Path.Combine(import, "LocalProxyDict.json"),
                     new JObject { [url + "/api/v5/media"] = "root.json", [url + "/media/video_mono.mp4"] = "mono.mp4" }.ToString());
 
-                App.Opened();
+                Play.Opened();
                 Assert.Equal("Imported imprint.", DataContainer.instance.hubSetting.imprint);
                 Assert.Empty(App.Requests("GET /api/v5/media"));
                 Assert.Empty(App.Requests("GET /media/video_mono.mp4"));
@@ -138,7 +144,7 @@ namespace Tests.App
                 ["marker"] = App.SceneJson(root, 101)["hotspots"][3]["marker"],
                 ["attributes"] = new JObject { ["imgUrl"] = 99, ["sizeValue"] = 20 },
             }));
-            App.Opened();
+            Play.Opened();
             SceneDataModel s101 = App.Scenes.GetSceneData(101), s102 = App.Scenes.GetSceneData(102);
             Assert.Equal(101, App.Scenes.GetStartSceneData().id);
             Assert.Equal(7, s101.mediaInteractions.Length);
@@ -165,14 +171,14 @@ namespace Tests.App
             File.WriteAllText(Path.Combine(data, "Projects", "127", "LogicSaveData.json"),
                 "{\"updatedTime\":\"" + localTime + "\",\"permanentVariableDict\":{\"visitedImage\":\"1\"}}");
             App.Start(root => ((JArray)root["variables"]).Add(new JObject { ["var"] = "score", ["value"] = "7", ["scope"] = "persistent", ["scopeObjectId"] = 0 }), data);
-            App.Opened();
+            Play.Opened();
             Assert.Equal(localWins, AppLogicCenter.IsConditionTrue(new LogicConditionTokenModel { valName = "visitedImage", operString = "==", targetValue = "1" }));
             Assert.True(AppLogicCenter.IsConditionTrue(new LogicConditionTokenModel { valName = "score", operString = ">", targetValue = "6" }));
-            App.Until(() => App.Requests("POST /api/device/variables").Any());
+            Play.Until(() => App.Requests("POST /api/device/variables").Any());
             string sent = App.Requests("POST /api/device/variables").Single();
             Assert.Contains("\"var\":\"score\",\"value\":\"7\"", sent);
             Assert.Contains("\"var\":\"visitedImage\",\"value\":\"" + (localWins ? "1" : "0") + "\"", sent);
-            App.Until(() => File.ReadAllText(App.DataFile("Projects", "127", "LogicSaveData.json")).Contains("score"));
+            Play.Until(() => File.ReadAllText(App.DataFile("Projects", "127", "LogicSaveData.json")).Contains("score"));
         }
 
         [Fact]
@@ -182,7 +188,7 @@ namespace Tests.App
             {
                 ["raw"] = "{base}/media/video_mono.mp4", ["fullHD"] = "{base}/media/video_mono.mp4", ["HD"] = "{base}/media/video_mono.mp4",
             });
-            App.Opened();
+            Play.Opened();
             Assert.Equal(App.Content("1_resFullHD_video_mono.mp4"), Player.Program.Active<UnityEngine.Video.VideoPlayer>().Single().url);
             Assert.True(File.Exists(App.Content("5_typeOgg_audio")));
         }
@@ -191,7 +197,7 @@ namespace Tests.App
         public void C10_SceneCatalogue_ChangedSceneUpdatedRemovedSceneAndStaleFilesDeleted()
         {
             App.Start();
-            App.Opened();
+            Play.Opened();
             Assert.True(File.Exists(App.Content("2_res4k_video_stereo.mp4")) && File.Exists(App.Content("6_raw_model.fbx")));
 
             App.Start(root =>
@@ -205,7 +211,7 @@ namespace Tests.App
                 ((JArray)root["media"]).Add(media);
                 App.SceneJson(root, 103).Remove();
             }, App.data);
-            App.Opened();
+            Play.Opened();
             Assert.Equal(7, App.Scenes.GetSceneData(102).mediaSourceId);
             Assert.False(App.Scenes.SceneExist(103));
             Assert.True(File.Exists(App.Content("7_res4k_video_new.mp4")));
@@ -219,7 +225,7 @@ namespace Tests.App
         public void C11_SceneDownload_ProgressSuccessDeleteAndCancel()
         {
             App.Start(App.Unlink101);
-            App.Opened();
+            Play.Opened();
             Assert.False(File.Exists(App.Content("2_res4k_video_stereo.mp4")));
             SceneDataModel s102 = App.Scenes.GetSceneData(102);
             Assert.False(App.Scenes.IsScenePlayable(s102));
@@ -228,7 +234,7 @@ namespace Tests.App
             List<int> progress = new List<int>();
             App.Scenes.RetrieveFullFileSize(AppManager.instance, s102, null);
             App.Scenes.DownloadScene(102, () => done = true, (code, user, tech, stack) => Assert.Fail(tech));
-            App.Until(() => { progress.Add(App.Scenes.DownloadScene_GetProgress(102)); return done; });
+            Play.Until(() => { progress.Add(App.Scenes.DownloadScene_GetProgress(102)); return done; });
             Assert.Equal(100, progress.Max());
             Assert.True(App.Scenes.IsScenePlayable(s102) && s102.userDownloaded);
             Assert.True(File.Exists(App.Content("2_res4k_video_stereo.mp4")));
@@ -240,7 +246,7 @@ namespace Tests.App
 
             bool finished = false;
             App.Scenes.DownloadScene(102, () => finished = true);
-            App.Until(() => App.Scenes.IsSceneDownloading(102));
+            Play.Until(() => App.Scenes.IsSceneDownloading(102));
             EngineLoop.Step();
             App.Scenes.CancelDownloadScene(102);
             Assert.False(App.Scenes.IsSceneDownloading(102));
@@ -252,9 +258,9 @@ namespace Tests.App
         public void C11_SceneDownload_MissingMediaFileGivesTheRetryDialog()
         {
             App.Start(folder: f => File.Delete(Path.Combine(f, "media", "video_mono.mp4")));
-            App.Until(() => App.Text("Question") != null);
+            Play.Until(() => App.Text("Question") != null);
             Assert.Equal("10Prepare", SceneManager.GetActiveScene().name);
-            App.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=203 ")));
+            Play.Until(() => App.Requests("POST /api/device/report").Any(r => r.Contains("errorCode=203 ")));
             Assert.False(File.Exists(App.Content("1_res4k_video_mono.mp4")));
         }
 
@@ -262,14 +268,14 @@ namespace Tests.App
         public void C12_CacheIndex_PerHubListPrunesMissingFiles()
         {
             App.Start();
-            App.Opened();
+            Play.Opened();
             JObject list = JObject.Parse(File.ReadAllText(App.DataFile("Projects", "127", "CachedList.json")));
             Assert.Equal(App.Content("1_res4k_video_mono.mp4"), (string)list["1"]["res4k"]);
             Assert.Empty(Directory.GetFiles(App.DataFile("Projects", "127", "Contents"), "*.fishtemp").Select(Path.GetFileName));
 
             File.Delete(App.Content("1_res4k_video_mono.mp4"));
             App.Start(dataPath: App.data);
-            App.Opened();
+            Play.Opened();
             Assert.Single(App.Requests("GET /media/video_mono.mp4"));
             Assert.Empty(App.Requests("GET /media/video_stereo.mp4"));
         }
@@ -278,8 +284,8 @@ namespace Tests.App
         public void C13_ErrorReport_AnUnplayableStartSceneIsReportedWithDeviceFields()
         {
             App.Start(root => App.MediaJson(root, 1)["mime"] = "model/fbx");
-            App.Until(() => App.Text("Question") != null);
-            App.Until(() => App.Requests("POST /api/device/report").Any());
+            Play.Until(() => App.Text("Question") != null);
+            Play.Until(() => App.Requests("POST /api/device/report").Any());
             string report = App.Requests("POST /api/device/report").First();
             foreach (string field in new[] { "deviceName=", "deviceOS=", "appVersion=1.7.0", "apiUrl=" + App.server.BaseUrl, "errorCode=411", "userMsg=Something went wrong.", "techMsg=Start Scene can't be started" })
             {
@@ -291,27 +297,27 @@ namespace Tests.App
         public void C14_VideoCheck_OpenVRDeviceGets4kSaved()
         {
             App.Start();
-            App.Scene("10Prepare");
-            App.Until(() => DataContainer.instance.userSettingData.maxVideoType != MediaQualityType.raw);
+            Play.Scene("10Prepare");
+            Play.Until(() => DataContainer.instance.userSettingData.maxVideoType != MediaQualityType.raw);
             Assert.Equal(MediaQualityType.res4k, DataContainer.instance.userSettingData.maxVideoType);
-            App.Until(() => File.ReadAllText(App.DataFile("UserSetting.json")).Contains("res4k"));
+            Play.Until(() => File.ReadAllText(App.DataFile("UserSetting.json")).Contains("res4k"));
         }
 
         [Fact]
         public void C15_LoadingFlow_DownloadsWaitsThreeSecondsThenOpensAndFallsBackOffline()
         {
             App.Start();
-            App.Scene("10Prepare");
+            Play.Scene("10Prepare");
             float start = Time.time;
-            App.Opened();
+            Play.Opened();
             Assert.True(Time.time - start >= 3f, "loading screen shown " + (Time.time - start) + " s");
             Assert.False(DataContainer.instance.offlineMode);
 
             App.Start(dataPath: App.data);
             App.server.Stop();
-            App.Opened();
+            Play.Opened();
             Assert.True(DataContainer.instance.offlineMode);
-            App.Until(() => App.Shown("Offline mode: showing downloaded content."));
+            Play.Until(() => App.Shown("Offline mode: showing downloaded content."));
         }
 
         [Fact]
@@ -319,10 +325,10 @@ namespace Tests.App
         {
             App.Start();
             App.server.Stop();
-            App.Until(() => App.Text("Question") != null);
+            Play.Until(() => App.Text("Question") != null);
             Assert.True(App.Logged("errorId=103"));
             App.Click("OK");
-            App.Until(() => App.logs.Count(l => l.Contains("App starts, APIUpdater")) == 2);
+            Play.Until(() => Play.logs.Count(l => l.Contains("App starts, APIUpdater")) == 2);
             Assert.Equal("10Prepare", SceneManager.GetActiveScene().name);
         }
 
@@ -338,7 +344,7 @@ namespace Tests.App
                 root["settings"]["enableStreaming"] = exhibition;
                 App.MediaJson(root, 1)["filesizes"] = new JObject { ["raw"] = 62914560, ["4k"] = 62914560 };
             }, setting: exhibition ? s => s["exhibitionMode"] = true : null);
-            App.Opened();
+            Play.Opened();
             Assert.Null(App.Find("DownloadDialog"));
             Assert.True(App.Scenes.AreAllScenesPlayable());
             Assert.True(File.Exists(App.Content("2_res4k_video_stereo.mp4")));
@@ -349,9 +355,9 @@ namespace Tests.App
         public void C16_LoadingScreen_ProgressPercentAndRollingTextsWithMacros()
         {
             App.Start(root => root["loadingStory"][0]["text"] = "Loading [targetmb], [percent] done");
-            App.Scene("10Prepare");
+            Play.Scene("10Prepare");
             List<string> rolling = new List<string>(), percent = new List<string>();
-            App.Until(() =>
+            Play.Until(() =>
             {
                 rolling.Add(App.Text("RollingText"));
                 percent.Add(App.Text("ProgressText"));
@@ -371,10 +377,10 @@ namespace Tests.App
                 root["settings"]["enableStreaming"] = true;
                 App.MediaJson(root, 1)["filesizes"] = new JObject { ["raw"] = 62914560, ["4k"] = 62914560 };
             });
-            App.Until(() => App.Find("DownloadDialog") != null);
+            Play.Until(() => App.Find("DownloadDialog") != null);
             Assert.Equal("Download size: 60 MB", App.Text("FileSize"));
             App.Click(answer);
-            App.Opened();
+            Play.Opened();
             Assert.Equal(streaming, DataContainer.instance.selectedSceneStreaming);
             Assert.Equal(streaming, Player.Program.Active<UnityEngine.Video.VideoPlayer>().Single().url.StartsWith("http://"));
             Assert.Equal(streaming, !File.Exists(App.Content("1_res4k_video_mono.mp4")));
@@ -391,7 +397,7 @@ namespace Tests.App
                 File.WriteAllText(Path.Combine(data, file), "{}");
             }
             App.Start(dataPath: data);
-            App.Opened();
+            Play.Opened();
             Assert.DoesNotContain(legacy, f => File.Exists(Path.Combine(data, f)));
             Assert.False(Directory.Exists(Path.Combine(data, "Videos")));
             Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);

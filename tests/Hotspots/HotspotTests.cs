@@ -33,7 +33,7 @@ namespace Tests.Hotspots
             Assert.IsType<Hotspot_WebLinkPanel>(Spot("externalLink"));
             Assert.Equal(5, elements.Count(e => e.showed));
             Assert.False(Spot("textBox", "Welcome back").gameObject.activeSelf);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -51,7 +51,7 @@ namespace Tests.Hotspots
             Assert.Equal(12, elements.OfType<WatermarkSprite>().Count(w => w.showed));
             Assert.Equal(5, elements.OfType<HotspotElementBase>().Count(e => e.showed));
             Assert.Equal(new Vector3(0.25f, 0.25f, 0f), elements.OfType<WatermarkSprite>().First().transform.localScale);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -62,14 +62,14 @@ namespace Tests.Hotspots
             PlaybackControllerBase player = VideoSceneScriptBase.GetCurrentPlayer();
             Assert.True(player.currentTime < 1000);
             Assert.False(image.showed);
-            H.Until(() => player.currentTime > 1100);
+            Play.Until(() => player.currentTime > 1100);
             H.Run(0.1f);
             Assert.True(image.showed);
             player.SeekTo(0);
             H.Run(0.3f);
             Assert.False(image.showed);
             Assert.True(Spot("textBox", "About").showed);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -86,7 +86,7 @@ namespace Tests.Hotspots
             Assert.True(Spot("imageBox").contentActivated);
             H.Run(0.3f);
             Assert.True(player.isPlaying);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -108,7 +108,7 @@ namespace Tests.Hotspots
             Look(about, 0.05f);
             Assert.True(Get<LabelTextMesh>(about, "triggerLabel").gameObject.activeSelf);
             Assert.True(about.contentActivated);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -116,14 +116,14 @@ namespace Tests.Hotspots
         {
             Start();
             Click("mediaLink");
-            H.Opened("31VideoStereoScene");
+            Play.Opened("31VideoStereoScene");
             Assert.Equal(102, DataContainer.instance.selectedSceneId);
 
             Start(101, root => Hotspot(root, 101, 0)["attributes"]["targetMediaId"] = 999);
             Assert.False(Icon(Spot("mediaLink")).GetRayInputReaction().gazeDelayClickConfirm);
             Click("mediaLink", 1f);
             Assert.Equal(101, DataContainer.instance.selectedSceneId);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -143,7 +143,7 @@ namespace Tests.Hotspots
             Assert.False(text.GetComponentInChildren<AudioSource>().isPlaying);
             Assert.False(panel.gameObject.activeInHierarchy);
             Assert.True(Icon(text).gameObject.activeInHierarchy);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -160,7 +160,7 @@ namespace Tests.Hotspots
             LookAway();
             Click("CloseButton");
             Assert.False(image.contentActivated);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -181,7 +181,7 @@ namespace Tests.Hotspots
             Assert.True(source.isPlaying);
             H.Run(1.5f);
             Assert.False(source.isPlaying);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -224,7 +224,7 @@ namespace Tests.Hotspots
             LookAway();
             Click("WebLinkButton");
             Assert.Equal(Enumerable.Repeat(Player.Boot.apiUrl + "/media/image_360.jpg", 2), Application.openedURLs);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         private static void Start102(System.Action<JObject> edit = null, bool canvas = false)
@@ -240,8 +240,8 @@ namespace Tests.Hotspots
         private static void Go(string scene)
         {
             Click("mediaLink");
-            H.Opened(scene);
-            H.Until(() => MIManager.instance != null && MIManager.instance.isAllMILoaded);
+            Play.Opened(scene);
+            Play.Until(() => MIManager.instance != null && MIManager.instance.isAllMILoaded);
         }
 
         /// <summary>Round the tour back to scene 102: its elements and their pooled views are reused.</summary>
@@ -283,7 +283,7 @@ namespace Tests.Hotspots
             Assert.Equal(paused, player.Control.GetCurrentTimeMs());
             Click("VideoControlButton", 0.3f);
             Assert.True(player.Control.IsPlaying());
-            H.Until(() => !video.contentActivated);
+            Play.Until(() => !video.contentActivated);
             Assert.Equal(2000f, player.Control.GetCurrentTimeMs(), 0);
 
             // The pooled box serves a clip without controls and close button in the image scene;
@@ -295,7 +295,7 @@ namespace Tests.Hotspots
             LookAway();
             Click("CloseButton");
             Assert.False(welcome.contentActivated);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -319,11 +319,11 @@ namespace Tests.Hotspots
             Click("Answer2", 1.1f);
             Assert.Equal(new Color(0x88 / 255f, 0xEE / 255f, 0x88 / 255f), Background("Answer2"));
             Assert.False(Clickable("Answer3"));
-            H.Until(() => quiz.GetComponentInChildren<AudioSource>().isPlaying, 5f);
+            Play.Until(() => quiz.GetComponentInChildren<AudioSource>().isPlaying, 5f);
             Assert.True(quiz.contentActivated);
             H.Run(2.5f);
             Assert.False(quiz.contentActivated);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -348,7 +348,7 @@ namespace Tests.Hotspots
             H.Run(3f);
             Assert.True(quiz.contentActivated);
             Assert.True(Get<InteractiveMeshButton>(quiz, "closeButton").GetComponent<BoxCollider>().enabled);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -367,7 +367,7 @@ namespace Tests.Hotspots
             Click("Answer1", 1.2f);
             Assert.Equal(1, answered);
             Assert.Equal(new Color(0xEE / 255f, 0x88 / 255f, 0x88 / 255f), H.Find("Answer1").GetComponent<UnityEngine.UI.Image>().color);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -388,7 +388,7 @@ namespace Tests.Hotspots
             Assert.Contains("Demo imprint.", H.Find("TextBoxScrollUIView(Clone)").GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text));
             Click("Close", 0.5f);
             Assert.False(settings.contentActivated);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -406,7 +406,7 @@ namespace Tests.Hotspots
             LookAway();
             Click("CloseButton");
             Assert.False(model.contentActivated);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -422,18 +422,18 @@ namespace Tests.Hotspots
             Assert.Equal("Download", H.Find("ActionRight").GetComponentInChildren<TextMeshPro>().text);
             Click("ActionRight", 0.1f);
             Assert.Equal(Status.Downloading, tiles[0].currentStatus);
-            H.Until(() => tiles[0].currentStatus == Status.Downloaded);
+            Play.Until(() => tiles[0].currentStatus == Status.Downloaded);
             Click("Delete", 0.1f);
-            H.Until(() => tiles[0].currentStatus == Status.NotDownloaded);
+            Play.Until(() => tiles[0].currentStatus == Status.NotDownloaded);
             Assert.False(tiles[0].sceneObj.userDownloaded);
             Click("ActionRight", 0.1f);
-            H.Until(() => tiles[0].currentStatus == Status.Downloaded);
+            Play.Until(() => tiles[0].currentStatus == Status.Downloaded);
             Assert.Equal("Play", H.Find("ActionLeft").GetComponentInChildren<TextMeshPro>().text);
             Click("ActionLeft");
-            H.Opened("30VideoScene");
+            Play.Opened("30VideoScene");
             Assert.Equal(101, DataContainer.instance.selectedSceneId);
             Assert.False(DataContainer.instance.selectedSceneStreaming);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -444,9 +444,9 @@ namespace Tests.Hotspots
             LookAway();
             Assert.Equal("Stream", H.Find("ActionLeft").GetComponentInChildren<TextMeshPro>().text);
             Click("ActionLeft");
-            H.Opened("30VideoScene");
+            Play.Opened("30VideoScene");
             Assert.True(DataContainer.instance.selectedSceneStreaming);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -473,7 +473,7 @@ namespace Tests.Hotspots
             Assert.Equal(Vector3.zero, pages[1].transform.localPosition);
             Click("PreviousPage", 1f);
             Assert.True(pages[0].gameObject.activeSelf && !pages[1].gameObject.activeSelf);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -495,14 +495,14 @@ namespace Tests.Hotspots
             Look(image);
             LookAway();
             Assert.Equal(64, image.GetComponentInChildren<ImageBoxUIView>().GetComponentInChildren<UnityEngine.UI.RawImage>().texture.width);
-            H.Until(() => image.GetComponentInChildren<AudioSource>().isPlaying, 5f);
+            Play.Until(() => image.GetComponentInChildren<AudioSource>().isPlaying, 5f);
             HotspotElementBase audio = Spot("audio");
             Look(audio);
             Assert.True(audio.GetComponentInChildren<AudioSource>().isPlaying);
             Assert.False(image.contentActivated);
             Click("mediaLink");
-            H.Opened("31VideoStereoScene");
-            Assert.Empty(H.exceptions);
+            Play.Opened("31VideoStereoScene");
+            Assert.Empty(Play.exceptions);
         }
     }
 }

@@ -28,11 +28,11 @@ namespace Tests.Hotspots
             Assert.Equal("0", Var("visitedImage"));
             Click("mediaLink");
             Assert.Equal("1", Var("visitedImage"));
-            H.Opened("30VideoScene");
-            H.Until(() => Spot("textBox", "Welcome back").showed);
+            Play.Opened("30VideoScene");
+            Play.Until(() => Spot("textBox", "Welcome back").showed);
             string save = Path.Combine(CacheManager.GetDataRootPath(), "LogicSaveData.json");
-            H.Until(() => File.Exists(save) && File.ReadAllText(save).Contains("\"visitedImage\": \"1\""));
-            Assert.Empty(H.exceptions);
+            Play.Until(() => File.Exists(save) && File.ReadAllText(save).Contains("\"visitedImage\": \"1\""));
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -55,7 +55,7 @@ namespace Tests.Hotspots
             AppLogicCenter.SetValue("visitedImage", "=", "1");
             H.Run(0.5f);
             Assert.True(Spot("textBox", "Welcome back").showed);
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -115,7 +115,7 @@ namespace Tests.Hotspots
             Start();
             AppLogicCenter.AddKey("score", "5", true);
             string save = Path.Combine(CacheManager.GetDataRootPath(), "LogicSaveData.json");
-            H.Until(() => File.Exists(save) && File.ReadAllText(save).Contains("\"score\": \"5\""));
+            Play.Until(() => File.Exists(save) && File.ReadAllText(save).Contains("\"score\": \"5\""));
             Dictionary<string, string> cloud = new Dictionary<string, string> { { "score", "9" } };
 
             AppLogicCenter.ClearAllValues();
@@ -127,7 +127,7 @@ namespace Tests.Hotspots
             AppLogicCenter.ClearAllValues();
             AppLogicCenter.LoadLogicExternData(null, DateTimeOffset.Now.AddHours(1));
             Assert.Equal("5", Var("score"));
-            Assert.Empty(H.exceptions);
+            Assert.Empty(Play.exceptions);
         }
     }
 }

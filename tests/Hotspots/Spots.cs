@@ -29,8 +29,8 @@ namespace Tests.Hotspots
                 MIDefineObject twins = Player.Hotspots.BuildCanvasHotspotDefine();
                 Player.Build.Set(Player.Prefabs.miDefine, "keys", Get<object>(twins, "keys"), "elements", Get<object>(twins, "elements"));
             }
-            H.Opened(SceneNames[scene - 101]);
-            H.Until(() => MIManager.instance != null && MIManager.instance.isAllMILoaded);
+            Play.Opened(SceneNames[scene - 101]);
+            Play.Until(() => MIManager.instance != null && MIManager.instance.isAllMILoaded);
             H.Run(0.5f);
         }
 

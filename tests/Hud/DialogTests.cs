@@ -40,7 +40,7 @@ namespace Tests.Hud
             SetTogglable(true);
             try
             {
-                Hud.Opened();
+                Play.Opened();
                 Hud.Run(0.1f);
                 Assert.False(VRSystemManager.vrViewEnabled);
                 Assert.Null(Hud.Find("WorldHUD"));
@@ -62,7 +62,7 @@ namespace Tests.Hud
                 Hud.Run(0.1f);
                 Assert.NotNull(Hud.Find("OverlayHUD"));
                 Assert.NotNull(Hud.Find("SwitchVRButton"));
-                Assert.Empty(Hud.exceptions);
+                Assert.Empty(Play.exceptions);
             }
             finally
             {
@@ -84,7 +84,7 @@ namespace Tests.Hud
         public void F5_OneDialogShowsAtATimeTheStackComesBackAnswersReachTheCallerAndASceneChangeClosesThem()
         {
             Hud.Start();
-            Hud.Opened();
+            Play.Opened();
             Input.SimulateKey(KeyCode.Escape);
             Hud.Run(1f);
             GameObject exit = Dialog(LocalizeReader.GetString("App_Quit_Notify"));
@@ -107,11 +107,11 @@ namespace Tests.Hud
             Hud.Click("BottomTrigger");
             Hud.Run(0.5f);
             Hud.Click("Command:forward");
-            Hud.Scene("31VideoStereoScene");
+            Play.Scene("31VideoStereoScene");
             Hud.Run(0.1f);
             Assert.False(exit.activeInHierarchy);
             Assert.False(EngineLoop.quitRequested);
-            Assert.Empty(Hud.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -119,9 +119,9 @@ namespace Tests.Hud
         {
             string data = Path.Combine(Path.GetTempPath(), "tests_hud", Guid.NewGuid().ToString("N"));
             Hud.Start(data: data);
-            Hud.Opened();
+            Play.Opened();
             Hud.Start(api: "http://127.0.0.1:9", data: data);
-            Hud.Opened();
+            Play.Opened();
             Hud.Run(1.5f);
             UserMessageController_Mesh toast = Hud.Find("MessageContainer").GetComponentInChildren<UserMessageController_Mesh>();
             TextMesh text = toast.GetComponentInChildren<TextMesh>();
@@ -133,7 +133,7 @@ namespace Tests.Hud
             Assert.True(bounds.x > 0f);
             Hud.Run(10f);
             Assert.False(toast.gameObject.activeSelf);
-            Assert.Empty(Hud.exceptions);
+            Assert.Empty(Play.exceptions);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Tests.Hud
         public void F1_SceneControlsGoToTheWorldGroupInOrderAndMessagesShowInTurn()
         {
             Hud.Start();
-            Hud.Opened();
+            Play.Opened();
             Assert.NotNull(Hud.Find("WorldHUD"));
             Assert.Null(Hud.Find("OverlayHUD"));
             Assert.Equal(new[] { "back", "home", "fastForward", "playPause", "fastBackward", "forward" }, BarCommands());
@@ -40,7 +40,7 @@ namespace Tests.Hud
             Assert.Null(Hud.Find("MessageContainer").GetComponentInChildren<TextMesh>());
             Hud.Run(2f);
             Assert.Equal("second", Hud.Find("MessageContainer").GetComponentInChildren<TextMesh>().text);
-            Assert.Empty(Hud.exceptions);
+            Assert.Empty(Play.exceptions);
         }
     
         private static Texture IconOf(string label)
@@ -54,9 +54,9 @@ namespace Tests.Hud
         public void F2_PlayPauseIconFollowsThePlayerAndACommandButtonRunsItsCommand()
         {
             Hud.Start();
-            Hud.Opened();
+            Play.Opened();
             PlaybackControllerBase player = VideoSceneScriptBase.GetCurrentPlayer();
-            Hud.Until(() => IconOf("Command_PlayPause") == DefaultMediaAssetContainer.GetTextureByCommand(CommandType.pause));
+            Play.Until(() => IconOf("Command_PlayPause") == DefaultMediaAssetContainer.GetTextureByCommand(CommandType.pause));
             Assert.True(player.isPlaying);
 
             Hud.Click("BottomTrigger");
@@ -69,21 +69,21 @@ namespace Tests.Hud
             Hud.Run(0.2f);
             Assert.True(player.isPlaying);
             Assert.Same(DefaultMediaAssetContainer.GetTextureByCommand(CommandType.pause), IconOf("Command_PlayPause"));
-            Hud.Until(() => player.isEnd);
+            Play.Until(() => player.isEnd);
             Hud.Run(0.5f);
             Assert.Same(DefaultMediaAssetContainer.GetTextureByCommand(CommandType.play), IconOf("Command_PlayPause"));
 
             Hud.Click("Command:forward");
-            Hud.Opened("31VideoStereoScene");
+            Play.Opened("31VideoStereoScene");
             Assert.Equal(new[] { "back", "home", "previous", "playPause" }, BarCommands());
-            Assert.Empty(Hud.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
         public void F3_GazeOnTheTriggerRevealsTheCurvedBarLookingAwayHidesItAndItFollowsTheHead()
         {
             Hud.Start();
-            Hud.Opened();
+            Play.Opened();
             UserHUDWorldGroup world = Hud.Find("WorldHUD").GetComponent<UserHUDWorldGroup>();
             HUDWorldFadeAnimation fade = Hud.Find("BottomArea").GetComponent<HUDWorldFadeAnimation>();
             List<MIControlElementBase> controls = Hud.Find("BottomArea").GetComponentsInChildren<MIControlElementBase>().ToList();
@@ -116,7 +116,7 @@ namespace Tests.Hud
             InputTracking.SetLocalPose(XRNode.Head, new Vector3(1f, 0f, 0f), Quaternion.identity);
             Hud.Run(1f);
             Assert.InRange(Hud.Find("BottomFollower").transform.position.x, 0.84f, 1.16f);
-            Assert.Empty(Hud.exceptions);
+            Assert.Empty(Play.exceptions);
         }
     }
 }

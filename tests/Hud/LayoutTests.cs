@@ -20,7 +20,7 @@ namespace Tests.Hud
         private static void StartRig()
         {
             Hud.Start();
-            Hud.Opened();
+            Play.Opened();
         }
 
         private static T Add<T>(GameObject go, params object[] fields) where T : Component
@@ -59,7 +59,7 @@ namespace Tests.Hud
             Player.Build.Set(layout, "curveMode", 1);
             LayoutRebuilder.ForceRebuildLayoutImmediate(panel);
             Assert.All(items, item => Assert.Equal(4f, item.position.magnitude, 3));
-            Assert.Empty(Hud.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -140,7 +140,7 @@ namespace Tests.Hud
             canvas.gameObject.SetActive(true);
             Hud.Run(0.1f);
             Assert.Equal(new Vector2(200f, 100f), corner.sizeDelta);
-            Assert.Empty(Hud.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -163,7 +163,7 @@ namespace Tests.Hud
             grid.SetMaxRowColumn(1, 0);
             Assert.Equal(new Vector2(-2f, 0f), grid.GetPosition(0));
             Assert.Equal(new Vector2(2f, 0f), grid.GetPosition(4));
-            Assert.Empty(Hud.exceptions);
+            Assert.Empty(Play.exceptions);
         }
     }
 }

@@ -20,8 +20,8 @@ namespace Tests.Hud
             Directory.CreateDirectory(Path.GetDirectoryName(setting));
             File.WriteAllText(setting, "{\"appDevVersion\":\"1.7.0\",\"apiUrl\":\"\",\"enableMultiHub\":true,\"exhibitionMode\":false}");
             Hud.Start(appSetting: setting);
-            Hud.Scene("05ProjectLibrary");
-            Hud.Until(() => Hud.Find("HubItem(Clone)") != null);
+            Play.Scene("05ProjectLibrary");
+            Play.Until(() => Hud.Find("HubItem(Clone)") != null);
         }
 
         [Fact]
@@ -54,7 +54,7 @@ namespace Tests.Hud
             field.OnDeselect(null);
             Assert.False(gaze.isPause);
             Assert.False(field.isFocused);
-            Assert.Empty(Hud.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -64,7 +64,7 @@ namespace Tests.Hud
             Hud.Click("SerialInput");
             Assert.True(Hud.Active<RayInputDevice>().First(d => d.name == "GazeInput").isPause);
             Hud.Click("HubItem(Clone)");
-            Hud.Opened();
+            Play.Opened();
             Assert.False(Hud.Active<RayInputDevice>().First(d => d.name == "GazeInput").isPause);
         }
 
@@ -73,14 +73,14 @@ namespace Tests.Hud
         {
             StartLibrary();
             Hud.Click("HubItem(Clone)");
-            Hud.Opened();
+            Play.Opened();
             MIControlElementBase first = Hud.Find("BottomArea").GetComponentsInChildren<MIControlElementBase>().First();
             Assert.Equal(CommandType.backToLibrary, ((SceneCommandModel)Hud.Get(first, "sceneCommand")).type);
             Hud.Click("BottomTrigger");
             Hud.Run(0.5f);
             Hud.Click("Command:backToLibrary");
-            Hud.Scene("05ProjectLibrary");
-            Assert.Empty(Hud.exceptions);
+            Play.Scene("05ProjectLibrary");
+            Assert.Empty(Play.exceptions);
         }
     }
 }

@@ -61,14 +61,14 @@ namespace Tests.Hud
         public void F8_CanvasTileCropsItsCoverToTheFrameAndGoesFromDownloadToPlayAndBackOnDelete()
         {
             Hud.Start(r => r["settings"]["startScene"] = 103);
-            Hud.Opened("20ImageScene");
+            Play.Opened("20ImageScene");
             RectTransform page = UI(null, "MenuPage", typeof(Canvas));
             MenuMediaItemUIView tile = ObjectPoolSystem.RetrieveFromPooling(TilePrefab().gameObject, page, Vector3.zero).GetComponent<MenuMediaItemUIView>();
             List<string> played = new List<string>();
             SceneDataModel scene = DataContainer.instance.sceneDataManager.GetSceneData(101);
             tile.SetView(new MenuElementItemDataModel(101, "Mono video") { subtitle = "360 video", coverImageMediaId = 3 }, scene, (id, streaming) => played.Add(id + ":" + streaming));
             tile.InitializeStatus();
-            Hud.Until(() => tile.isReadyToShow && tile.currentStatus == Status.NotDownloaded);
+            Play.Until(() => tile.isReadyToShow && tile.currentStatus == Status.NotDownloaded);
 
             CornerCutEffect corner = tile.GetComponentInChildren<CornerCutEffect>();
             Assert.Equal(2f / (320f / 180f), corner.uvScaleX, 4);
@@ -81,14 +81,14 @@ namespace Tests.Hud
 
             Hud.Click("TileDownload");
             Assert.Equal(Status.Downloading, tile.currentStatus);
-            Hud.Until(() => tile.currentStatus == Status.Downloaded);
+            Play.Until(() => tile.currentStatus == Status.Downloaded);
             Assert.Equal("100%", tile.transform.Find("DownloadingGroup/Percent").GetComponent<Text>().text);
             Hud.Click("TilePlay");
             Assert.Equal(new[] { "101:False" }, played);
 
             Hud.Click("TileDelete");
-            Hud.Until(() => tile.currentStatus == Status.NotDownloaded);
-            Assert.Empty(Hud.exceptions);
+            Play.Until(() => tile.currentStatus == Status.NotDownloaded);
+            Assert.Empty(Play.exceptions);
         }
     }
 }

@@ -32,21 +32,21 @@ namespace Tests.Hud
                 Sized(r);
                 r["loadingStory"] = JArray.Parse("[{pos:0,text:'[percent]% of [targetmb] loaded',duration:500,next:1},{pos:1,text:'[mb] so far, [other] tag',duration:500,next:0}]");
             });
-            Hud.Scene("10Prepare");
-            Hud.Until(() => TextOf("RollingText") == "100% of 70 MB loaded");
+            Play.Scene("10Prepare");
+            Play.Until(() => TextOf("RollingText") == "100% of 70 MB loaded");
             Assert.Equal("100%", TextOf("ProgressText"));
             Assert.Equal(new Vector2(1f, 1f), Hud.Find("ProgressBar").GetComponent<RectTransform>().anchorMax);
             Assert.NotNull(Hud.Find("LoadingAnim"));
             Assert.Null(Hud.Find("ErrorArea"));
-            Hud.Until(() => TextOf("RollingText") == "70 MB so far, other tag");
+            Play.Until(() => TextOf("RollingText") == "70 MB so far, other tag");
             int frames = 0;
             for (; TextOf("RollingText") != "100% of 70 MB loaded"; frames++)
             {
                 EngineLoop.Step();
             }
             Assert.InRange(frames, 29, 31);
-            Hud.Opened();
-            Assert.Empty(Hud.exceptions);
+            Play.Opened();
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -57,27 +57,27 @@ namespace Tests.Hud
                 Sized(r);
                 r["settings"]["enableStreaming"] = true;
             });
-            Hud.Scene("10Prepare");
-            Hud.Until(() => Hud.Find("FileSize") != null);
+            Play.Scene("10Prepare");
+            Play.Until(() => Hud.Find("FileSize") != null);
             Hud.Run(0.5f);
             Assert.Equal(LocalizeReader.GetString(Keys.PrepareScene_DownloadFile_Notify_WithStreaming), Hud.Find("Question").GetComponent<TMPro.TextMeshPro>().text);
             Assert.Equal(LocalizeReader.GetString(Keys.PrepareScene_DownloadFile_Size, "70"), Hud.Find("FileSize").GetComponent<TMPro.TextMeshPro>().text);
             Assert.Equal(LocalizeReader.GetString(Keys.Menu_Streaming), Hud.Find("Stream").GetComponentInChildren<TMPro.TextMeshPro>().text);
             Assert.Equal(LocalizeReader.GetString(Keys.Menu_Download), Hud.Find("Download").GetComponentInChildren<TMPro.TextMeshPro>().text);
             Hud.Click("Stream");
-            Hud.Opened();
+            Play.Opened();
             Assert.StartsWith("http://127.0.0.1:", VideoSceneScriptBase.GetCurrentPlayer().uri);
             Control_VideoStallLoading stall = Hud.Find("BottomArea").GetComponentInChildren<Control_VideoStallLoading>();
             Assert.False(stall.transform.GetChild(0).gameObject.activeSelf);
             Assert.Null(Hud.Find("DownloadDialog(Clone)"));
-            Assert.Empty(Hud.exceptions);
+            Assert.Empty(Play.exceptions);
         }
     
         [Fact]
         public void C17_WithoutServerOrDownloadsTheErrorDialogRetriesOrClosesTheApp()
         {
             Hud.Start(api: "http://127.0.0.1:9");
-            Hud.Until(() => Hud.Find("Question") != null);
+            Play.Until(() => Hud.Find("Question") != null);
             Assert.Equal(LocalizeReader.GetString(Keys.Error_Internet_NotAvailable_MissingContent), Hud.Find("Question").GetComponent<TMPro.TextMeshPro>().text);
             Assert.Equal(LocalizeReader.GetString(Keys.Try_Again), Hud.Find("OK").GetComponentInChildren<TMPro.TextMeshPro>().text);
             Assert.Equal(LocalizeReader.GetString(Keys.Close_App), Hud.Find("Cancel").GetComponentInChildren<TMPro.TextMeshPro>().text);
@@ -86,14 +86,14 @@ namespace Tests.Hud
             Assert.Null(Hud.Find("ErrorArea"));
             Hud.Run(0.5f);
             Hud.Click("OK");
-            Hud.Until(() => Hud.Find("Question") == null);
-            Hud.Until(() => Hud.Find("Question") != null);
+            Play.Until(() => Hud.Find("Question") == null);
+            Play.Until(() => Hud.Find("Question") != null);
             Assert.Equal("10Prepare", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Hud.Run(0.5f);
             Hud.Click("Cancel");
             Hud.Run(0.1f);
             Assert.True(EngineLoop.quitRequested);
-            Assert.Empty(Hud.exceptions);
+            Assert.Empty(Play.exceptions);
         }
     }
 }

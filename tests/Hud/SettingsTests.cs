@@ -18,7 +18,7 @@ namespace Tests.Hud
         private static void OpenPanel()
         {
             Hud.Start(r => r["settings"]["startScene"] = 103);
-            Hud.Opened("20ImageScene");
+            Play.Opened("20ImageScene");
             Hud.LookAt(Hud.Find("TriggerIcon").transform.position);
             Hud.Run(1f);
             Assert.NotNull(Hud.Find("UserSettingPanel(Clone)"));
@@ -58,7 +58,7 @@ namespace Tests.Hud
             GameObject overlay = Hud.Find("TextBoxScrollUIView(Clone)");
             Assert.Equal(LocalizeReader.GetString("App_Imprint"), overlay.transform.Find("Title").GetComponent<Text>().text);
             Assert.Contains(overlay.GetComponentsInChildren<Text>(), t => t.text == "Demo imprint.");
-            Assert.Empty(Hud.exceptions);
+            Assert.Empty(Play.exceptions);
         }
     
         [Fact]
@@ -71,10 +71,10 @@ namespace Tests.Hud
             Assert.True(settings.enableDownloadAllMediaAtStart);
             Assert.Contains(Hud.Active<TMPro.TextMeshPro>(), t => t.text == LocalizeReader.GetString("Setting_Download_All_Dialog"));
             Hud.Click("OK");
-            Hud.Scene("10Prepare");
-            Hud.Opened("20ImageScene");
+            Play.Scene("10Prepare");
+            Play.Opened("20ImageScene");
 
-            Hud.Until(() => Hud.Find("UserSettingPanel(Clone)") != null);
+            Play.Until(() => Hud.Find("UserSettingPanel(Clone)") != null);
             Hud.Run(0.5f);
             Assert.True(IsOn("DownloadAllToggle"));
             Assert.False(IsOn("ControllerToggle") && IsOn("StreamingToggle"));
@@ -84,7 +84,7 @@ namespace Tests.Hud
             Assert.False(settings.enableStreaming);
             Assert.False(IsOn("DownloadAllToggle"));
             Assert.False(IsOn("StreamingToggle"));
-            Assert.Empty(Hud.exceptions);
+            Assert.Empty(Play.exceptions);
         }
     }
 }

@@ -348,7 +348,7 @@ namespace Tests.Library
             named.down.Add("Space");
             EngineLoop.Step();
             Assert.Equal(new[] { "fire", "down", "hold", "hold", "up", "click", "down" }, log);
-            Assert.Empty(Lib.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact] // A21
@@ -418,7 +418,7 @@ namespace Tests.Library
             EngineLoop.RunSeconds(0.5f);
             Assert.InRange((ball.transform.position - new Vector3(1f, 2f, 5f)).magnitude, 0f, 0.15f);
             Assert.Equal(new[] { "grab", "release" }, log);
-            Assert.Empty(Lib.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         private static VRControllerInputCombinerBase BuildController(GameObject model, SimpleSwitchAnimationBase onOffAnim = null)
@@ -495,7 +495,7 @@ namespace Tests.Library
             Press(KeyCode.Space);
             Press(KeyCode.Return);
             Assert.Equal(new[] { "fire", "Target down", "Target up", "Target confirm" }, log);
-            Assert.Empty(Lib.exceptions);
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact] // A23

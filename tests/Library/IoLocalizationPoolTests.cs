@@ -70,7 +70,7 @@ namespace Tests.Library
             loaded = null;
             var async = new ResourceLoader<GameObject>(host, "Prefabs/Thing", g => loaded = g);
             Assert.Null(loaded);
-            Lib.Until(() => async.finished);
+            Play.Until(() => async.finished);
             Assert.Same(prefab, loaded);
 
             // The bundle folder path is joined with '/' trims, so it is given relative to the working folder here.
@@ -82,7 +82,7 @@ namespace Tests.Library
             new AssetBundleLoader<GameObject>(bundle, "Cube", g => cube = g);
             var bundleAsync = new AssetBundleLoader<GameObject>(host, bundle, "Cube", g => cubeAsync = g);
             new AssetBundleLoader<GameObject>(bundle, "Sphere", g => none = g);
-            Lib.Until(() => bundleAsync.finished);
+            Play.Until(() => bundleAsync.finished);
 
             Assert.Equal("Cube", cube.name);
             Assert.Same(cube, cubeAsync);

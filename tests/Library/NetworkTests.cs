@@ -29,7 +29,7 @@ namespace Tests.Library
             T value = null;
             string error = null;
             CacheManager.RetrieveUnityObjAsync<T>(key, host, v => value = v, e => error = e);
-            Lib.Until(() => value != null || error != null);
+            Play.Until(() => value != null || error != null);
             return (value, error);
         }
 
@@ -38,7 +38,7 @@ namespace Tests.Library
             T value = null;
             string error = null;
             DataLoader.Create<T>(url, v => value = v, e => error = e, true, param);
-            Lib.Until(() => value != null || error != null);
+            Play.Until(() => value != null || error != null);
             return (value, error);
         }
 
@@ -51,7 +51,7 @@ namespace Tests.Library
             string raw = null, error = null;
             new BaseJsonCommunication<Reply>(Lib.Url("/api/device/report"), "POST", "{\"code\":\"" + id + "\",\"tags\":[\"x\",\"y\"],\"n\":3}", r => reply = r, e => error = e);
             new BaseJsonCommunication<string>(Lib.Url("/api/device/variables"), "GET", "{\"q\":\"" + id + "\"}", r => raw = r, e => error = e);
-            Lib.Until(() => (reply != null && raw != null) || error != null);
+            Play.Until(() => (reply != null && raw != null) || error != null);
 
             Assert.Null(error);
             Assert.True(reply.success);
@@ -70,7 +70,7 @@ namespace Tests.Library
             bool ok = false;
             string error = null;
             var call = new BaseJsonCommunication<Reply>(Lib.Url(path), method, "{\"deviceCode\":\"A1\"}", r => ok = true, e => error = e);
-            Lib.Until(() => call.finished);
+            Play.Until(() => call.finished);
 
             Assert.False(ok || call.success);
             Assert.Contains(expected, error);
@@ -88,7 +88,7 @@ namespace Tests.Library
             Sprite sprite = null;
             CacheManager.RetrieveUnityObjAsync<Texture2D>(url, host, t => texture = t, null);
             CacheManager.RetrieveUnityObjAsync<Sprite>(url, host, s => sprite = s, null);
-            Lib.Until(() => texture != null && sprite != null);
+            Play.Until(() => texture != null && sprite != null);
 
             Assert.Equal((64, 32), (texture.width, texture.height));
             Assert.Same(texture, sprite.texture);
@@ -131,7 +131,7 @@ namespace Tests.Library
             string url = Lib.Url("/media/video_mono.mp4?t=" + Guid.NewGuid().ToString("N"));
             FileDownloader download = CacheManager.CacheContent(url, "clip.mp4", host);
             Assert.Same(download, CacheManager.CacheContent(url, "clip.mp4", host));
-            Lib.Until(() => download.finished);
+            Play.Until(() => download.finished);
 
             string path = Path.Combine(Cache, "clip.mp4");
             Assert.True(download.success);
@@ -171,7 +171,7 @@ namespace Tests.Library
                 FileDownloader.CancelDownload(url);
             if (how == "stop all")
                 FileDownloader.StopAllDownload();
-            Lib.Until(() => download.finished);
+            Play.Until(() => download.finished);
             EngineLoop.RunFrames(10);
 
             Assert.False(download.success);
@@ -257,7 +257,7 @@ namespace Tests.Library
             Assert.Equal(source, FileDownloader.GetLocalURLFilePath(url));
             FileDownloader download = CacheManager.CacheContent(url, "big.bin", host);
             var progress = new HashSet<int>();
-            Lib.Until(() =>
+            Play.Until(() =>
             {
                 progress.Add(download.progress);
                 return download.finished;
@@ -298,7 +298,7 @@ namespace Tests.Library
             TempDownloadHandler handler = null;
             handler = new TempDownloadHandler(() => buffered = handler.text);
             new UnityWebRequest(Lib.Url("/api/device/variables"), "GET", handler, null).SendWebRequest();
-            Lib.Until(() => raw != null && buffered != null);
+            Play.Until(() => raw != null && buffered != null);
             Assert.True(typed.success);
             Assert.Single(typed.items);
             Assert.Equal(raw, buffered);
@@ -352,7 +352,7 @@ namespace Tests.Library
             });
             bool shown = false;
             streamer.StartRetrieveImage(Lib.Url("/media/image_360.jpg"), fileName, () => shown = true, null);
-            Lib.Until(() => shown);
+            Play.Until(() => shown);
 
             Assert.Equal(64, image.texture.width);
             Assert.Equal(new Vector2(width, height), image.rectTransform.rect.size);
@@ -382,7 +382,7 @@ namespace Tests.Library
             string failure = null;
             uiStreamer.StartRetrieveImage(Lib.Url("/media/icon.png"), () => shown++, null);
             meshStreamer.StartRetrieveImage(Lib.Url("/media/image_360.jpg"), "quad.jpg", () => shown++, null);
-            Lib.Until(() => shown == 2);
+            Play.Until(() => shown == 2);
 
             var block = new MaterialPropertyBlock();
             quad.GetPropertyBlock(block);
@@ -396,7 +396,7 @@ namespace Tests.Library
             Assert.Equal((null, 0f), (image.sprite, image.color.a));
 
             uiStreamer.StartRetrieveImage(Lib.Url("/media/none.png"), null, e => failure = e);
-            Lib.Until(() => failure != null);
+            Play.Until(() => failure != null);
         }
     }
 }

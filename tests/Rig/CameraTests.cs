@@ -72,7 +72,7 @@ namespace Tests.Rig
             Assert.False(gaze.enabled);
             AppManager.instance.FireAppFocusChangeEvent(true);
             Assert.True(gaze.enabled);
-            Rig.NoExceptions();
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -100,7 +100,7 @@ namespace Tests.Rig
             Assert.Equal(5f, Vector3.Angle(Vector3.down, cardboard.transform.forward), 1);
             Drag(new Vector2(960f, 100f), new Vector2(0f, 60f), 14);
             Assert.Equal(5f, Vector3.Angle(Vector3.down, cardboard.transform.forward), 1);
-            Rig.NoExceptions();
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -122,7 +122,7 @@ namespace Tests.Rig
             }
             Assert.Single(confirms);
             Assert.Equal(new[] { new Vector2(960f, 300f) }, rawClicks);
-            Rig.NoExceptions();
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -149,7 +149,7 @@ namespace Tests.Rig
             EngineLoop.RunFrames(2);
             Input.SimulateKey(KeyCode.LeftAlt, false);
             Assert.Equal(Quaternion.identity, look.localRotation);
-            Rig.NoExceptions();
+            Assert.Empty(Play.exceptions);
         }
     }
 }

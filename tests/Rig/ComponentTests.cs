@@ -5,7 +5,6 @@ using PanoramaVideoDemo.MediaInteractive;
 using PanoramaVideoDemo.Model;
 using PanoramaVideoDemo.Playback;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using UnityEngine.XR;
@@ -20,7 +19,7 @@ namespace Tests.Rig
         {
             Rig.Start();
             // The prepare scene's sphere shows the first texture it is given (the splash).
-            Rig.Until(() => SceneManager.GetActiveScene().name == "10Prepare");
+            Play.Scene("10Prepare");
             EngineLoop.RunFrames(2);
             MeshRenderer sphere = Player.Program.Active<DefaultSphereTextureSetter>().First().GetComponent<MeshRenderer>();
             Assert.Equal("Splash", sphere.material.mainTexture.name);
@@ -53,11 +52,11 @@ namespace Tests.Rig
             VideoPlayer player = video.GetComponent<VideoPlayer>();
             player.url = Player.Build.DataFile("Content", "media", "video_mono.mp4");
             player.Play();
-            Rig.Until(() => player.texture != null);
+            Play.Until(() => player.texture != null);
             EngineLoop.Step();
             Assert.Same(player.texture, sphere.material.mainTexture);
             Assert.Same(player.texture, video.GetComponent<RawImage>().texture);
-            Rig.NoExceptions();
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -78,7 +77,7 @@ namespace Tests.Rig
             Assert.Null(AppFeatureAsset.CreateObjectInstance<MIManager>("NoSuchFeature", parent));
             Assert.Null(AppFeatureAsset.CreateObjectInstance<Camera>("SceneMediaInteractive", parent));
             Assert.Equal(1, parent.childCount);
-            Rig.NoExceptions();
+            Assert.Empty(Play.exceptions);
         }
     }
 }

@@ -8,7 +8,6 @@ using PanoramaVideoDemo.UserHUD;
 using PanoramaVideoDemo.UserRig.VRCamera;
 using PanoramaVideoDemo.UserRig.VRInput;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.XR;
 using Valve.VR;
 using Xunit;
@@ -31,11 +30,11 @@ namespace Tests.Rig
             Assert.InRange(cursor.transform.localPosition.z, 5.5f, 6f);
             Assert.Equal(0.04f * cursor.transform.localPosition.z, cursor.transform.localScale.x, 4);
             Assert.Equal(1f, cursor.GetComponent<SpriteRenderer>().color.a);
-            Assert.DoesNotContain(Rig.logs, l => l.Contains("Ready to jump scene"));
+            Assert.DoesNotContain(Play.logs, l => l.Contains("Ready to jump scene"));
             EngineLoop.RunSeconds(0.7f);
-            Assert.Contains(Rig.logs, l => l.Contains("Ready to jump scene. targetSceneId=102"));
-            Rig.Until(() => SceneManager.GetActiveScene().name == "31VideoStereoScene");
-            Rig.NoExceptions();
+            Assert.Contains(Play.logs, l => l.Contains("Ready to jump scene. targetSceneId=102"));
+            Play.Scene("31VideoStereoScene");
+            Assert.Empty(Play.exceptions);
         }
 
         /// <summary>The right hand tracked at a pose; returns its controller.</summary>
@@ -74,7 +73,7 @@ namespace Tests.Rig
             EngineLoop.RunFrames(40);
             Assert.Equal(4.95f, end.localPosition.z, 2);
             Assert.Equal(0f, end.GetComponent<SpriteRenderer>().color.a, 2);
-            Rig.NoExceptions();
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -117,7 +116,7 @@ namespace Tests.Rig
                 UserRigManager.ShowVisualObjects(false);
                 EngineLoop.RunFrames(30);
                 Assert.False(model.enabled);
-                Rig.NoExceptions();
+                Assert.Empty(Play.exceptions);
             }
             finally
             {

@@ -1,27 +1,21 @@
-// Shared steps of the rig tests: a fresh player start, frames until a condition, a head turn, the loop's exceptions.
+// Shared steps of the rig tests: a fresh player start, a head turn, ray targets.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using PanoramaVideoDemo;
 using UnityEngine;
 using UnityEngine.XR;
-using Xunit;
 
 namespace Tests.Rig
 {
     internal static class Rig
     {
-        public static readonly List<string> logs = new List<string>();
-
         /// <summary>The player from its first scene to the built rig (splash frames run).</summary>
         public static void Start()
         {
             Player.Boot.Start();
-            logs.Clear();
-            Application.logMessageReceived += (c, s, t) => logs.Add(t + " " + c);
-            Until(() => UserRigManager.GetActiveCameraBehaviour() != null);
+            Play.Watch();
+            Play.Until(() => UserRigManager.GetActiveCameraBehaviour() != null);
             EngineLoop.RunFrames(2);
         }
 
@@ -29,18 +23,7 @@ namespace Tests.Rig
         public static void StartScene()
         {
             Start();
-            Until(() => logs.Any(l => l.Contains("Load Scene finished")), 30f);
-        }
-
-        public static void Until(Func<bool> done, float seconds = 20f)
-        {
-            Stopwatch clock = Stopwatch.StartNew();
-            while (!done())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out");
-                EngineLoop.Step();
-                Thread.Sleep(1);
-            }
+            Play.Until(() => Play.logs.Any(l => l.Contains("Load Scene finished")));
         }
 
         /// <summary>The headset turned to yaw/pitch (degrees, pitch down positive, as Euler x), one step a frame.</summary>
@@ -73,11 +56,6 @@ namespace Tests.Rig
             target.GetComponent<BoxCollider>().size = size;
             target.onConfirmEvent.AddListener(() => confirms.Add("confirm"));
             return target;
-        }
-
-        public static void NoExceptions()
-        {
-            Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
         }
     }
 }

@@ -28,7 +28,7 @@ namespace Tests.Rig
             EngineLoop.SendApplicationFocus(false);
             EngineLoop.RunFrames(2);
             Assert.Null(relayed);
-            Assert.Contains("Log OnApplicationFocus called focused=False", Rig.logs);
+            Assert.Contains("Log OnApplicationFocus called focused=False", Play.logs);
 
             // The engine's XR camera follows the head; a recentre makes the head's facing forward.
             Transform head = UserRigManager.GetNodeTransform(XRNode.Head);
@@ -37,7 +37,7 @@ namespace Tests.Rig
             UserRigManager.ResetUserRotation(false, true);
             EngineLoop.RunFrames(1);
             Assert.True(Vector3.Angle(Vector3.forward, head.forward) < 0.1f);
-            Rig.NoExceptions();
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -57,7 +57,7 @@ namespace Tests.Rig
             InputTracking.SetNodeTracked(XRNode.LeftHand, true);
             InputTracking.RemoveNode(XRNode.LeftHand);
             Assert.False(VRSystemManager.IsControllerAvailable(XRNode.LeftHand));
-            Rig.NoExceptions();
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -93,7 +93,7 @@ namespace Tests.Rig
             Assert.True(cursor.gameObject.activeSelf);
             UserRigManager.SetInputPause(true);
             Assert.True(cursor.GetComponentInParent<GalvaRio.CustomInput.RayInputDevice>().isPause);
-            Rig.NoExceptions();
+            Assert.Empty(Play.exceptions);
         }
 
         private class ModeProbe : IVRModeChangedListener
@@ -151,7 +151,7 @@ namespace Tests.Rig
                 system.Update();
             }
             Assert.Equal(new[] { false, false, false }, focus);
-            Rig.NoExceptions();
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
@@ -165,7 +165,7 @@ namespace Tests.Rig
             // OpenVR is not togglable: a switch keeps VR on; listeners hear it one frame later.
             VRSystemManager.SwitchVRView();
             Assert.True(VRSystemManager.vrViewEnabled);
-            Assert.Contains("Log VRSystemManager isVRTogglable is false, so SwitchVRView is True", Rig.logs);
+            Assert.Contains("Log VRSystemManager isVRTogglable is false, so SwitchVRView is True", Play.logs);
             Assert.Single(probe.told);
             EngineLoop.RunFrames(2);
             Assert.Equal(new[] { true, true }, probe.told);
@@ -179,9 +179,9 @@ namespace Tests.Rig
             cardboard.SwitchStereoView(true);
             EngineLoop.RunFrames(6);
             Assert.Equal(1, nodeChanges);
-            Assert.Contains("Warning XR: device 'cardboard' is not available; no XR SDK is loaded.", Rig.logs);
+            Assert.Contains("Warning XR: device 'cardboard' is not available; no XR SDK is loaded.", Play.logs);
             Assert.True(Quaternion.Angle(Quaternion.identity, InputTracking.GetLocalRotation(XRNode.Head)) < 0.1f);
-            Rig.NoExceptions();
+            Assert.Empty(Play.exceptions);
         }
 
         [Fact]
