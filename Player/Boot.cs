@@ -31,10 +31,10 @@ namespace Player
         /// <summary>
         /// Starts the player: apiUrl null starts the content server on a free port (content: its folder,
         /// null = the sample); dataPath null uses a fresh temp folder; appSetting: the app-setting JSON
-        /// file (null = the shipped one); port 0 = a free one. The first scene loads in the first frame.
-        /// Returns the api url.
+        /// file (null = the shipped one); port 0 = a free one; canvasHotspots: the MIManager maps the canvas
+        /// hotspot set. The first scene loads in the first frame. Returns the api url.
         /// </summary>
-        public static string Start(string apiUrl = null, string dataPath = null, string content = null, string appSetting = null, int port = 0)
+        public static string Start(string apiUrl = null, string dataPath = null, string content = null, string appSetting = null, int port = 0, bool canvasHotspots = false)
         {
             if (started)
             {
@@ -55,7 +55,7 @@ namespace Player
             ResetAppState();
             started = true;
 
-            Prefabs.BuildAll(apiUrl, appSetting);
+            Prefabs.BuildAll(apiUrl, appSetting, canvasHotspots);
             Scenes.RegisterAll();
             SceneManager.LoadScene(Scenes.SPLASH);
             Debug.LogFormat("Boot.Start(): apiUrl={0} persistentDataPath={1}", apiUrl, Application.persistentDataPath);

@@ -7,6 +7,7 @@ using GalvaRio.CustomInput.Wrapper;
 using GalvaRio.Network;
 using GalvaRio.ProceduralMesh;
 using GalvaRio.UI;
+using GalvaRio.UI.Effect;
 using PanoramaVideoDemo;
 using PanoramaVideoDemo.Menu;
 using PanoramaVideoDemo.MediaInteractive;
@@ -309,7 +310,7 @@ namespace Player
         #region Canvas hotspots
         /// <summary>
         /// The list with the canvas twins where a hotspot has one (text, image, audio mark, scene
-        /// link, quiz), as a MIManager prefab may map them instead of the mesh ones.
+        /// link, quiz, menu), as a MIManager prefab may map them instead of the mesh ones.
         /// </summary>
         public static MIDefineObject BuildCanvasHotspotDefine()
         {
@@ -325,17 +326,18 @@ namespace Player
                 Build.Set(audio, "audioPointPrefab", audioPoint);
                 elements[keys.IndexOf("audio")] = audio;
                 elements[keys.IndexOf("quiz")] = QuizUI();
+                elements[keys.IndexOf("menu")] = MenuBoxUI();
                 return define;
             }
         }
 
         /// <summary>
         /// A world-space canvas with the hotspot, its icon button (collider, ray reaction, streamed
-        /// icon), its label and the icon/content switch.
+        /// icon), its label and the icon/content switch (switcher: a HotspotOnOffAnimation type).
         /// </summary>
-        private static T UIHotspot<T>() where T : HotspotElementUIBase
+        private static T UIHotspot<T>(System.Type switcher = null) where T : HotspotElementUIBase
         {
-            RectTransform root = Prefabs.UIChild(null, typeof(T).Name, typeof(Canvas), typeof(HotspotOnOffAnimation), typeof(T));
+            RectTransform root = Prefabs.UIChild(null, typeof(T).Name, typeof(Canvas), switcher ?? typeof(HotspotOnOffAnimation), typeof(T));
             root.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
             root.localScale = Vector3.one * 0.01f;
             RectTransform icon = Prefabs.UIChild(root, "TriggerIcon", typeof(Image), typeof(Button), typeof(BoxCollider), typeof(RayInputReaction));
@@ -426,6 +428,72 @@ namespace Player
             Hotspot_QuizBoxUI hotspot = UIHotspot<Hotspot_QuizBoxUI>();
             Build.Set(hotspot, "quizBoxUIPrefab", box, "audioPointPrefab", audioPoint);
             return hotspot;
+        }
+
+        /// <summary>
+        /// The canvas menu: a box (faded by the menu switcher) with the paging manager and its page
+        /// slots, and the page, slider and scene tile it copies.
+        /// </summary>
+        private static Hotspot_MenuBoxUI MenuBoxUI()
+        {
+            MenuBoxUIView box = BoxUI<MenuBoxUIView>("MenuBoxUIView");
+            Build.Add<CanvasGroup>(box.gameObject);
+            UIPagingManager paging = Prefabs.UIChild(box.transform, "Paging", typeof(UIPagingManager)).GetComponent<UIPagingManager>();
+            RectTransform left = Prefabs.UIChild(paging.transform, "PageLeft"), right = Prefabs.UIChild(paging.transform, "PageRight");
+            left.anchoredPosition = new Vector2(-1200f, 0f);
+            right.anchoredPosition = new Vector2(1200f, 0f);
+            Build.Set(paging, "parent", Prefabs.UIChild(paging.transform, "PageCenter"), "sourceLeft", left, "sourceRight", right);
+            RectTransform page = Prefabs.UIChild(null, "UIPageItem", typeof(CanvasGroup), typeof(GridLayoutGroup), typeof(UIPageItem));
+            Build.Set(page.GetComponent<UIPageItem>(), "rectTransform", page, "canvasGroup", page.GetComponent<CanvasGroup>());
+            RectTransform slider = Prefabs.UIChild(null, "UIPagingSlider", typeof(UIPagingSlider));
+            Build.Set(slider.GetComponent<UIPagingSlider>(),
+                "nextButton", UIText<Button>(slider, "NextPage", ">"),
+                "previousButton", UIText<Button>(slider, "PreviousPage", "<"),
+                "pageIndicatorPrefab", Prefabs.UIChild(null, "PageIndicator", typeof(Image)).GetComponent<Image>(),
+                "pageIndicatorGroup", Prefabs.UIChild(slider, "Indicators", typeof(HorizontalLayoutGroup)));
+            Build.Set(box,
+                "contentPagePrefab", page.GetComponent<UIPageItem>(),
+                "contentPagingManager", paging,
+                "contentPagingSliderPrefab", slider.GetComponent<UIPagingSlider>(),
+                "sliderRelativePosition", new Vector3(0f, -400f, 0f),
+                "sceneItemPrefab", MenuTileUI());
+            Hotspot_MenuBoxUI hotspot = UIHotspot<Hotspot_MenuBoxUI>(typeof(MenuOnOffAnim));
+            Build.Set(hotspot, "menuBoxUIPrefab", box);
+            return hotspot;
+        }
+
+        /// <summary>
+        /// A canvas scene tile: a 16:9 cover hanging from its top edge, and the groups by status.
+        /// </summary>
+        private static MenuMediaItemUIView MenuTileUI()
+        {
+            RectTransform root = Prefabs.UIChild(null, "MenuMediaItemUIView", typeof(MenuMediaItemUIView));
+            RawImage cover = Prefabs.UIChild(root, "Cover", typeof(RawImage), typeof(CornerCutEffect), typeof(StreamerUIRawImage)).GetComponent<RawImage>();
+            cover.rectTransform.pivot = new Vector2(0.5f, 1f);
+            cover.rectTransform.sizeDelta = new Vector2(320f, 180f);
+            Build.Set(cover.GetComponent<StreamerUIRawImage>(), "targetImage", cover, "scaleType", StreamerUIRawImage.ScaleType.None);
+            RectTransform delete = Prefabs.UIChild(root, "DeleteGroup"), size = Prefabs.UIChild(root, "FileSizeGroup"), play = Prefabs.UIChild(root, "PlayReadyGroup"),
+                ready = Prefabs.UIChild(root, "DownloadReadyGroup"), loading = Prefabs.UIChild(root, "DownloadingGroup"), wait = Prefabs.UIChild(root, "LoadingGroup");
+            Button download = UIText<Button>(ready, "TileDownload", string.Empty);
+            RectTransform stream = Prefabs.UIChild(ready, "TileStream");
+            Build.Set(root.GetComponent<MenuMediaItemUIView>(),
+                "titleText", TextUI(root, "Title"), "descriptionText", TextUI(root, "Description"),
+                "backgroundImage", cover, "backgroundImageStreamer", cover.GetComponent<StreamerUIRawImage>(), "cornerEffect", cover.GetComponent<CornerCutEffect>(),
+                "deleteGroup", delete.gameObject, "deleteButton", UIText<Button>(delete, "TileDelete", "Delete"),
+                "fileSizeGroup", size.gameObject, "totalDataSizeText", TextUI(size, "TotalSize"),
+                "playReadyGroup", play.gameObject, "playButton", UIText<Button>(play, "TilePlay", "Play"),
+                "downloadReadyGroup", ready.gameObject, "downloadButtonGO", download.gameObject, "downloadButton", download,
+                "downloadButtonText", download.GetComponentInChildren<Text>(),
+                "streamingButtonGO", stream.gameObject, "streamingButton", UIText<Button>(stream, "TileStreamButton", "Stream"),
+                "downloadingGroup", loading.gameObject, "progressBarPercent", Prefabs.UIChild(loading, "Bar"), "percentText", TextUI(loading, "Percent"),
+                "cancalLoadButton", UIText<Button>(loading, "TileCancel", "Cancel"), "downloadedDataSizeText", TextUI(loading, "Downloaded"),
+                "loadingGroup", wait.gameObject);
+            return root.GetComponent<MenuMediaItemUIView>();
+        }
+
+        private static Text TextUI(Transform parent, string name)
+        {
+            return Prefabs.UIChild(parent, name, typeof(Text)).GetComponent<Text>();
         }
 
         private static UserSettingPanel SettingPanel()

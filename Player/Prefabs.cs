@@ -57,7 +57,7 @@ namespace Player
         /// <summary>
         /// Builds every asset and registers the loadable ones with Resources and Addressables.
         /// </summary>
-        public static void BuildAll(string apiUrl, string appSettingFile = null)
+        public static void BuildAll(string apiUrl, string appSettingFile = null, bool canvasHotspots = false)
         {
             using (EngineLoop.BuildAsset())
             {
@@ -81,7 +81,7 @@ namespace Player
                 testClips = new[] { TestClip("test_4k"), TestClip("test_3k"), TestClip("test_fullHD"), TestClip("test_HD") };
 
                 Resources.Register("DefaultMediaAsset", DefaultMediaAsset());
-                miDefine = Hotspots.BuildHotspotDefine();
+                miDefine = canvasHotspots ? Hotspots.BuildCanvasHotspotDefine() : Hotspots.BuildHotspotDefine();
                 Resources.Register("FeatureAssetCollection", FeatureAssetCollection(MIManagerPrefab(miDefine)));
                 RegisterLocalization();
 

@@ -5,11 +5,16 @@
 //                  element as show labels it, e.g. Command:home (uGUI: a pointer click)
 //   wait SECONDS   let the frames run that long before the next command
 //   head YAW [PITCH]  turn the headset to these angles (degrees; pitch down positive)
+//   type TEXT      type into the focused input field, as a keyboard does
+//   hand left|right on|off          connect or disconnect that hand controller (XR node and SteamVR pose)
+//   aim left|right YAW [PITCH]      point that hand to these angles (degrees, as head)
+//   press left|right ACTION         press a SteamVR action (InteractUI, GrabGrip, Teleport) for a moment
 //   show           the scene, active objects with their texts, the playing media and its time
 //   quit           end (the end of input ends too, after the pending wait)
 // Options: --api URL (use this content server instead of the built-in one), --data DIR (data folder),
 // --content DIR (the built-in server's content folder), --port N (its port, e.g. the same one for a
-// second run on the same data), --app-setting FILE (the app-setting JSON).
+// second run on the same data), --app-setting FILE (the app-setting JSON), --canvas-hotspots (the scenes'
+// MIManager maps the canvas hotspot set).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -30,6 +35,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Video;
+using UnityEngine.XR;
+using Valve.VR;
 
 namespace Player
 {
@@ -42,9 +49,18 @@ namespace Player
             string content = null;
             string appSetting = null;
             int port = 0;
-            for (int i = 0; i + 1 < args.Length; i++)
+            bool canvasHotspots = false;
+            for (int i = 0; i < args.Length; i++)
             {
-                if (args[i] == "--api")
+                if (args[i] == "--canvas-hotspots")
+                {
+                    canvasHotspots = true;
+                }
+                else if (i + 1 == args.Length)
+                {
+                    break;
+                }
+                else if (args[i] == "--api")
                 {
                     api = args[++i];
                 }
@@ -78,7 +94,7 @@ namespace Player
             });
             reader.IsBackground = true;
 
-            Boot.Start(api, data, content, appSetting, port);
+            Boot.Start(api, data, content, appSetting, port, canvasHotspots);
             reader.Start();
 
             Stopwatch clock = Stopwatch.StartNew();
@@ -105,6 +121,7 @@ namespace Player
                 EngineLoop.Step();
                 frames++;
                 waitLeft -= EngineLoop.frameTime;
+                ReleasePresses();
                 double ahead = frames * EngineLoop.frameTime - clock.Elapsed.TotalSeconds;
                 if (ahead > 0)
                 {
@@ -169,19 +186,110 @@ namespace Player
                     }
                     UnityEngine.XR.InputTracking.SetLocalPose(UnityEngine.XR.XRNode.Head, Vector3.zero, Quaternion.Euler(angles.Length > 1 ? angles[1] : 0f, angles[0], 0f));
                     return true;
+                case "type":
+                    Input.SimulateString(argument);
+                    return true;
+                case "hand":
+                case "aim":
+                case "press":
+                    Hand(command, argument);
+                    return true;
                 case "show":
                     Show();
                     return true;
                 default:
-                    Print("unknown command: {0} (key NAME, click NAME, wait SECONDS, head YAW [PITCH], show, quit)", command);
+                    Print("unknown command: {0} (key NAME, click NAME, type TEXT, wait SECONDS, head YAW [PITCH], hand|aim|press left|right ..., show, quit)", command);
                     return true;
             }
         }
 
+        #region hands
+        private static readonly List<KeyValuePair<SteamVR_Input_Sources, SteamVR_Action_Boolean>> pressed = new List<KeyValuePair<SteamVR_Input_Sources, SteamVR_Action_Boolean>>();
+        private static int pressFrames;
+
+        /// <summary>
+        /// A user's hand controller: hand SIDE on|off, aim SIDE YAW [PITCH], press SIDE ACTION. The hand
+        /// is held 20 cm to its side, 30 cm below and 20 cm before the head.
+        /// </summary>
+        private static void Hand(string command, string argument)
+        {
+            string[] words = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            bool left = words.Length > 0 && words[0].Equals("left", StringComparison.OrdinalIgnoreCase);
+            if (words.Length < 2 || (!left && !words[0].Equals("right", StringComparison.OrdinalIgnoreCase)))
+            {
+                Print("{0}: left|right, then on|off (hand), YAW [PITCH] (aim) or InteractUI|GrabGrip|Teleport (press): {1}", command, argument);
+                return;
+            }
+            XRNode node = left ? XRNode.LeftHand : XRNode.RightHand;
+            SteamVR_Input_Sources source = left ? SteamVR_Input_Sources.LeftHand : SteamVR_Input_Sources.RightHand;
+            Vector3 position = new Vector3(left ? -0.2f : 0.2f, -0.3f, 0.2f);
+            if (command == "hand")
+            {
+                bool on = words[1].Equals("on", StringComparison.OrdinalIgnoreCase);
+                if (!on && !words[1].Equals("off", StringComparison.OrdinalIgnoreCase))
+                {
+                    Print("hand: left|right on|off: {0}", argument);
+                    return;
+                }
+                if (on)
+                {
+                    InputTracking.SetLocalPose(node, position, InputTracking.GetLocalRotation(node));
+                    InputTracking.AddNode(node);
+                }
+                else
+                {
+                    InputTracking.RemoveNode(node);
+                }
+                SteamVR_Actions.default_Pose.SetConnected(source, on, left ? 1u : 2u);
+            }
+            else if (command == "aim")
+            {
+                float[] angles = words.Skip(1).Select(a => float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
+                if (angles.Length > 2 || angles.Any(float.IsNaN))
+                {
+                    Print("aim: left|right YAW [PITCH] in degrees: {0}", argument);
+                    return;
+                }
+                InputTracking.SetLocalPose(node, position, Quaternion.Euler(angles.Length > 1 ? angles[1] : 0f, angles[0], 0f));
+            }
+            else
+            {
+                SteamVR_Action_Boolean action = words[1].ToLowerInvariant() switch
+                {
+                    "interactui" => SteamVR_Actions.default_InteractUI,
+                    "grabgrip" => SteamVR_Actions.default_GrabGrip,
+                    "teleport" => SteamVR_Actions.default_Teleport,
+                    _ => null,
+                };
+                if (action == null)
+                {
+                    Print("press: no action named {0} (InteractUI, GrabGrip, Teleport)", words[1]);
+                    return;
+                }
+                action.SetState(source, true);
+                pressed.Add(new KeyValuePair<SteamVR_Input_Sources, SteamVR_Action_Boolean>(source, action));
+                pressFrames = 6;
+            }
+        }
+
+        /// <summary>
+        /// Lets pressed actions go a few frames after the last press.
+        /// </summary>
+        private static void ReleasePresses()
+        {
+            if (pressed.Count > 0 && --pressFrames <= 0)
+            {
+                pressed.ForEach(p => p.Value.SetState(p.Key, false));
+                pressed.Clear();
+            }
+        }
+        #endregion
+
         #region click
         /// <summary>
         /// Confirms the object of that name as a gaze dwell or a controller's confirm button does
-        /// (RayInputDevice: Confirm on the reaction, then bind it); a uGUI Button or Toggle gets a click.
+        /// (RayInputDevice: Confirm on the reaction, then bind it); a uGUI Button or Toggle gets a mouse
+        /// click (pointer down, which selects it, up, click).
         /// </summary>
         public static bool Click(string name)
         {
@@ -210,7 +318,10 @@ namespace Player
                 if (selectable is IPointerClickHandler clickHandler)
                 {
                     Print("click: pointer click {0}", PathOf(selectable.gameObject));
-                    clickHandler.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+                    PointerEventData pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+                    selectable.OnPointerDown(pointer);
+                    selectable.OnPointerUp(pointer);
+                    clickHandler.OnPointerClick(pointer);
                     return true;
                 }
             }
@@ -311,6 +422,13 @@ namespace Player
             foreach (TMP_Text t in go.GetComponents<TMP_Text>())
             {
                 if (t.enabled && !string.IsNullOrEmpty(t.text))
+                {
+                    texts.Add(t.text);
+                }
+            }
+            foreach (TMP_InputField t in go.GetComponents<TMP_InputField>())
+            {
+                if (!string.IsNullOrEmpty(t.text))
                 {
                     texts.Add(t.text);
                 }

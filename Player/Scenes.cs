@@ -166,10 +166,12 @@ namespace Player
 
         #region 05ProjectLibrary
         /// <summary>
-        /// Hub list (a button per hub, named by its text), description texts and the serial entry.
+        /// Hub list (a button per hub, named by its text), description texts and the serial entry; the
+        /// scene's EventSystem keeps the selection, so a click elsewhere deselects the field.
         /// </summary>
         public static void ProjectLibrary()
         {
+            Build.Go("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem));
             RectTransform canvas = ViewCanvas("LibraryCanvas", typeof(Canvas), typeof(ProjectLibrarySceneScript));
             Text hubItem;
             using (EngineLoop.BuildAsset())

@@ -58,10 +58,19 @@ namespace Tests.App
             Assert.StartsWith("DEV-", code);
             Assert.Contains(code, File.ReadAllText(App.DataFile("Registry.json")));
 
-            App.Find("SerialInput").GetComponent<TMPro.TMP_InputField>().text = "DEMO-KEY-0001";
-            App.Click("SerialSubmit");
+            // The user types a key into the focused field: a known one clears it and reloads the list, an unknown one is refused.
+            void Submit(string key)
+            {
+                App.Click("SerialInput");
+                Input.SimulateString(key);
+                EngineLoop.Step();
+                App.Click("SerialSubmit");
+            }
+            Submit("DEMO-KEY-0001");
             Play.Until(() => App.Requests("POST /api/device ").Length == 2);
             Assert.Contains("devices=" + code + " selfServiceKey=DEMO-KEY-0001", App.Requests("POST /api/devices").Single());
+            Submit("NO-KEY");
+            Play.Until(() => Play.logs.Any(l => l.Contains("msg=Something went wrong.")));
 
             App.Click("HubItem");
             Play.Opened();

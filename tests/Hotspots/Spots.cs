@@ -23,12 +23,7 @@ namespace Tests.Hotspots
             {
                 root["settings"]["startScene"] = scene;
                 edit?.Invoke(root);
-            });
-            if (canvas)
-            {
-                MIDefineObject twins = Player.Hotspots.BuildCanvasHotspotDefine();
-                Player.Build.Set(Player.Prefabs.miDefine, "keys", Get<object>(twins, "keys"), "elements", Get<object>(twins, "elements"));
-            }
+            }, canvasHotspots: canvas);
             Play.Opened(SceneNames[scene - 101]);
             Play.Until(() => MIManager.instance != null && MIManager.instance.isAllMILoaded);
             H.Run(0.5f);

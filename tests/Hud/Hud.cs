@@ -14,7 +14,7 @@ namespace Tests.Hud
     internal static class Hud
     {
         /// <summary>Starts the program; edit (may be null) changes a copy of the sample Root.json first.</summary>
-        public static void Start(Action<JObject> edit = null, string appSetting = null, string api = null, string data = null)
+        public static void Start(Action<JObject> edit = null, string appSetting = null, string api = null, string data = null, bool canvasHotspots = false)
         {
             string content = null;
             if (edit != null)
@@ -22,7 +22,7 @@ namespace Tests.Hud
                 content = Path.Combine(Path.GetTempPath(), "tests_hud", Guid.NewGuid().ToString("N"));
                 Play.CopyContent(content, edit);
             }
-            Player.Boot.Start(api, data, content, appSetting);
+            Player.Boot.Start(api, data, content, appSetting, 0, canvasHotspots);
             Play.Watch();
         }
 

@@ -8,6 +8,7 @@ using PanoramaVideoDemo.MediaInteractive.BasicElement;
 using PanoramaVideoDemo.MediaInteractive.UserControl;
 using PanoramaVideoDemo.Model;
 using TMPro;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.Hud
@@ -41,7 +42,8 @@ namespace Tests.Hud
             Assert.Equal(2, field.caretPosition);
             Assert.NotNull(Hud.Find("FocusIndicator"));
             Assert.True(gaze.isPause);
-            field.text = "AB-12";
+            Input.SimulateString("-12");
+            EngineLoop.Step();
             Assert.Equal(1, changed);
             Assert.Equal("AB-12", input.GetText());
             field.onSubmit.Invoke(field.text);

@@ -97,7 +97,7 @@ namespace PanoramaVideoDemo.SceneLibrary
         private void EnterHub(int hubIndex)
         {
             DataContainer.instance.SetHubEntry(hubIndex);
-            SceneManager.LoadScene("10Prepare");
+            SceneManager.LoadScene(AppAssetConstant.SCENE_NAME_PREPARE);
         }
 
         private void SubmitSerial()

@@ -10,9 +10,6 @@ namespace PanoramaVideoDemo.SceneSplash
     /// </summary>
     public class SplashScript : MonoBehaviour
     {
-        private const string SCENE_PROJECT_LIBRARY = "05ProjectLibrary";
-        private const string SCENE_PREPARE = "10Prepare";
-
         private void Start()
         {
             PublisherPlatformService.publishApi.PreStartDetection(this, OnPreStartDetectionFinished);
@@ -27,10 +24,10 @@ namespace PanoramaVideoDemo.SceneSplash
                 return;
             }
 
-            string nextScene = SCENE_PREPARE;
-            if (DataContainer.instance.enableProjectLibrary && Application.CanStreamedLevelBeLoaded(SCENE_PROJECT_LIBRARY))
+            string nextScene = AppAssetConstant.SCENE_NAME_PREPARE;
+            if (DataContainer.instance.enableProjectLibrary && Application.CanStreamedLevelBeLoaded(AppAssetConstant.SCENE_NAME_PROJECT_LIBRARY))
             {
-                nextScene = SCENE_PROJECT_LIBRARY;
+                nextScene = AppAssetConstant.SCENE_NAME_PROJECT_LIBRARY;
             }
 
             Debug.LogFormat("SplashScript.OnPreStartDetectionFinished(): load scene {0}", nextScene);

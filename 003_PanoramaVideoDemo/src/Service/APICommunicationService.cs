@@ -188,13 +188,13 @@ namespace PanoramaVideoDemo.Service
             var regCode = DataContainer.instance.registryData != null ? DataContainer.instance.registryData.registrationCode : string.Empty;
 
             ApiErrorReportModel erm = new ApiErrorReportModel(
-                DataContainer.instance.appDeviceInfo,
-                regCode,
-                DataContainer.instance.appSetting.apiUrl,
-                errorCode,
-                userMsg,
-                techMsg,
-                stackTrace);
+                deviceInfo: DataContainer.instance.appDeviceInfo,
+                _deviceCode: regCode,
+                _rootUrl: DataContainer.instance.appSetting.apiUrl,
+                _errorCode: errorCode,
+                _userMsg: userMsg,
+                _techMsg: techMsg,
+                _stackTrace: stackTrace);
 
             //send error report
             ReportError(erm, successCallback, failCallback);

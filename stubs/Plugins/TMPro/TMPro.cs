@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro: text components keep text, colour and size on a RectTransform; TMP_InputField keeps text, caret and focus and raises its events. No glyphs are drawn.
+// Stand-in for TextMesh Pro: text components keep text, colour and size on a RectTransform; TMP_InputField keeps text, caret and focus, takes typed text while focused and raises its events. No glyphs are drawn.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -88,8 +88,11 @@ namespace TMPro
 
         public void ActivateInputField()
         {
-            if (isActiveAndEnabled && interactable)
-                m_HasFocus = true;
+            if (!isActiveAndEnabled || !interactable)
+                return;
+            m_HasFocus = true;
+            if (EventSystem.current != null)
+                EventSystem.current.SetSelectedGameObject(gameObject);
         }
 
         public void DeactivateInputField(bool clearSelection = false)
@@ -100,6 +103,17 @@ namespace TMPro
             m_OnEndEdit.Invoke(m_Text);
             if (clearSelection && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject)
                 EventSystem.current.SetSelectedGameObject(null);
+        }
+
+        // The frame's typed text goes in at the caret while the field has focus.
+        protected virtual void LateUpdate()
+        {
+            string typed = Input.inputString;
+            if (!m_HasFocus || typed.Length == 0)
+                return;
+            int caret = m_CaretPosition;
+            text = m_Text.Insert(caret, typed);
+            m_CaretPosition = caret + typed.Length;
         }
 
         public override void OnDeselect(BaseEventData eventData)

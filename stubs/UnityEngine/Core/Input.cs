@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input, KeyCode, Touch, Gyroscope: keyboard/mouse state per frame, fed by simulation members for the Player and tests.
+// Stand-in for UnityEngine.Input, KeyCode, Touch, Gyroscope: keyboard/mouse state and typed text per frame, fed by simulation members for the Player and tests.
 using System;
 using System.Collections.Generic;
 
@@ -82,10 +82,12 @@ namespace UnityEngine
         static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
         static Vector3 s_LastMouse, s_MouseDelta;
         static Gyroscope s_Gyro = new Gyroscope();
+        static string s_PendingString = string.Empty;
 
         // ---- simulation (Player / tests) ----
         public static void SimulateKey(KeyCode k) { lock (s_Pending) s_Pending.Add((k, true, true)); }
         public static void SimulateKey(KeyCode k, bool down) { lock (s_Pending) s_Pending.Add((k, down, false)); }
+        public static void SimulateString(string text) { lock (s_Pending) s_PendingString += text; }
         public static void SimulateAxis(string axisName, float value) { s_Axes[axisName] = value; }
         public static void SimulateMouseButton(int button, bool down) { lock (s_Pending) s_Pending.Add((KeyCode.Mouse0 + button, down, false)); }
         public static void SimulateGyro(Quaternion attitude) { s_Gyro.attitude = attitude; }
@@ -103,12 +105,13 @@ namespace UnityEngine
                     else if (!p.down && s_Held.Remove(p.key)) s_Up.Add(p.key);
                 }
                 s_Pending.Clear();
+                inputString = s_PendingString; s_PendingString = string.Empty;
             }
             s_MouseDelta = mousePosition - s_LastMouse; s_LastMouse = mousePosition;
         }
         internal static void ResetInternal()
         {
-            s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_ReleaseNext.Clear(); lock (s_Pending) s_Pending.Clear(); s_Axes.Clear(); s_Touches.Clear();
+            s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_ReleaseNext.Clear(); lock (s_Pending) s_Pending.Clear(); inputString = s_PendingString = string.Empty; s_Axes.Clear(); s_Touches.Clear();
             mousePosition = s_LastMouse = s_MouseDelta = Vector3.zero; s_Gyro = new Gyroscope();
         }
 
@@ -150,6 +153,7 @@ namespace UnityEngine
         public static bool GetButtonUp(string buttonName) => Array.Exists(ButtonKeys(buttonName), GetKeyUp);
 
         public static Vector3 mousePosition { get; set; }
+        public static string inputString { get; private set; } = string.Empty;
         public static bool mousePresent => true;
         public static bool touchSupported => false;
         public static int touchCount => s_Touches.Count;

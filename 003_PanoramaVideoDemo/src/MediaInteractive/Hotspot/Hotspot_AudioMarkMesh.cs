@@ -44,8 +44,8 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         }
 
         /// <summary>
-        /// While audio is playing, a non-CLICK trigger stops it. With the CLICK trigger, extra
-        /// clicks are ignored.
+        /// While audio is playing, a non-instant trigger stops it. With the instant trigger, extra
+        /// triggers are ignored.
         /// </summary>
         protected override void OnFeatureTrigger()
         {
