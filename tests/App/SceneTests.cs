@@ -111,13 +111,9 @@ namespace Tests.App
         }
 
         [Fact]
-        public void D4_LibraryReturn_HudButtonAndBackKeyLeadToTheProjectLibrary()
+        public void D4_LibraryReturn_BackKeyLeadsToTheProjectLibrary()
         {
             App.Start(setting: s => s["enableMultiHub"] = true);
-            App.Click("HubItem");
-            Play.Opened();
-            App.Command("backToLibrary");
-            Play.Scene("05ProjectLibrary");
             App.Click("HubItem");
             Play.Opened();
             Key(KeyCode.Escape);

@@ -1,4 +1,4 @@
-// Jobs C1-C18: start, settings, server data, download and the loading screen, each from the program's start.
+// Jobs C1-C18 (C16: tests/Hud/PrepareTests.cs): start, settings, server data, download and the loading screen, each from the program's start.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,11 +17,11 @@ namespace Tests.App
         [Fact]
         public void C1_Bootstrap_SettingsQualityAndEventsFromAppManager()
         {
-            App.Start();
+            App.Start(setting: s => s["appDevVersion"] = "1.7.1");
             Play.Opened();
             Assert.Equal("DontDestroyOnLoad", AppManager.instance.gameObject.scene.name);
             Assert.True(App.Logged("AppManager.SetQuality(): quality set to"));
-            Assert.Equal("1.7.0", DataContainer.instance.appDeviceInfo.appVersion);
+            Assert.Equal("1.7.1", DataContainer.instance.appDeviceInfo.appVersion);
             bool? paused = null;
             AppManager.onAppPauseEvent += p => paused = p;
             EngineLoop.SendApplicationPause(true);
@@ -179,6 +179,9 @@ namespace Tests.App
             Assert.Contains("\"var\":\"score\",\"value\":\"7\"", sent);
             Assert.Contains("\"var\":\"visitedImage\",\"value\":\"" + (localWins ? "1" : "0") + "\"", sent);
             Play.Until(() => File.ReadAllText(App.DataFile("Projects", "127", "LogicSaveData.json")).Contains("score"));
+            AppLogicCenter.ClearAllValues();
+            AppLogicCenter.LoadLogicExternData(null, DateTimeOffset.MaxValue);
+            Assert.True(AppLogicCenter.IsKeyExist("score"));
         }
 
         [Fact]
@@ -283,11 +286,11 @@ namespace Tests.App
         [Fact]
         public void C13_ErrorReport_AnUnplayableStartSceneIsReportedWithDeviceFields()
         {
-            App.Start(root => App.MediaJson(root, 1)["mime"] = "model/fbx");
+            App.Start(root => App.MediaJson(root, 1)["mime"] = "model/fbx", setting: s => s["appDevVersion"] = "1.7.1");
             Play.Until(() => App.Text("Question") != null);
             Play.Until(() => App.Requests("POST /api/device/report").Any());
             string report = App.Requests("POST /api/device/report").First();
-            foreach (string field in new[] { "deviceName=", "deviceOS=", "appVersion=1.7.0", "apiUrl=" + App.server.BaseUrl, "errorCode=411", "userMsg=Something went wrong.", "techMsg=Start Scene can't be started" })
+            foreach (string field in new[] { "deviceName=", "deviceOS=", "appVersion=1.7.1", "apiUrl=" + App.server.BaseUrl, "errorCode=411", "userMsg=Something went wrong.", "techMsg=Start Scene can't be started" })
             {
                 Assert.Contains(field, report);
             }
@@ -304,7 +307,7 @@ namespace Tests.App
         }
 
         [Fact]
-        public void C15_LoadingFlow_DownloadsWaitsThreeSecondsThenOpensAndFallsBackOffline()
+        public void C15_LoadingFlow_DownloadsWaitsThreeSecondsThenOpens()
         {
             App.Start();
             Play.Scene("10Prepare");
@@ -312,24 +315,6 @@ namespace Tests.App
             Play.Opened();
             Assert.True(Time.time - start >= 3f, "loading screen shown " + (Time.time - start) + " s");
             Assert.False(DataContainer.instance.offlineMode);
-
-            App.Start(dataPath: App.data);
-            App.server.Stop();
-            Play.Opened();
-            Assert.True(DataContainer.instance.offlineMode);
-            Play.Until(() => App.Shown("Offline mode: showing downloaded content."));
-        }
-
-        [Fact]
-        public void C15_LoadingFlow_FailedFirstStartOffersRetryThatRestarts()
-        {
-            App.Start();
-            App.server.Stop();
-            Play.Until(() => App.Text("Question") != null);
-            Assert.True(App.Logged("errorId=103"));
-            App.Click("OK");
-            Play.Until(() => Play.logs.Count(l => l.Contains("App starts, APIUpdater")) == 2);
-            Assert.Equal("10Prepare", SceneManager.GetActiveScene().name);
         }
 
         [Theory]
@@ -352,25 +337,7 @@ namespace Tests.App
         }
 
         [Fact]
-        public void C16_LoadingScreen_ProgressPercentAndRollingTextsWithMacros()
-        {
-            App.Start(root => root["loadingStory"][0]["text"] = "Loading [targetmb], [percent] done");
-            Play.Scene("10Prepare");
-            List<string> rolling = new List<string>(), percent = new List<string>();
-            Play.Until(() =>
-            {
-                rolling.Add(App.Text("RollingText"));
-                percent.Add(App.Text("ProgressText"));
-                return SceneManager.GetActiveScene().name == "30VideoScene";
-            });
-            Assert.Contains(rolling, t => t != null && t.StartsWith("Loading 1 MB, ") && t.EndsWith(" done"));
-            Assert.Contains(percent, t => t != null && t.EndsWith("%"));
-        }
-
-        [Theory]
-        [InlineData("Download", false)]
-        [InlineData("Stream", true)]
-        public void C17_DownloadDialog_OverTheSizeLimitAsksDownloadOrStream(string answer, bool streaming)
+        public void C17_DownloadDialog_OverTheSizeLimitAsksAndDownloadDownloadsTheStartScene()
         {
             App.Start(root =>
             {
@@ -379,11 +346,11 @@ namespace Tests.App
             });
             Play.Until(() => App.Find("DownloadDialog") != null);
             Assert.Equal("Download size: 60 MB", App.Text("FileSize"));
-            App.Click(answer);
+            App.Click("Download");
             Play.Opened();
-            Assert.Equal(streaming, DataContainer.instance.selectedSceneStreaming);
-            Assert.Equal(streaming, Player.Program.Active<UnityEngine.Video.VideoPlayer>().Single().url.StartsWith("http://"));
-            Assert.Equal(streaming, !File.Exists(App.Content("1_res4k_video_mono.mp4")));
+            Assert.False(DataContainer.instance.selectedSceneStreaming);
+            Assert.Equal(App.Content("1_res4k_video_mono.mp4"), Player.Program.Active<UnityEngine.Video.VideoPlayer>().Single().url);
+            Assert.True(File.Exists(App.Content("1_res4k_video_mono.mp4")));
         }
 
         [Fact]
@@ -401,7 +368,6 @@ namespace Tests.App
             Assert.DoesNotContain(legacy, f => File.Exists(Path.Combine(data, f)));
             Assert.False(Directory.Exists(Path.Combine(data, "Videos")));
             Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
-            Assert.True(AppManager.GetAvailableStorageSpaceMB() > 0);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Jobs E1-E16: hotspots, interactions and logic, run from the start (Player.Boot): the MIManager from
+// Jobs E1-E16 (E13: tests/Hud/SettingsTests.cs): hotspots, interactions and logic, run from the start (Player.Boot): the MIManager from
 // "SceneMediaInteractive", element prefabs from its MIDefineObject, gaze and the program's click.
 using System.Linq;
 using GalvaRio.Network;
@@ -367,27 +367,6 @@ namespace Tests.Hotspots
             Click("Answer1", 1.2f);
             Assert.Equal(1, answered);
             Assert.Equal(new Color(0xEE / 255f, 0x88 / 255f, 0x88 / 255f), H.Find("Answer1").GetComponent<UnityEngine.UI.Image>().color);
-            Assert.Empty(Play.exceptions);
-        }
-
-        [Fact]
-        public void E13_SettingsPanelShowsAndChangesTheUserSettings()
-        {
-            Start(103);
-            HotspotElementBase settings = Spot("settings", "Settings");
-            Look(settings);
-            LookAway();
-            PanoramaVideoDemo.UserSetting.UserSettingPanel panel = settings.GetComponentInChildren<PanoramaVideoDemo.UserSetting.UserSettingPanel>();
-            Assert.NotNull(panel);
-            bool streaming = DataContainer.instance.userSettingData.enableStreaming;
-            Assert.Equal(streaming, H.Find("StreamingToggle").GetComponent<UnityEngine.UI.Toggle>().isOn);
-            Click("StreamingToggle", 0.1f);
-            Assert.Equal(!streaming, DataContainer.instance.userSettingData.enableStreaming);
-            Assert.Equal(!streaming, H.Find("StreamQualityGroup") != null);
-            Click("Imprint", 0.1f);
-            Assert.Contains("Demo imprint.", H.Find("TextBoxScrollUIView(Clone)").GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text));
-            Click("Close", 0.5f);
-            Assert.False(settings.contentActivated);
             Assert.Empty(Play.exceptions);
         }
 

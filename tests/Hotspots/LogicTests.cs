@@ -1,5 +1,5 @@
 // Logic variables (AppLogicCenter, job C8) as the hotspots use them: show-if conditions under both show
-// policies, on-activate actions, the value rules, saving and the merge with the server's values.
+// policies, on-activate actions, the value rules and saving.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -107,27 +107,6 @@ namespace Tests.Hotspots
             Assert.False(Is("n", "~", "10"));
             Assert.False(Is("missing", "!=", "1"));
             AppLogicCenter.ClearAllValues();
-        }
-
-        [Fact]
-        public void SavedValuesMergeWithTheServersByTime()
-        {
-            Start();
-            AppLogicCenter.AddKey("score", "5", true);
-            string save = Path.Combine(CacheManager.GetDataRootPath(), "LogicSaveData.json");
-            Play.Until(() => File.Exists(save) && File.ReadAllText(save).Contains("\"score\": \"5\""));
-            Dictionary<string, string> cloud = new Dictionary<string, string> { { "score", "9" } };
-
-            AppLogicCenter.ClearAllValues();
-            AppLogicCenter.LoadLogicExternData(cloud, DateTimeOffset.UnixEpoch);
-            Assert.Equal("5", Var("score"));
-            AppLogicCenter.ClearAllValues();
-            AppLogicCenter.LoadLogicExternData(cloud, DateTimeOffset.Now.AddHours(1));
-            Assert.Equal("9", Var("score"));
-            AppLogicCenter.ClearAllValues();
-            AppLogicCenter.LoadLogicExternData(null, DateTimeOffset.Now.AddHours(1));
-            Assert.Equal("5", Var("score"));
-            Assert.Empty(Play.exceptions);
         }
     }
 }

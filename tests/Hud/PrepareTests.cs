@@ -84,6 +84,7 @@ namespace Tests.Hud
             Assert.Null(Hud.Find("Progress"));
             Assert.Null(Hud.Find("RollingTextArea"));
             Assert.Null(Hud.Find("ErrorArea"));
+            lock (Play.logs) Assert.Contains(Play.logs, l => l.Contains("errorId=103"));
             Hud.Run(0.5f);
             Hud.Click("OK");
             Play.Until(() => Hud.Find("Question") == null);

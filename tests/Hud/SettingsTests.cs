@@ -1,4 +1,4 @@
-// Job F7: the settings panel of scene 103's settings hotspot, run from the start.
+// Jobs E13 and F7: the settings panel of scene 103's settings hotspot, run from the start.
 using System.Collections.Generic;
 using System.Linq;
 using GalvaRio;
@@ -27,9 +27,10 @@ namespace Tests.Hud
         private static bool IsOn(string toggle) => Hud.Find(toggle).GetComponent<Toggle>().isOn;
 
         [Fact]
-        public void F7_PanelBindsTheTogglesAndTheQualityListToTheSettingsAndShowsTheLegalTexts()
+        public void E13_F7_PanelUnderTheHotspotBindsTheTogglesAndTheQualityListToTheSettingsAndShowsTheLegalTexts()
         {
             OpenPanel();
+            var spot = Hud.Find("UserSettingPanel(Clone)").GetComponentInParent<PanoramaVideoDemo.MediaInteractive.Hotspot.Hotspot_SettingBoxUI>();
             UserSettingData settings = DataContainer.instance.userSettingData;
             Assert.True(IsOn("ControllerToggle"));
             Assert.False(IsOn("StreamingToggle"));
@@ -58,6 +59,11 @@ namespace Tests.Hud
             GameObject overlay = Hud.Find("TextBoxScrollUIView(Clone)");
             Assert.Equal(LocalizeReader.GetString("App_Imprint"), overlay.transform.Find("Title").GetComponent<Text>().text);
             Assert.Contains(overlay.GetComponentsInChildren<Text>(), t => t.text == "Demo imprint.");
+            Hud.LookAt(new Vector3(0f, 10f, 0.01f));
+            Hud.Run(0.2f);
+            Hud.Click("Close");
+            Hud.Run(0.5f);
+            Assert.False(spot.contentActivated);
             Assert.Empty(Play.exceptions);
         }
     

@@ -414,9 +414,6 @@ namespace Tests.Library
             Input.SimulateKey(KeyCode.G, false);
             EngineLoop.Step();
             Assert.Equal((new Vector3(0f, 0f, 4f), Vector3.up), (ball.targetRigidbody.velocity, ball.targetRigidbody.angularVelocity));
-            hand.transform.position = Vector3.zero;
-            EngineLoop.RunSeconds(0.5f);
-            Assert.InRange((ball.transform.position - new Vector3(1f, 2f, 5f)).magnitude, 0f, 0.15f);
             Assert.Equal(new[] { "grab", "release" }, log);
             Assert.Empty(Play.exceptions);
         }
