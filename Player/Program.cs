@@ -177,14 +177,12 @@ namespace Player
                     Click(argument);
                     return true;
                 case "head":
-                    float[] angles = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries)
-                        .Select(a => float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
-                    if (angles.Length == 0 || angles.Length > 2 || angles.Any(float.IsNaN))
+                    if (!TryRotation(argument.Split(' ', StringSplitOptions.RemoveEmptyEntries), out Quaternion headRotation))
                     {
                         Print("head: YAW [PITCH] in degrees: {0}", argument);
                         return true;
                     }
-                    UnityEngine.XR.InputTracking.SetLocalPose(UnityEngine.XR.XRNode.Head, Vector3.zero, Quaternion.Euler(angles.Length > 1 ? angles[1] : 0f, angles[0], 0f));
+                    InputTracking.SetLocalPose(XRNode.Head, Vector3.zero, headRotation);
                     return true;
                 case "type":
                     Input.SimulateString(argument);
@@ -244,13 +242,12 @@ namespace Player
             }
             else if (command == "aim")
             {
-                float[] angles = words.Skip(1).Select(a => float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
-                if (angles.Length > 2 || angles.Any(float.IsNaN))
+                if (!TryRotation(words.Skip(1), out Quaternion aim))
                 {
                     Print("aim: left|right YAW [PITCH] in degrees: {0}", argument);
                     return;
                 }
-                InputTracking.SetLocalPose(node, position, Quaternion.Euler(angles.Length > 1 ? angles[1] : 0f, angles[0], 0f));
+                InputTracking.SetLocalPose(node, position, aim);
             }
             else
             {
@@ -270,6 +267,21 @@ namespace Player
                 pressed.Add(new KeyValuePair<SteamVR_Input_Sources, SteamVR_Action_Boolean>(source, action));
                 pressFrames = 6;
             }
+        }
+
+        /// <summary>
+        /// YAW [PITCH] in degrees (pitch down positive) as a headset or hand rotation; false unless one or two numbers.
+        /// </summary>
+        private static bool TryRotation(IEnumerable<string> words, out Quaternion rotation)
+        {
+            float[] angles = words.Select(a => float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
+            rotation = Quaternion.identity;
+            if (angles.Length == 0 || angles.Length > 2 || angles.Any(float.IsNaN))
+            {
+                return false;
+            }
+            rotation = Quaternion.Euler(angles.Length > 1 ? angles[1] : 0f, angles[0], 0f);
+            return true;
         }
 
         /// <summary>
@@ -411,36 +423,11 @@ namespace Player
 
         private static List<string> Texts(GameObject go)
         {
-            List<string> texts = new List<string>();
-            foreach (Text t in go.GetComponents<Text>())
-            {
-                if (t.enabled && !string.IsNullOrEmpty(t.text))
-                {
-                    texts.Add(t.text);
-                }
-            }
-            foreach (TMP_Text t in go.GetComponents<TMP_Text>())
-            {
-                if (t.enabled && !string.IsNullOrEmpty(t.text))
-                {
-                    texts.Add(t.text);
-                }
-            }
-            foreach (TMP_InputField t in go.GetComponents<TMP_InputField>())
-            {
-                if (!string.IsNullOrEmpty(t.text))
-                {
-                    texts.Add(t.text);
-                }
-            }
-            foreach (TextMesh t in go.GetComponents<TextMesh>())
-            {
-                if (!string.IsNullOrEmpty(t.text))
-                {
-                    texts.Add(t.text);
-                }
-            }
-            return texts;
+            return go.GetComponents<Text>().Where(t => t.enabled).Select(t => t.text)
+                .Concat(go.GetComponents<TMP_Text>().Where(t => t.enabled).Select(t => t.text))
+                .Concat(go.GetComponents<TMP_InputField>().Select(t => t.text))
+                .Concat(go.GetComponents<TextMesh>().Select(t => t.text))
+                .Where(t => !string.IsNullOrEmpty(t)).ToList();
         }
 
         /// <summary>
