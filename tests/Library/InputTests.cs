@@ -305,6 +305,9 @@ namespace Tests.Library
             log.Clear();
             first.ray.enabled = false;
             Assert.Equal(new[] { "B unbind" }, log);
+            first.ray.enabled = true;
+            EngineLoop.Step();
+            Assert.Equal(new[] { "B unbind", "B in" }, log);
         }
 
         private class NamedButtons : IKeyInputProcessor

@@ -110,6 +110,7 @@ namespace GalvaRio.CustomInput
 			// Send RayOut to everything still hit before unbinding, so reactions don't stay in an
 			// entered state after the device is disabled.
 			ReleaseGazeInputReaction(lastInputReaction);
+			lastInputReaction.Clear();
 			ClearTopReaction();
 
 			//clear all reaction
