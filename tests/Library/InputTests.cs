@@ -224,7 +224,7 @@ namespace Tests.Library
             EngineLoop.Step();
             Input.mousePosition = new Vector3(100f, 100f);
             EngineLoop.Step();
-            Assert.Equal(new[] { "Target down", "Target up", "Target up", "Target out" }, log);
+            Assert.Equal(new[] { "Target down", "Target up", "Target out" }, log);
         }
 
         [Fact] // A18
@@ -300,7 +300,7 @@ namespace Tests.Library
             Assert.Equal(new[] { "B in" }, log);
             second.head.rotation = Quaternion.Euler(0f, 90f, 0f);
             EngineLoop.Step();
-            Assert.Equal(new[] { "B in", "B in", "A up", "A out" }, log);
+            Assert.Equal(new[] { "B in", "B in", "A out" }, log);
 
             log.Clear();
             first.ray.enabled = false;

@@ -69,6 +69,7 @@ namespace GalvaRio.CustomInput
 		}
 
 		bool isAlive;
+		bool isPressed;
 		int lasyRayDeviceId;
 
 		protected override void Awake()
@@ -159,7 +160,11 @@ namespace GalvaRio.CustomInput
 			if (activeRayCount == 0)
 			{
 				//only invoke out event when the ray count is 0
-				onRayUpEvent.Invoke();
+				if (isPressed)
+				{
+					isPressed = false;
+					onRayUpEvent.Invoke();
+				}
 				onRayOutEvent.Invoke();
 			}
 
@@ -187,11 +192,13 @@ namespace GalvaRio.CustomInput
 
 		public void RayDown()
 		{
+			isPressed = true;
 			onRayDownEvent.Invoke();
 		}
 
 		public void RayUp()
 		{
+			isPressed = false;
 			onRayUpEvent.Invoke();
 		}
 
