@@ -102,8 +102,9 @@ namespace GalvaRio.CustomInput
             }
 
             // Drag threshold in pixels from the inspector inch value, e.g. 0.15 in at 160 dpi
-            // gives 24 px. Screen.dpi can be 0 on some platforms, making every release a drag.
-            pixelDragThreshold = thresholdInch * Screen.dpi;
+            // gives 24 px. Screen.dpi can be 0 on some platforms, in which case the default is kept.
+            if (Screen.dpi > 0)
+                pixelDragThreshold = thresholdInch * Screen.dpi;
         }
 
         public void SwitchEventCamera(Camera newCam)
