@@ -107,6 +107,7 @@ namespace GalvaRio.ExComponent
         {
             // Deactivation ends the running coroutine, so resetting here leaves no half-finished
             // value behind.
+            runningCoroutine = null;
             if (ResetOnEnableDisable)
                 ResetValue();
         }
