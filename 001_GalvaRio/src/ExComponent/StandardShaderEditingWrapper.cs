@@ -58,7 +58,7 @@ namespace GalvaRio.ExComponent
                 // Also updates the cache, so later colour and alpha edits target the newly
                 // assigned material.
                 currentRenderer.material = value;
-                m_CurrentMat = value;
+                m_CurrentMat = currentRenderer.material;
             }
         }
 
