@@ -99,6 +99,14 @@ namespace GalvaRio.IO
             catch
             {
                 Debug.LogErrorFormat("AssetBundleLoader: load failed, name={0} bundlename={1}", url, bundleName);
+                if (!finished)
+                {
+                    finished = true;
+                    if (null != callBack)
+                    {
+                        callBack(loadedData);
+                    }
+                }
             }
         }
 
