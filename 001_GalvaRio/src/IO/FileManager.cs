@@ -77,7 +77,7 @@ namespace GalvaRio.IO
     public class FileStorageManager : IFileManager
     {        
         /// <summary>
-        /// Guards only saveQueue; saveTaskRunning is read and written outside the lock.
+        /// Guards saveQueue and saveTaskRunning.
         /// </summary>
         private readonly object saveLock = new object();
         private Dictionary<string, byte[]> saveQueue = new Dictionary<string, byte[]>();
@@ -90,13 +90,13 @@ namespace GalvaRio.IO
                 // A save to a path that is already queued replaces the older content, so only the
                 // latest content is written.
                 saveQueue[fullFilePath] = content;
-            }
 
-            if (!saveTaskRunning)
-            {
-                saveTaskRunning = true;
-                // Not awaited: the caller returns at once and write errors appear only in the log.
-                SaveTask().ConfigureAwait(false);
+                if (!saveTaskRunning)
+                {
+                    saveTaskRunning = true;
+                    // Not awaited: the caller returns at once and write errors appear only in the log.
+                    SaveTask().ConfigureAwait(false);
+                }
             }
         }
 
@@ -104,11 +104,16 @@ namespace GalvaRio.IO
         {
             // The queue is drained one entry at a time; saves added while a write runs are picked
             // up by the same loop.
-            while (saveQueue.Count > 0)
+            while (true)
             {
                 KeyValuePair<string, byte[]> current;
                 lock (saveLock)
                 {
+                    if (saveQueue.Count == 0)
+                    {
+                        saveTaskRunning = false;
+                        break;
+                    }
                     current = saveQueue.ElementAt(0);
                     saveQueue.Remove(current.Key);
                 }
@@ -128,8 +133,6 @@ namespace GalvaRio.IO
                     Debug.LogErrorFormat("FileStorageManager.SaveTask() error:{0}", e.Message);
                 }
             }
-
-            saveTaskRunning = false;
         }
 
 
