@@ -154,8 +154,11 @@ namespace GalvaRio.Network
 
         public void CancelCommunication()
         {
-            // After Dispose, the completed event may still run OnRequestFinished on a disposed
-            // request.
+            // The completed handler is detached first so OnRequestFinished never runs on a
+            // disposed request.
+            if (finished)
+                return;
+            requestOperation.completed -= RequestCompleted;
             Debug.LogFormat("Request aborted. \r\nurl={0}", request.url);
             success = false;
             finished = true;
