@@ -126,6 +126,9 @@ namespace Tests.Library
         public void Download_GoesThroughATempFile_IntoTheCacheAndItsIndex()
         {
             string dir = Lib.Reset();
+            // An index left holding null, as after an interrupted write, counts as empty.
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, CacheProcessorBaseDefault.NAME_FILE_CACHELIST), "null");
             CacheManager.SetDefaultCacheProcessor();
             Host host = Lib.Host();
             string url = Lib.Url("/media/video_mono.mp4?t=" + Guid.NewGuid().ToString("N"));

@@ -61,9 +61,8 @@ namespace GalvaRio.Network
             if (FileManager.ExistFile(cacheIndexFileFullPath, true))
             {
                 string cacheIndexContent = FileManager.LoadFileText(cacheIndexFileFullPath);
-                // If the JSON deserializes to null, the next line throws, so a broken index file
-                // fails the constructor.
-                file = JsonConvert.DeserializeObject<CacheFile>(cacheIndexContent);
+                // If the JSON deserializes to null, an empty CacheFile is used instead.
+                file = JsonConvert.DeserializeObject<CacheFile>(cacheIndexContent) ?? new CacheFile();
                 urlToFileDict = file.urlToFileDict;
             }
             else
