@@ -27,8 +27,8 @@ namespace GalvaRio.Network
         }
 
         /// <summary>
-        /// Callbacks add up over calls; each is cleared only after it fires once in OnSuccess or
-        /// OnFail.
+        /// Callbacks add up over calls; both success and fail callbacks are cleared once OnSuccess or
+        /// OnFail fires.
         /// </summary>
         protected void SetInitialParameter(object targetKey, Action successCallback, Action<string> failCallback)
         {
@@ -41,12 +41,14 @@ namespace GalvaRio.Network
 
         protected void OnSuccess()
         {
+            failEvent = null;
             successEvent?.Invoke();
             successEvent = null;
         }
 
         protected void OnFail(string msg)
         {
+            successEvent = null;
             failEvent?.Invoke(msg);
             failEvent = null;
         }
