@@ -109,6 +109,7 @@ namespace GalvaRio.Network
                 Texture2D downloadTexture = GetTextureFromRequest();
                 this.loadedTexture = new Texture2D(downloadTexture.width, downloadTexture.height, downloadTexture.format, true);
                 this.loadedTexture.LoadImage(this.uwr.downloadHandler.data);
+                UnityEngine.Object.Destroy(downloadTexture);
             }
             else
                 this.loadedTexture = GetTextureFromRequest();
