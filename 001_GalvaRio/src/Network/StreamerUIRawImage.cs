@@ -83,10 +83,18 @@ namespace GalvaRio.Network
                 return;
             }
 
-            // The size is read again on every call, so after an earlier resize the next resize
-            // starts from the changed rect.
-            initialRectSize = targetImage.rectTransform.rect.size;
-            initialAspectRatio = 1f * targetImage.rectTransform.rect.width / targetImage.rectTransform.rect.height;
+            // The size is read only once, and a later image first restores it, so every resize starts
+            // from the original rect.
+            if (initialRectSize.Equals(Vector2.zero))
+            {
+                initialRectSize = targetImage.rectTransform.rect.size;
+                initialAspectRatio = 1f * targetImage.rectTransform.rect.width / targetImage.rectTransform.rect.height;
+            }
+            else if (scaleType != ScaleType.None)
+            {
+                targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, initialRectSize.x);
+                targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, initialRectSize.y);
+            }
 
             // Exact float comparison: any tiny difference in ratio still causes a resize.
             if (scaleType != ScaleType.None && targetImgAspect != initialAspectRatio)
