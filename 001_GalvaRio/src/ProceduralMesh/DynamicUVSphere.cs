@@ -55,10 +55,10 @@ namespace GalvaRio.ProceduralMesh
             // 360 by 180 yields 90 by 45 slices.
             float rStep = 360f / _quality;
             // Truncation can round the slice count down; xStep is then widened so the last column
-            // still lands on the full angle. quality must stay at least 360 / angle or this
-            // becomes zero and the division below fails.
-            int xSlice = (int)(_xAngle / rStep);
-            int ySlice = (int)(_yAngle / rStep);
+            // still lands on the full angle. Each count is kept at one or more so the division
+            // below stays valid when quality is below 360 / angle.
+            int xSlice = Mathf.Max(1, (int)(_xAngle / rStep));
+            int ySlice = Mathf.Max(1, (int)(_yAngle / rStep));
             float xStep = 1f * _xAngle / xSlice;
             float yStep = 1f * _yAngle / ySlice;
 
