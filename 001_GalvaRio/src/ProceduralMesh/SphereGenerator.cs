@@ -75,20 +75,20 @@ namespace GalvaRio.ProceduralMesh
 
             #region UVs
             Vector2[] uvs = new Vector2[vertices.Length];
-            uvs[0] = Vector2.up;
-            uvs[uvs.Length - 1] = Vector2.zero;
+            uvs[0] = invertTexture ? Vector2.up : Vector2.zero;
+            uvs[uvs.Length - 1] = invertTexture ? Vector2.zero : Vector2.up;
             for (int lat = 0; lat < nbLat; lat++)
                 for (int lon = 0; lon <= nbLong; lon++)
                 {
                     if (invertTexture)
                     {
-                        // Only this branch spaces v like the ring angles; the other uses lat /
-                        // nbLat.
+                        // Both branches space v like the ring angles; this one runs v from 1 at
+                        // the top pole down to 0.
                         uvs[lon + lat * (nbLong + 1) + 1] = new Vector2((float)lon / nbLong, 1f - (float)(lat + 1) / (nbLat + 1));
                     }
                     else
                     {
-                        uvs[lon + lat * (nbLong + 1) + 1] = new Vector2((float)lon / nbLong, (float)lat / nbLat);
+                        uvs[lon + lat * (nbLong + 1) + 1] = new Vector2((float)lon / nbLong, (float)(lat + 1) / (nbLat + 1));
                     }
                 }
             #endregion
