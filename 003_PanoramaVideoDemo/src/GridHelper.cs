@@ -70,11 +70,14 @@ namespace PanoramaVideoDemo {
             rowCount = Mathf.RoundToInt(Mathf.Sqrt(itemCount));
             columnCount = Mathf.CeilToInt((float)itemCount / rowCount);
 
-            // Only the row limit is enforced here; columns can exceed maxColumns unless
-            // SetItemCount clamped the item count.
+            // Both the row and the column limits are enforced here.
             if (maxRows > 0 && rowCount > maxRows) {
                 rowCount = maxRows;
                 columnCount = Mathf.CeilToInt((float)itemCount / rowCount);
+            }
+            if (maxColumns > 0 && columnCount > maxColumns) {
+                columnCount = maxColumns;
+                rowCount = Mathf.CeilToInt((float)itemCount / columnCount);
             }
 
             // Center index of the grid, so positions are symmetric around the origin; e.g. 3x2
