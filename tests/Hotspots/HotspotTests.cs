@@ -86,6 +86,12 @@ namespace Tests.Hotspots
             Assert.True(Spot("imageBox").contentActivated);
             H.Run(0.3f);
             Assert.True(player.isPlaying);
+
+            // Hiding the closed pausing hotspot leaves a video that the user paused paused.
+            CommandExecuter.ExecuteCommand(CommandType.pause, null);
+            text.SetShow(false);
+            H.Run(0.3f);
+            Assert.False(player.isPlaying);
             Assert.Empty(Play.exceptions);
         }
 

@@ -126,7 +126,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
                     {
                         CommandExecuter.ExecuteCommand(CommandType.pause, null);
                     }
-                    else if(newShowHotspot == null || !newShowHotspot.model.pauseVideo)
+                    else if(contentActivated && (newShowHotspot == null || !newShowHotspot.model.pauseVideo))
                     {
                         CommandExecuter.ExecuteCommand(CommandType.playContinue, null);
                     }
