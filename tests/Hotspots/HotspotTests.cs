@@ -316,6 +316,7 @@ namespace Tests.Hotspots
                 .Select(a => a.GetComponentInChildren<TextMeshPro>().text));
             Color idle = Background("Answer1");
             Click("Answer1", 0.2f);
+            Click("Answer2", 0.2f);
             Assert.Single(Get<System.Collections.Generic.List<int>>(quiz, "choseAnswer"));
             Assert.NotEqual(idle, Background("Answer1"));
             Assert.False(Clickable("Answer1"));

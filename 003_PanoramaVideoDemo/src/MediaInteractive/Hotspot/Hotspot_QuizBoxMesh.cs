@@ -204,6 +204,11 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         {
             // CancelWith ends the sequence if this object is destroyed or disabled; the handle
             // lets ActivateContent(false) stop it too.
+            if (Timing.IsRunning(answerCoroutine))
+            {
+                return;
+            }
+
             answerCoroutine = Timing.RunCoroutine(OnAnswerClicked_Anim(index, isCorrect).CancelWith(gameObject));
             FireAnalyticEvent("Answer", index);
         }
