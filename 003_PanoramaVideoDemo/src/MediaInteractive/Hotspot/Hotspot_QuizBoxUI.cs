@@ -28,6 +28,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         private AudioContentModel usedContentModel;
         private HotspotData_Quiz quizModel;
         private bool answered { get; set; }
+        private CoroutineHandle answerHandle;
 
         protected override void SetAdditionalData(Dictionary<string, object> additionalData)
         {
@@ -154,8 +155,9 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             else
             {
                 // StopAllCoroutines covers only Unity coroutines; the MEC answer sequence is
-                // stopped by CancelWith alone.
+                // stopped through its handle.
                 StopAllCoroutines();
+                Timing.KillCoroutines(answerHandle);
                 audioPoint.SwitchPlayAudio(false);
             }
         }
@@ -166,7 +168,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
 
         private void OnAnswered(int index, bool isCorrect)
         {
-            Timing.RunCoroutine(OnAnswerClicked_Anim(index, isCorrect).CancelWith(gameObject));
+            answerHandle = Timing.RunCoroutine(OnAnswerClicked_Anim(index, isCorrect).CancelWith(gameObject));
             FireAnalyticEvent("Answer", index);
         }
 
