@@ -74,7 +74,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             var targetQuality = Service.MediaQualityHelperService.GetTargetQuality_Hotspot(HotspotType.videoBox, new Vector2(_model.contentSize, _model.contentSize), initialDistance);
 
             base.SetExtraHotspotData(_model);
-            videoContent = _model.videoContent;
+            videoContent = _model.videoContent ?? new VideoContentModel();
             // The URL key is fixed here, before loading, and Load_Step_Immediate_VideoBox hands it
             // to the box.
             videoKey = DataContainer.instance.sceneDataManager.GetMediaSourceMainUrl(videoContent.videoSourceId, targetQuality);
