@@ -26,8 +26,9 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot.ThreeDim
         protected override void SetAdditionalData(Dictionary<string, object> additionalData)
         {
             base.SetAdditionalData(additionalData);
+            targetModelData = null;
             // The model data is optional here; without the key targetModelData stays null and
-            // Load_Step_Async will fail on it.
+            // Load_Step_Async loads no mesh.
             if (additionalData.ContainsKey(ThreeDimConstant.KEY_ThreeDModelData))
             {
                 var target = additionalData[ThreeDimConstant.KEY_ThreeDModelData];
@@ -63,7 +64,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot.ThreeDim
             yield return Timing.WaitUntilDone(Timing.RunCoroutine(base.Load_Step_Async()));
 
             //--- Load 3D Object ---
-            if (targetModelData.meshSourceId != 0)
+            if (targetModelData != null && targetModelData.meshSourceId != 0)
             {
                 yield return Timing.WaitUntilDone(Timing.RunCoroutine(Load_Step_Async_ContentMesh()));
             }
