@@ -40,6 +40,7 @@ namespace PanoramaVideoDemo.MediaInteractive
         public bool showed { get; protected set; }
         protected bool initCalled;
         protected bool loadStarted;
+        private int loadVersion;
         protected ObjectInfo info;
 
         /// <summary>
@@ -168,10 +169,12 @@ namespace PanoramaVideoDemo.MediaInteractive
         /// </summary>
         protected IEnumerator<float> Load_Coroutine()
         {
+            var version = loadVersion;
             Load_Step_Immediate();
             yield return float.NegativeInfinity;
             yield return Timing.WaitUntilDone( Timing.RunCoroutine(Load_Step_Async()) );
-            loaded = true;
+            if (version == loadVersion)
+                loaded = true;
         }
 
         protected virtual void Load_Step_Immediate()
@@ -191,6 +194,7 @@ namespace PanoramaVideoDemo.MediaInteractive
             initCalled = false;
             this.loaded = false;
             loadStarted = false;
+            loadVersion++;
         }
 
         /// <summary>
