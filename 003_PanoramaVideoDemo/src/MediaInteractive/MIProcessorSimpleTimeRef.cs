@@ -152,6 +152,7 @@ namespace PanoramaVideoDemo.MediaInteractive
         private void ReCalculateTimeLine()
         {
             elementTimeline.Clear();
+            timelineList.Clear();
             foreach (var keyValuePair in elementTimeDict)
             {
                 int start = (int)keyValuePair.Value.x;
@@ -178,6 +179,7 @@ namespace PanoramaVideoDemo.MediaInteractive
             if (elementTimeline.Count > 0)
             {
                 elementTimeline.Clear();
+                timelineList.Clear();
             }
 
             if (elementTimeDict.Count > 0)
@@ -226,9 +228,10 @@ namespace PanoramaVideoDemo.MediaInteractive
             // Only one refresh runs at a time; repeat requests while it is running are merged.
             if (!forceRefreshCoroutine.IsValid)
             {
-                // timeRef must be non-null here, which does not hold for a processor built with a
-                // null timer.
-                forceRefreshCoroutine = Timing.RunCoroutine(RequestForceRefresh_Coroutine().CancelWith(timeRef.gameObject));
+                // Without a time reference yet, the refresh runs uncancelled and waits for one.
+                forceRefreshCoroutine = timeRef == null
+                    ? Timing.RunCoroutine(RequestForceRefresh_Coroutine())
+                    : Timing.RunCoroutine(RequestForceRefresh_Coroutine().CancelWith(timeRef.gameObject));
             }
         }
 
@@ -367,8 +370,8 @@ namespace PanoramaVideoDemo.MediaInteractive
             }
 
 
-            // The key cache is rebuilt only when the count changes; a rebuild with the same number
-            // of keys keeps the old list.
+            // The key cache is rebuilt when the count changes; timeline rebuilds and clears empty
+            // it first so it is always refilled.
             if (timelineList.Count != elementTimeline.Count)
             {
                 timelineList.Clear();
