@@ -83,10 +83,11 @@ namespace PanoramaVideoDemo.Menu
 
         protected void OnEnable()
         {
+            var rebound = resetView;
             StartLoadItem();
             // A tile disabled mid-download loses its MEC coroutine. On re-enable, this restarts
             // the download and its watcher so progress keeps updating.
-            if (resetView == false && 
+            if (rebound == false && 
                 currentStatus == MenuMediaItemStatus.Downloading &&
                 downloadDetectCoroutine.IsValid == false)
             {
