@@ -516,11 +516,19 @@ namespace PanoramaVideoDemo
         {
             if (backStack.Count > 0)
             {
-                // Peek is logged before popping; entries are reloaded without pushing, so going
-                // back never grows the history.
+                // The entry is popped only once its scene starts loading; entries are reloaded
+                // without pushing, so going back never grows the history.
                 UnityEngine.Debug.LogFormat("NavigationManager.BackToLastScene() backstack retrieve id={0}", backStack.Peek());
-                var atacStack = backStack.Pop();
+                var atacStack = backStack.Peek();
                 StartLoadScene(atacStack.sceneId, atacStack.isStreaming, 0, false);
+                if (DataContainer.instance == null || DataContainer.instance.selectedSceneId != atacStack.sceneId)
+                {
+                    // The entry stays. A back while the current scene still opens or closes is
+                    // taken as handled, so it neither leaves for the library nor asks to quit.
+                    var current = MediaSceneScriptBase.currentScene;
+                    return current != null && (!current.isOpened || !current.targetOpen);
+                }
+                backStack.Pop();
                 return true;
             }
             return false;

@@ -60,7 +60,11 @@ namespace Tests.App
             App.Start();
             Play.Opened();
             App.Command("forward");
+            Play.Scene("31VideoStereoScene");
+            Key(KeyCode.Escape);
+            Assert.True(App.Logged("Current Scene not yet loaded"));
             Play.Opened("31VideoStereoScene");
+            Assert.Null(App.Text("Question"));
             Key(KeyCode.Escape);
             Play.Opened("30VideoScene");
             Assert.Equal(101, DataContainer.instance.selectedSceneId);
