@@ -76,11 +76,18 @@ namespace PanoramaVideoDemo {
         public override void ClearData() {
             base.ClearData();
             // clear downloading
-            foreach (var session in sceneDownloadSessionDict.Values) {
+            foreach (var sessionPair in sceneDownloadSessionDict) {
+                var session = sessionPair.Value;
                 if (session.downloadCoroutine != null) {
                     AppManager.instance.StopCoroutine(session.downloadCoroutine);
                 }
+                if (session.keyInDownloading != null) {
+                    foreach (var mediaSource in session.keyInDownloading) {
+                        FileDownloader.CancelDownload(mediaSource);
+                    }
+                }
                 session.ResetCallbacks(null);
+                AppManager.SetPreventSleep(false, typeof(SceneDataManager).Name + "_" + sessionPair.Key);
             }
             sceneDownloadSessionDict.Clear();
         }
@@ -341,14 +348,14 @@ namespace PanoramaVideoDemo {
                         if (!dw.finished) {
                             finished = false;
                         }
-                        // A failed file calls failCallback and marks the session unsuccessful, but
+                        // The first failed file calls failCallback and marks the session unsuccessful, but
                         // the loop keeps polling until every downloader reports finished. Success
                         // handling is then skipped.
                         if (dw.HasError()) {
-                            success = false;
-                            if (sceneDownloadSessionDict[sceneId].failCallback != null) {
+                            if (success && sceneDownloadSessionDict[sceneId].failCallback != null) {
                                 sceneDownloadSessionDict[sceneId].failCallback(ErrorCode.URL_DOWNLOAD_FAILED, LocalizeReader.GetString("Error_Internet_FileDownload_Fail"), "DownloadScene_Coroutine() url download failed, reason: " + dw.errorMessage + "\r\n url=" + dw.url, "");
                             }
+                            success = false;
                             yield return null;
                         }
                         // Overall progress is the sum of each downloader's progress times its
