@@ -244,6 +244,7 @@ namespace PanoramaVideoDemo.ScenePrepare
                 if (kvp.Value == null)
                 {
                     Debug.LogError("CheckVideoCompatScript video clip is null!!!!!");
+                    continue;
                 }
 
                 player.source = VideoSource.VideoClip;
