@@ -373,7 +373,8 @@ namespace Tests.App
             App.Find("ApiInput").GetComponent<InputField>().text = App.server.BaseUrl + "/api/v5/media";
             App.Click("StartButton");
             Play.Until(() => App.Text("Result") != null && App.Text("Result").Length > 0);
-            Assert.Equal("looks good, no error\r\n", App.Text("Result"));
+            Assert.Contains("media source video transcoding not work!!!, media source id=1\r\nmedia source showed above is not valid, scene id=101", App.Text("Result"));
+            Assert.DoesNotContain("looks good", App.Text("Result"));
             Assert.True(AppManager.IsSceneTestMode());
 
             ConvertedRootDataModel root = (ConvertedRootDataModel)Player.Build.Get(App.Find("ApiV5Test").GetComponent<ApiV5TestScript>(), "convertedRootModel");

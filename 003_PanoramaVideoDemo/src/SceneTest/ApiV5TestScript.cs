@@ -50,6 +50,8 @@ namespace PanoramaVideoDemo.SceneTest {
             apiRootModel = newApiModel;
             convertedRootModel = newConvertedModel;
             
+            TestRootJsonObj();
+            
             // report success when no error has been output
             if(apiDeserializeOutput.text.Trim().Equals(""))
                 OutputResult("looks good, no error", true);
@@ -98,7 +100,7 @@ namespace PanoramaVideoDemo.SceneTest {
                             command.type == CommandType.home ||
                             command.type == CommandType.previous
                         ) {
-                            if (command.parameters.targetSceneEntry.targetSceneId > 0 &&
+                            if (command.parameters?.targetSceneEntry?.targetSceneId > 0 &&
                                 apiRootModel.GetMedia(command.parameters.targetSceneEntry.targetSceneId) == null
                             ) {
                                 OutputResult(
