@@ -26,8 +26,7 @@ namespace PanoramaVideoDemo.SceneUnity {
         }
 
         /// <summary>
-        /// loadingCount is decremented only on success, so a failed bundle load leaves the scene
-        /// counted as still loading.
+        /// loadingCount is decremented when loading finishes, whether or not the bundle loads.
         /// </summary>
         protected IEnumerator LoadMainGObjectCoroutine() 
         {
@@ -40,16 +39,22 @@ namespace PanoramaVideoDemo.SceneUnity {
             
             if (myLoadedAssetBundle == null) {
                 Debug.Log("UnitySceneScriptBase.LoadMainGObjectCoroutine() Failed to load AssetBundle!");
+                loadingCount--;
                 yield break;
             }
 
             // customData must hold "MainObjName" and "InstantiatePosition" ("x,y,z"); a missing
-            // key throws and loading stops with the count still raised.
-            var obj = myLoadedAssetBundle.LoadAsset<GameObject>(usedScene.customData["MainObjName"]);
-            var position = AppUtility.ParseVector3(usedScene.customData["InstantiatePosition"]);
-            
-            // instantiate the prefab
-            Instantiate(obj, position, Quaternion.identity);
+            // key throws and loading stops after the count is lowered.
+            try {
+                var obj = myLoadedAssetBundle.LoadAsset<GameObject>(usedScene.customData["MainObjName"]);
+                var position = AppUtility.ParseVector3(usedScene.customData["InstantiatePosition"]);
+                
+                // instantiate the prefab
+                Instantiate(obj, position, Quaternion.identity);
+            } catch {
+                loadingCount--;
+                throw;
+            }
             
             yield return null;
             
