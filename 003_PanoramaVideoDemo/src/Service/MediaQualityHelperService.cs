@@ -178,9 +178,9 @@ namespace PanoramaVideoDemo.Service
             // at raw and skips the upward search.
             int qualityMaterOrderIndex = resQualityOrderVideo.IndexOf(maxQualiType);
 
-            // The bound Count - 1 stops before the last entry, so resHD is never chosen here.
-            // Starting from res4k, for example, only res3k, res2k and resFullHD are tried.
-            for (int i = qualityMaterOrderIndex + 1; i < resQualityOrderVideo.Count - 1; i++)
+            // The search runs down to the last entry, so resHD can be chosen here.
+            // Starting from res4k, for example, res3k, res2k, resFullHD and resHD are tried.
+            for (int i = qualityMaterOrderIndex + 1; i < resQualityOrderVideo.Count; i++)
             {
                 if (mediaSource.urls.ContainsKey(resQualityOrderVideo[i]) && !string.IsNullOrEmpty(mediaSource.urls[resQualityOrderVideo[i]]))
                 {
