@@ -86,6 +86,7 @@ namespace PanoramaVideoDemo.UserHUD
 
         public void OnVRModeChanged(bool shouldEnable)
         {
+            if (switchVRButton == null) return;
             switchVRButton.gameObject.SetActive(!shouldEnable);
         }
     }
