@@ -26,6 +26,7 @@ namespace PanoramaVideoDemo.UserRig.VRCamera
         /// </summary>
         public void OnRawTouchMoveV2(Vector2 deltaPos)
         {
+            if (Screen.dpi <= 0f) return;
             Vector2 finalDeltaDegree = 20 * deltaPos / Screen.dpi;
             Pose fingerPoseNow = new Pose(this.fingerPose.localPosition, this.fingerPose.localRotation);
 
@@ -78,6 +79,7 @@ namespace PanoramaVideoDemo.UserRig.VRCamera
         /// </summary>
         public void OnRawTouchMoveV1(Vector2 deltaPos)
         {
+            if (Screen.dpi <= 0f) return;
             Vector2 finalDeltaDegree = 20 * deltaPos / Screen.dpi;
             this.fingerPose.RotateAround(this.fingerPose.position, Vector3.up, -finalDeltaDegree.x);
 
