@@ -17,10 +17,12 @@ namespace GalvaRio.CustomInput
             {
                 thresholdInch = 0.06f;
             }
-            // E.g. 0.06 in at 320 dpi gives 19 px after truncation.
+            // E.g. 0.06 in at 320 dpi gives 19 px after truncation. Screen.dpi can be 0 on some
+            // platforms, in which case the EventSystem keeps its own threshold.
             int pixelThreshold = (int) (thresholdInch * UnityEngine.Screen.dpi);
 
-            GetComponent<EventSystem>().pixelDragThreshold = pixelThreshold;
+            if (UnityEngine.Screen.dpi > 0)
+                GetComponent<EventSystem>().pixelDragThreshold = pixelThreshold;
         }
     }
 }
