@@ -57,9 +57,9 @@ namespace PanoramaVideoDemo
             if (FileManager.ExistFile(contentListFilePath, true))
             {
                 var jsonText = FileManager.LoadFileText(contentListFilePath);
-                // If the file holds the JSON literal null, contentList becomes null and later
-                // lookups throw.
-                contentList = JsonConvert.DeserializeObject<Dictionary<int, Dictionary<MediaQualityType, string>>>(jsonText);
+                // If the file is empty or holds the JSON literal null, an empty list is used.
+                contentList = JsonConvert.DeserializeObject<Dictionary<int, Dictionary<MediaQualityType, string>>>(jsonText)
+                    ?? new Dictionary<int, Dictionary<MediaQualityType, string>>();
             }
             else
             {

@@ -290,6 +290,11 @@ namespace Tests.App
             Play.Opened();
             Assert.Single(App.Requests("GET /media/video_mono.mp4"));
             Assert.Empty(App.Requests("GET /media/video_stereo.mp4"));
+
+            // An empty list, as after an interrupted write, counts as no cache.
+            File.WriteAllText(App.DataFile("Projects", "127", "CachedList.json"), "");
+            App.Start(dataPath: App.data);
+            Play.Opened();
         }
 
         [Fact]
