@@ -197,7 +197,7 @@ namespace GalvaRio.CustomInput
 		protected override HashSet<T> GetBindedReactionSet<T>()
 		{
 			// Only valid for T = RayInputReaction; any other T gives null from the as cast.
-			return (object)bindedReactionSet as HashSet<T>;
+			return bindedReactionSet as HashSet<T>;
 		}
 
 		public void BindReaction(RayInputReaction reaction)

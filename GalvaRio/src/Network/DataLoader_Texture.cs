@@ -75,7 +75,7 @@ namespace GalvaRio.Network
             else
             {
                 Debug.LogErrorFormat("DataLoader_Texture<T>.GetLoadedData<U>() This is not an texture or sprite type! requested Type={0}", typeof(U));
-                return null as U;
+                return null;
             }
         }
 

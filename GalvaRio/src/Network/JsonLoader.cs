@@ -29,14 +29,14 @@ namespace GalvaRio.Network
 
         protected static T ObjectConverter(byte[] inputData)
 		{
-			T obj = null as T;
+			T obj = null;
 			string result = System.Text.Encoding.UTF8.GetString(inputData).Trim();
 
 			// For string, the trimmed text is returned unchanged instead of being parsed as JSON.
 			if (typeof(T) == typeof(string))
                 obj = result as T;
             else
-                obj = JsonConvert.DeserializeObject<T>(result) as T;
+                obj = JsonConvert.DeserializeObject<T>(result);
 
 			return obj;
 		}

@@ -57,7 +57,7 @@ namespace GalvaRio.Network
 				Client_DownloadProgressChanged(this.operation.progress);
 
 				// time out detection. Lag and low transmission speed will be considered as time out.
-				if (timeOutCounting > (float)TIME_OUT_SECOND && ENABLE_TIME_OUT)
+				if (timeOutCounting > TIME_OUT_SECOND && ENABLE_TIME_OUT)
 				{
 					isTimeOut = true;
 					break;

@@ -40,7 +40,7 @@ namespace GalvaRio.ProceduralMesh
             for (int lat = 0; lat < nbLat; lat++)
             {
                 // Rings are spread over nbLat + 1 intervals, so no ring falls on a pole.
-                float a1 = _pi * (float)(lat + 1) / (nbLat + 1);
+                float a1 = _pi * (lat + 1) / (nbLat + 1);
                 float sin1 = Mathf.Sin(a1);
                 float cos1 = Mathf.Cos(a1);
 
@@ -48,7 +48,7 @@ namespace GalvaRio.ProceduralMesh
                 {
                     // The last column reuses angle 0, so it sits on the seam but gets its own UV
                     // with u = 1.
-                    float a2 = _2pi * (float)(lon == nbLong ? 0 : lon) / nbLong;
+                    float a2 = _2pi * (lon == nbLong ? 0 : lon) / nbLong;
                     float sin2 = Mathf.Sin(a2);
                     float cos2 = Mathf.Cos(a2);
 

@@ -79,7 +79,7 @@ namespace PanoramaVideoDemo.MediaInteractive
                 item.AddInfo($"type: {miData.miType}", $"Position :{miData.miPhysicData.position}", $"Size: {miData.miPhysicData.size}");
                 if(miData.miTimeData != null)
                 {
-                    item.AddInfo( $"time: {new Vector2((float)miData.miTimeData.startTimeMS, (float)miData.miTimeData.endTimeMS)}");
+                    item.AddInfo( $"time: {new Vector2(miData.miTimeData.startTimeMS, miData.miTimeData.endTimeMS)}");
                 }
             }
 

@@ -117,7 +117,7 @@ namespace PanoramaVideoDemo.ScenePrepare {
 
         public void SetProgressPercent(int progress) {
             // progress is 0 to 100; percentFloat is 0 to 1 and also feeds the tag texts.
-            percentFloat = ((float)progress * 1.0f) / 100.0f;
+            percentFloat = (progress * 1.0f) / 100.0f;
 
             // in percent
             if (progressIndicator.Length > 0) {

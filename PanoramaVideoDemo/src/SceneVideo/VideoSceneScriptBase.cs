@@ -287,7 +287,7 @@ namespace PanoramaVideoDemo.SceneVideo
                         yield return Timing.WaitForOneFrame;
                     }
 
-                    fbAudioFollower = operation.Result.GetComponent<FBSpatialAudioFollowController>() as FBSpatialAudioFollowController;
+                    fbAudioFollower = operation.Result.GetComponent<FBSpatialAudioFollowController>();
                 }
                 else
                 {

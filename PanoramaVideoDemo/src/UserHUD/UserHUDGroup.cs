@@ -105,9 +105,7 @@ namespace PanoramaVideoDemo.UserHUD
             }
 
             // A null container from GetContainerTransform is passed through as the parent.
-            var newElement = prefab.InstantiateMIElement(GetContainerTransform(miData), miData, null) as MIControlElementBase;
-
-            return newElement as MIControlElementBase;
+            return prefab.InstantiateMIElement(GetContainerTransform(miData), miData, null) as MIControlElementBase;
         }
 
         public virtual void RemoveAllElements()

@@ -54,7 +54,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             imageBox = ObjectPoolSystem.RetrieveFromPooling<BasicElement.ImageBoxMeshSimple>(imageBoxPrefab.gameObject, immediateAttachPoint, Vector3.zero, true);
             imageBox.ResetValue();
             imageBox.transform.localPosition = Vector3.zero;
-            imageBox.SetSize(HotspotHelper.CalculateMeshSize((float)model.contentSize));
+            imageBox.SetSize(HotspotHelper.CalculateMeshSize(model.contentSize));
         }
         
         protected void Load_Step_Immediate_CloseButton()

@@ -61,7 +61,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             }
             textBox.SetText(model.textTitle, model.textContent);
             // The size is set after SetText, matching the order used when the panel is built.
-            textBox.SetBoxSize(HotspotHelper.CalculateMeshSize((float)model.contentSize));
+            textBox.SetBoxSize(HotspotHelper.CalculateMeshSize(model.contentSize));
             textBox.SetBackgroundColor(DefaultMediaAssetContainer.colorDarkShade);
             textBox.SetTitleTextColor(DefaultMediaAssetContainer.colorLightShade);
             textBox.SetContentTextColor(DefaultMediaAssetContainer.colorLightShade);

@@ -99,7 +99,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             videoBox = ObjectPoolSystem.RetrieveFromPooling<BasicElement.VideoBoxMeshPanel>(videoBoxMeshPrefab.gameObject, videoParent, Vector3.zero, true);
             videoBox.ResetValue();
             videoBox.transform.localPosition = Vector3.zero;
-            videoBox.SetBoxSize(HotspotHelper.CalculateMeshSize((float)model.contentSize));
+            videoBox.SetBoxSize(HotspotHelper.CalculateMeshSize(model.contentSize));
             videoBox.SetVideoKey(videoKey);
             videoBox.SetSpatialize(videoContent.audioSpatialize);
             videoBox.videoPlayStatusChangedEvent += RefreshVideoStatus;
