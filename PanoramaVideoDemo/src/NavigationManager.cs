@@ -457,8 +457,7 @@ namespace PanoramaVideoDemo
             {
                 return;
             }
-            bool result = BackToLastScene();
-            if (!result)
+            if (!BackToLastScene())
             {
                 // On the splash scene, back with no history quits at once with no dialog.
                 if (SceneManager.GetActiveScene().name.Equals("03SplashSphere"))

@@ -100,8 +100,7 @@ namespace GalvaRio.Network
             // file in Resources folder? 
             if (url.Contains(PlatformSpec.fileProtocol))
             {
-                DataLoader loader = DataLoader.Create<T>(url, finishCallback, errorCallback, true, param);
-                cachedLoader[keyObj] = loader;
+                cachedLoader[keyObj] = DataLoader.Create<T>(url, finishCallback, errorCallback, true, param);
                 return true;
             }
 
@@ -110,8 +109,7 @@ namespace GalvaRio.Network
             {
                 // GetCachedFilePath is called twice; each call may delete a stale entry and
                 // rewrite the index.
-                DataLoader loader = DataLoader.Create<T>(GetCachedFilePath(keyObj, true), finishCallback, errorCallback, true, param);
-                cachedLoader[keyObj] = loader;
+                cachedLoader[keyObj] = DataLoader.Create<T>(GetCachedFilePath(keyObj, true), finishCallback, errorCallback, true, param);
                 return true;
             }
 
@@ -148,8 +146,7 @@ namespace GalvaRio.Network
         /// <returns></returns>
         public virtual FileDownloader CacheContent(object keyObj, string fileName, MonoBehaviour context)
         {
-            string url = KeyToUrl(keyObj);
-            return FileDownloader.CreateFileDownloader(keyObj, url, cacheContentFolder, fileName, context, false, true);
+            return FileDownloader.CreateFileDownloader(keyObj, KeyToUrl(keyObj), cacheContentFolder, fileName, context, false, true);
         }
 
         public virtual void SetKeepMemoryCache(IEnumerable<object> includeKeys)

@@ -143,9 +143,7 @@ namespace GalvaRio.Network
 
             tex.wrapMode = TextureWrapMode.Clamp;
             // An empty Vector2 puts the pivot at the lower left corner instead of the centre.
-            Sprite sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2());
-
-            return sprite as T;
+            return Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2()) as T;
         }
 
         /// <summary>

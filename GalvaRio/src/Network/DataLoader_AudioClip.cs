@@ -39,8 +39,7 @@ namespace GalvaRio.Network
             // the load loop.
             try
             {
-                AudioClip clip = DownloadHandlerAudioClip.GetContent(uwr);
-                this.loadedData = clip as T;
+                this.loadedData = DownloadHandlerAudioClip.GetContent(uwr) as T;
             }
             catch
             {

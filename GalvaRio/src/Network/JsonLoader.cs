@@ -22,8 +22,7 @@ namespace GalvaRio.Network
 			// The raw text is sent only after a success, from the same bytes that were converted.
 			if(base.success && successRawCallback != null )
             {
-				string raw = System.Text.Encoding.UTF8.GetString(loadedByte);
-				successRawCallback(raw);
+				successRawCallback(System.Text.Encoding.UTF8.GetString(loadedByte));
 			}
         }
 

@@ -42,14 +42,12 @@ namespace GalvaRio.Network
 
         protected override string GetText()
         {
-            var strResult = Encoding.UTF8.GetString(memoryStream.ToArray());
-            return strResult;
+            return Encoding.UTF8.GetString(memoryStream.ToArray());
         }
 
         protected override byte[] GetData()
         {
-            var byteArray = memoryStream.ToArray();
-            return byteArray;
+            return memoryStream.ToArray();
         }
     }
 

@@ -129,8 +129,7 @@ namespace GalvaRio.Network
         public static float GetSize(params string[] urls)
         {
             float sumTempSize = 0f;
-            string[] sourceUrls = urls;
-            foreach (var url in sourceUrls)
+            foreach (var url in urls)
             {
                 if (urlSizeRequestDict.ContainsKey(url))
                 {

@@ -76,9 +76,8 @@ namespace PanoramaVideoDemo.ScenePrepare {
         }
          
         private void SetQuestionText() {
-            string moreInfo = enableStream ? LocalizeReader.GetString(LocalizeReader.LCKeys.PrepareScene_DownloadFile_Notify_WithStreaming)
-                                            : LocalizeReader.GetString(LocalizeReader.LCKeys.PrepareScene_DownloadFile_Notify);
-            mainQuestionText.text = moreInfo;
+            mainQuestionText.text = enableStream ? LocalizeReader.GetString(LocalizeReader.LCKeys.PrepareScene_DownloadFile_Notify_WithStreaming)
+                                                 : LocalizeReader.GetString(LocalizeReader.LCKeys.PrepareScene_DownloadFile_Notify);
         }
 
         /// <summary>

@@ -655,8 +655,7 @@ namespace PanoramaVideoDemo.Service
             List<SceneCommandModel> cmdModelWithUIList = new List<SceneCommandModel>();
             foreach (ApiSceneControlElementModel actionModel in actionModelArray)
             {
-                var cmdModel = actionModel.CreateSceneCommandModel();
-                cmdModelWithUIList.Add(cmdModel);
+                cmdModelWithUIList.Add(actionModel.CreateSceneCommandModel());
             }
 
             // A stable order is not guaranteed: List.Sort is unstable, so commands of equal type

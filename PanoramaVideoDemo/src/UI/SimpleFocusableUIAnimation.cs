@@ -63,8 +63,7 @@ namespace PanoramaVideoDemo.UI
                 return;
 
             // value 0 gives the rest position and 1 the focused one, linearly between.
-            var dest = originPos + (focusedPos - originPos) * value;
-            rectTransform.localPosition = dest;
+            rectTransform.localPosition = originPos + (focusedPos - originPos) * value;
         }
     }
 }

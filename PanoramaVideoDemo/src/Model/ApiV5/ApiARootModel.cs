@@ -105,8 +105,7 @@ namespace PanoramaVideoDemo.Model.ApiV5
 
         public ApiSceneModel GetStartMedia()
         {
-            int startId = settings.startScene;
-            return GetMedia(startId);
+            return GetMedia(settings.startScene);
 
         }
 

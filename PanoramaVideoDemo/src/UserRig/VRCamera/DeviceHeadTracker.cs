@@ -54,8 +54,7 @@ namespace PanoramaVideoDemo.UserRig.VRCamera
 
         private void UpdateVRCamTrack()
         {
-            Quaternion track = InputTracking.GetLocalRotation(XRNode.Head);
-            this.transform.localRotation = track;
+            this.transform.localRotation = InputTracking.GetLocalRotation(XRNode.Head);
         }
 
         public void Recenter()
