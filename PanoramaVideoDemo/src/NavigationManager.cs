@@ -518,9 +518,9 @@ namespace PanoramaVideoDemo
                 // The entry is popped only once its scene starts loading; entries are reloaded
                 // without pushing, so going back never grows the history.
                 UnityEngine.Debug.LogFormat("NavigationManager.BackToLastScene() backstack retrieve id={0}", backStack.Peek());
-                var atacStack = backStack.Peek();
-                StartLoadScene(atacStack.sceneId, atacStack.isStreaming, 0, false);
-                if (DataContainer.instance == null || DataContainer.instance.selectedSceneId != atacStack.sceneId)
+                var lastStackStatus = backStack.Peek();
+                StartLoadScene(lastStackStatus.sceneId, lastStackStatus.isStreaming, 0, false);
+                if (DataContainer.instance == null || DataContainer.instance.selectedSceneId != lastStackStatus.sceneId)
                 {
                     // The entry stays. A back while the current scene still opens or closes is
                     // taken as handled, so it neither leaves for the library nor asks to quit.
