@@ -100,8 +100,8 @@ namespace PanoramaVideoDemo
             {
                 mediaSourceListSaveData = new MediaSourceDataCollection();
             }
-            // The dictionary now comes from the loaded collection. Line 389 writes it back before
-            // saving.
+            // The dictionary now comes from the loaded collection. SetNewSceneCollectionData writes
+            // it back before saving.
             mediaSourceDict = mediaSourceListSaveData.dataDict;
 
             // This is called last, because the loader may rely on the scene list and media sources
@@ -380,7 +380,8 @@ namespace PanoramaVideoDemo
                 foreach (SceneDataModel sdm in newSceneDataCollection)
                 {
                     // Incoming scenes always start as not current and not downloaded.
-                    // ApplyNewDictToCurrent and the copy at line 414 restore these flags.
+                    // ApplyNewDictToCurrent and the copy in ApplyNewSceneData_ProcessNewScene restore
+                    // these flags.
                     sdm.current = false;
                     sdm.userDownloaded = false;
 
