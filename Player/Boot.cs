@@ -57,7 +57,7 @@ namespace Player
 
             Prefabs.BuildAll(apiUrl, appSetting, canvasHotspots);
             Scenes.RegisterAll();
-            SceneManager.LoadScene(Scenes.SPLASH);
+            SceneManager.LoadScene(AppAssetConstant.SCENE_NAME_SPLASH);
             Debug.LogFormat("Boot.Start(): apiUrl={0} persistentDataPath={1}", apiUrl, Application.persistentDataPath);
             return apiUrl;
         }

@@ -33,10 +33,6 @@ namespace Player
 {
     public static class Prefabs
     {
-        public const string KEY_EMPTY_TRIGGER = "Assets/Core/MediaInteractive/BasicElements/InteractiveTrigger/InteractiveEmptyPrefab.prefab";
-        public const string KEY_FB_ENGINE = "Assets/Core/MediaPlayer/FB360Audio/FBSpatialAudioEngine.prefab";
-        public const string KEY_FB_GROUP = "Assets/Core/MediaPlayer/FB360Audio/FBSpatialAudioGroup.prefab";
-
         #region Assets the scenes refer to
         public static TextAsset appSetting;
         public static TextAsset hubDefaultSetting;
@@ -85,11 +81,11 @@ namespace Player
                 Resources.Register("FeatureAssetCollection", FeatureAssetCollection(MIManagerPrefab(miDefine)));
                 RegisterLocalization();
 
-                Addressables.Register(KEY_EMPTY_TRIGGER, EmptyTrigger());
-                Addressables.Register(KEY_FB_ENGINE, Build.Go("FBSpatialAudioEngine", null, typeof(AudioEngineManager)));
+                Addressables.Register(AppAssetConstant.ADDRESSABLE_PATH_BASEELEMENT_INTERACTIVE_EMPTY, EmptyTrigger());
+                Addressables.Register(AppAssetConstant.ADDRESSABLE_PATH_FBAUDIOENGINE, Build.Go("FBSpatialAudioEngine", null, typeof(AudioEngineManager)));
                 GameObject fbGroup = Build.Go("FBSpatialAudioGroup", null, typeof(SpatDecoderFile), typeof(FBSpatialAudioFollowController));
                 Build.Set(fbGroup.GetComponent<FBSpatialAudioFollowController>(), "fbSpatialPlayer", fbGroup.GetComponent<SpatDecoderFile>());
-                Addressables.Register(KEY_FB_GROUP, fbGroup);
+                Addressables.Register(AppAssetConstant.ADDRESSABLE_PATH_TBEAUDIO, fbGroup);
             }
         }
 
@@ -246,7 +242,8 @@ namespace Player
             GameObject indicator = Quad(null, "LoadingIndicator", Vector2.one).gameObject;
             Control_VideoStallLoading stall = Build.Go("Control_VideoStallLoading", null, typeof(Control_VideoStallLoading)).GetComponent<Control_VideoStallLoading>();
             Build.Set(stall, "loadingIndicatorPrefab", indicator);
-            return Define("HUDWorldList", "Command", command, "Command_PlayPause", playPause, "Stream_Stall", stall);
+            return Define("HUDWorldList", ControlElementConstant.MI_TYPE_COMMAND, command, ControlElementConstant.MI_TYPE_COMMAND_PLAYPAUSE, playPause,
+                ControlElementConstant.MI_TYPE_STREAM_STALL, stall);
         }
 
         private static MIDefineObject OverlayHUDDefine()
@@ -256,7 +253,8 @@ namespace Player
             GameObject indicator = UIChild(null, "LoadingIndicator", typeof(Image)).gameObject;
             Control_VideoStallLoading stall = UIChild(null, "Control_VideoStallLoading", typeof(Control_VideoStallLoading)).GetComponent<Control_VideoStallLoading>();
             Build.Set(stall, "loadingIndicatorPrefab", indicator);
-            return Define("HUDOverlayList", "Command", command, "Command_PlayPause", playPause, "Stream_Stall", stall);
+            return Define("HUDOverlayList", ControlElementConstant.MI_TYPE_COMMAND, command, ControlElementConstant.MI_TYPE_COMMAND_PLAYPAUSE, playPause,
+                ControlElementConstant.MI_TYPE_STREAM_STALL, stall);
         }
 
         private static T CommandUI<T>(string name) where T : Control_CommandUI
@@ -406,7 +404,7 @@ namespace Player
         {
             AppFeatureAsset asset = ScriptableObject.CreateInstance<AppFeatureAsset>();
             asset.name = "FeatureAssetCollection";
-            Build.Set(asset, "keys", new List<string> { "SceneMediaInteractive" }, "elements", new[] { miManager });
+            Build.Set(asset, "keys", new List<string> { AppConstant.FEATURE_KEY_MEDIAINTERACTIVE }, "elements", new[] { miManager });
             return asset;
         }
         #endregion

@@ -24,21 +24,19 @@ namespace Player
 {
     public static class Scenes
     {
-        public const string SPLASH = "03SplashSphere";
-
         public static void RegisterAll()
         {
-            SceneManager.RegisterScene(SPLASH, SplashSphere);
-            SceneManager.RegisterScene("10Prepare", Prepare);
-            SceneManager.RegisterScene("20ImageScene", () => ImageScene(false));
-            SceneManager.RegisterScene("21ImageStereoScene", () => ImageScene(true));
-            SceneManager.RegisterScene("30VideoScene", () => VideoScene(false));
-            SceneManager.RegisterScene("31VideoStereoScene", () => VideoScene(true));
-            SceneManager.RegisterScene("40UnityNativeScene", UnityNativeScene);
+            SceneManager.RegisterScene(AppAssetConstant.SCENE_NAME_SPLASH, SplashSphere);
+            SceneManager.RegisterScene(AppAssetConstant.SCENE_NAME_PREPARE, Prepare);
+            SceneManager.RegisterScene(AppAssetConstant.SCENE_NAME_IMAGE, () => ImageScene(false));
+            SceneManager.RegisterScene(AppAssetConstant.SCENE_NAME_IMAGE_3D, () => ImageScene(true));
+            SceneManager.RegisterScene(AppAssetConstant.SCENE_NAME_VIDEO, () => VideoScene(false));
+            SceneManager.RegisterScene(AppAssetConstant.SCENE_NAME_VIDEO_3D, () => VideoScene(true));
+            SceneManager.RegisterScene(AppAssetConstant.SCENE_NAME_NATIVE, UnityNativeScene);
             // The library scene is in the build only with multi-hub.
             if (PanoramaVideoDemo.Service.APICommunicationService.GetAppSettingFromText(Prefabs.appSetting.text).enableMultiHub)
             {
-                SceneManager.RegisterScene("05ProjectLibrary", ProjectLibrary);
+                SceneManager.RegisterScene(AppAssetConstant.SCENE_NAME_PROJECT_LIBRARY, ProjectLibrary);
             }
         }
 
