@@ -89,7 +89,7 @@ namespace PanoramaVideoDemo
 		{
 			if (!GalvaRioUtility.IsUrlValid(rootJsonUrl))
 			{
-				DataLoadError(101, LocalizeReader.GetString("Error_General"), "Api url is not valid?! url=" + rootJsonUrl, "");
+				DataLoadError(AppErrorConstant.ERROR_SERVER_URL_NOT_VALID, LocalizeReader.GetString("Error_General"), "Api url is not valid?! url=" + rootJsonUrl, "");
 				return;
 			}
 
@@ -111,7 +111,7 @@ namespace PanoramaVideoDemo
 		{
 			if (!GalvaRioUtility.IsUrlValid(deviceVariableUrl))
 			{
-				DataLoadError(101, LocalizeReader.GetString("Error_General"), "Api url is not valid?! url=" + deviceVariableUrl, "");
+				DataLoadError(AppErrorConstant.ERROR_SERVER_URL_NOT_VALID, LocalizeReader.GetString("Error_General"), "Api url is not valid?! url=" + deviceVariableUrl, "");
 				return;
 			}
 
@@ -163,11 +163,11 @@ namespace PanoramaVideoDemo
 				// wrapped.
 				if (ex.InnerException == null)
 				{
-					DataLoadError(104, LocalizeReader.GetString("Error_General"), "Error at step " + stepcount + ", msg=\r\n" + ex.Message, ex.StackTrace);
+					DataLoadError(AppErrorConstant.ERROR_SERVER_API_APPLY, LocalizeReader.GetString("Error_General"), "Error at step " + stepcount + ", msg=\r\n" + ex.Message, ex.StackTrace);
 				}
 				else
 				{
-					DataLoadError(104, LocalizeReader.GetString("Error_General"), "Error at step " + stepcount + ", msg=\r\n" + ex.InnerException.Message, ex.InnerException.StackTrace);
+					DataLoadError(AppErrorConstant.ERROR_SERVER_API_APPLY, LocalizeReader.GetString("Error_General"), "Error at step " + stepcount + ", msg=\r\n" + ex.InnerException.Message, ex.InnerException.StackTrace);
 				}
 			}
 		}

@@ -404,7 +404,7 @@ namespace PanoramaVideoDemo
         {
             if (type == UnityEngine.LogType.Exception)
             {
-                APICommunicationService.ReportError(0, string.Empty, "Unity Exception: \r\n" + condition, stackTrace, null, null);
+                APICommunicationService.ReportError(AppErrorConstant.ERROR_UNKNOWN, string.Empty, "Unity Exception: \r\n" + condition, stackTrace, null, null);
             }
         }
 

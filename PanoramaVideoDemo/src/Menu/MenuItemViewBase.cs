@@ -49,7 +49,7 @@ namespace PanoramaVideoDemo.Menu
         /// </summary>
         protected static readonly HashSet<int> showErrorCol = new HashSet<int>
         {
-            1
+            AppErrorConstant.ERROR_PHONE_STORAGE_NOT_ENOUGH
         };
         
         /// <summary>

@@ -133,7 +133,7 @@ namespace PanoramaVideoDemo.SceneImage
                 }
 
                 // usedScene is dereferenced here, so an image failure with no scene data throws.
-                ErrorCallback.Invoke(510, errorMsg,
+                ErrorCallback.Invoke(AppErrorConstant.ERROR_SCENE_IMAGE, errorMsg,
                     string.Format("ImageSceneScriptBase.SetImage(): image can't be show. reason={0} Scene id={1}\r\n url={2}", loadFailReason, usedScene.id, mediaFileUrl));
             }
 

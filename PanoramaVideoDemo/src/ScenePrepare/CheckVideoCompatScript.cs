@@ -369,7 +369,7 @@ namespace PanoramaVideoDemo.ScenePrepare
                 videoTestSuccess = false;
                 if (errorCode == 0)
                 {
-                    errorCode = 401;
+                    errorCode = AppErrorConstant.ERROR_PREPARE_VIDEO_TEST_FAIL;
                 }
 
                 Debug.LogError("CheckVideoCompatScript check video format error! can't decide which format is this. Will be using HD version.");

@@ -233,7 +233,7 @@ namespace PanoramaVideoDemo.ScenePrepare {
                 // error.
                 blockStart = true;
                 //send an error report
-                ErrorCallback(411, LocalizeReader.GetString(LocalizeReader.LCKeys.Error_General),
+                ErrorCallback(AppErrorConstant.ERROR_PREPARE_START_SCENE_CANT_START, LocalizeReader.GetString(LocalizeReader.LCKeys.Error_General),
                     "Start Scene can't be started. NavigationManager.CanStartLoadScene() returns false.", "");
             }
 
@@ -263,7 +263,7 @@ namespace PanoramaVideoDemo.ScenePrepare {
             if (startScene == null) {
                 string errorStr = $"SplashScript.OnDataLoaded_Success(): startMedia doesn't exist.";
                 Debug.LogError(errorStr);
-                ErrorCallback(410, LocalizeReader.GetString(LocalizeReader.LCKeys.Error_General), errorStr, "");
+                ErrorCallback(AppErrorConstant.ERROR_PREPARE_START_SCENE_NOT_EXIST, LocalizeReader.GetString(LocalizeReader.LCKeys.Error_General), errorStr, "");
                 return;
             }
 

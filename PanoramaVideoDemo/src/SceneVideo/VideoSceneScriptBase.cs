@@ -147,7 +147,7 @@ namespace PanoramaVideoDemo.SceneVideo
             if (string.IsNullOrEmpty(videoPath))
             {
                 // usedScene may be null here, so the scene id is logged as -1.
-                ErrorCallback.Invoke(521, LocalizeReader.GetString("Error_Video_NotPlayable"), string.Format("VideoSceneScriptBase media file format wrong! sceneid={0} path={1} \r\n url={2}",
+                ErrorCallback.Invoke(AppErrorConstant.ERROR_SCENE_VIDEO_FILEPATH, LocalizeReader.GetString("Error_Video_NotPlayable"), string.Format("VideoSceneScriptBase media file format wrong! sceneid={0} path={1} \r\n url={2}",
                     usedScene?.id ?? -1, videoPath, mediaFileUrl));
             }
         }
@@ -239,7 +239,7 @@ namespace PanoramaVideoDemo.SceneVideo
                     errorMsg = LocalizeReader.GetString("Error_Video_NotPlayable");
                 }
 
-                ErrorCallback.Invoke(522, errorMsg,
+                ErrorCallback.Invoke(AppErrorConstant.ERROR_SCENE_VIDEO_PLAYEROBJ, errorMsg,
                     string.Format("VideoSceneScriptBase Error on player! sceneid={0} media file path={1}\r\n error={2}", usedScene.id, videoPath, player.errorMessage));
             }
 

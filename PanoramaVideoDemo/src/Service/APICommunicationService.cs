@@ -246,7 +246,7 @@ namespace PanoramaVideoDemo.Service
                 StandardResponseCheckModel checkResult = JsonConvert.DeserializeObject<StandardResponseCheckModel>(responseStr);
                 if (!checkResult.success)
                 {
-                    failCallback?.Invoke(100,
+                    failCallback?.Invoke(AppErrorConstant.ERROR_SERVER,
                                     LocalizeReader.GetString("Error_General"),
                                     string.Format("RetrieveVariable() success false, msg=\r\n server response success false, code={0}, reason={1}", checkResult.code, checkResult.reason),
                                     "");
@@ -274,7 +274,7 @@ namespace PanoramaVideoDemo.Service
 
             }, (errorTechMsg) =>
             {
-                failCallback?.Invoke(130,
+                failCallback?.Invoke(AppErrorConstant.ERROR_SERVER_API_VARIABLE_ERROR,
                     LocalizeReader.GetString("Error_Internet_API_Retrieve_Fail"),
                     errorTechMsg,
                     "");
@@ -327,7 +327,7 @@ namespace PanoramaVideoDemo.Service
                 StandardResponseCheckModel checkResult = JsonConvert.DeserializeObject<StandardResponseCheckModel>(responseStr);
                 if (!checkResult.success)
                 {
-                    failCallback?.Invoke(100,
+                    failCallback?.Invoke(AppErrorConstant.ERROR_SERVER,
                                     LocalizeReader.GetString("Error_General"),
                                     string.Format("SendVariable() success false, msg=\r\n server response success false, code={0}, reason={1}", checkResult.code, checkResult.reason),
                                     "");
@@ -339,7 +339,7 @@ namespace PanoramaVideoDemo.Service
 
             }, (errorTechMsg) =>
             {
-                failCallback?.Invoke(131,
+                failCallback?.Invoke(AppErrorConstant.ERROR_SERVER_API_VARIABLE_SEND_ERROR,
                                 LocalizeReader.GetString("Error_General"),
                                 errorTechMsg,
                                 "");
@@ -401,14 +401,14 @@ namespace PanoramaVideoDemo.Service
                         Debug.LogError(typeof(APICommunicationService).Name + ".RetrieveAPIV5Root() Error at step " + step + ", msg=\r\nserver response success false, code=" + checkResult.code);
                         if (checkResult.code == 911) //date expire
                         {
-                            failCallback?.Invoke(120,
+                            failCallback?.Invoke(AppErrorConstant.ERROR_SERVER_API_EXPIRE,
                                             LocalizeReader.GetString("Error_General"),
                                             "Server give license expire error code back.",
                                             "");
                         }
                         else
                         {
-                            failCallback?.Invoke(100,
+                            failCallback?.Invoke(AppErrorConstant.ERROR_SERVER,
                                             LocalizeReader.GetString("Error_General"),
                                             string.Format("Error at step {0}, msg=\r\n server response success false, code={1}", step, checkResult.code),
                                             "");
@@ -443,14 +443,14 @@ namespace PanoramaVideoDemo.Service
                     }
 
                     Debug.LogErrorFormat("{0}.RetrieveAPIV5Root() Error at step {1}, msg=\r\n{2}, \r\npath={3}, \r\nstacktrace={4}", typeof(APICommunicationService).Name, step, ex.Message, deserializeErrorPath, ex.StackTrace);
-                    failCallback?.Invoke(102,
+                    failCallback?.Invoke(AppErrorConstant.ERROR_SERVER_API_PARSER_ERROR,
                                     LocalizeReader.GetString("Error_General"),
                                     string.Format("Error at step {0}, msg=\r\n{1}, \r\npath={2}", step, ex.Message, deserializeErrorPath),
                                     ex.StackTrace);
                 }
             }, (errorTechMsg) =>
             {
-                failCallback?.Invoke(103,
+                failCallback?.Invoke(AppErrorConstant.ERROR_SERVER_API_JSON_DOWNLOAD_FAIL,
                                     LocalizeReader.GetString("Error_Internet_API_Retrieve_Fail"),
                                     errorTechMsg,
                                     "");
