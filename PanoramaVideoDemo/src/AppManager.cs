@@ -205,11 +205,11 @@ namespace PanoramaVideoDemo
                 // No xrSystem (for problem solve)
                 if (PlatformSpec.IsMobilePlatform())
                 {
-                    QualitySettings.SetQualityLevel(0, true);
+                    QualitySettings.SetQualityLevel(AppConstant.QUALITY_LEVEL_NOVR_LOW, true);
                 }
                 else
                 {
-                    QualitySettings.SetQualityLevel(1, true);
+                    QualitySettings.SetQualityLevel(AppConstant.QUALITY_LEVEL_NOVR_HIGH, true);
                 }
             }
             else

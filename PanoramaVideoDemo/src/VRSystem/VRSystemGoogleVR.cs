@@ -59,7 +59,7 @@ namespace PanoramaVideoDemo.VRSystem
             // Arguments are togglable unless forced, enabled by default only when forced, not high
             // quality, quality level 2 and no mirror screen.
             vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.GoogleVR, !isForceDeviceModel, isForceDeviceModel, 
-                false, 2, false);
+                false, AppConstant.QUALITY_LEVEL_VR_MOBILE_LOW, false);
             vrRuntimeInfo.xrHeadDevice = XRHeadDeviceType.Cardboard;
             vrRuntimeInfo.xrController = XRControllerDeviceType.None;
             vrRuntimeInfo.nativeTextInput = true;

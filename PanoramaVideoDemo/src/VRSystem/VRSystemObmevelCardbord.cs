@@ -23,7 +23,7 @@ namespace PanoramaVideoDemo.VRSystem
         protected override void Initialize_RuntimeInfo()
         {
             // Togglable, off by default, quality level 2 and no mirror screen.
-            vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.obmevelCardboardVR, true, false, false, 2, false);
+            vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.obmevelCardboardVR, true, false, false, AppConstant.QUALITY_LEVEL_VR_MOBILE_LOW, false);
             vrRuntimeInfo.xrHeadDevice = XRHeadDeviceType.obmevelCardboardCam;
             vrRuntimeInfo.xrController = XRControllerDeviceType.None;
             vrRuntimeInfo.nativeTextInput = true;

@@ -29,7 +29,7 @@ namespace PanoramaVideoDemo.VRSystem
             // however no graphic defend pre compilation....
             // isHighQuality parameter turn off graphic defined AntiAliasing etc...
             vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.Oculus, false, true,
-                true, PlatformSpec.IsAndroid() ? 3 : 4, !PlatformSpec.IsAndroid() );
+                true, PlatformSpec.IsAndroid() ? AppConstant.QUALITY_LEVEL_VR_MOBILE_HIGH : AppConstant.QUALITY_LEVEL_VR_DESKTOP, !PlatformSpec.IsAndroid() );
             // quest can not use mirror mode due to performance issue
         }
 

@@ -24,7 +24,7 @@ namespace PanoramaVideoDemo.VRSystem
             // Not togglable, on by default, high quality, quality level 4 and mirrored to the
             // desktop screen.
             vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.OpenVR, false, true, 
-                true, 4, true);
+                true, AppConstant.QUALITY_LEVEL_VR_DESKTOP, true);
             // The head type is picked by substring of the model. "Oculus" gives Rift and "Vive"
             // gives Vive, while any other model or a null model gives Unknown.
             if (XRDevice.model != null)

@@ -14,7 +14,7 @@ namespace PanoramaVideoDemo.VRSystem
         {
             // Not togglable, on by default, high quality, quality level 3 and no mirror screen.
             vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.PicoVR, false, true, 
-                true, 3, false);
+                true, AppConstant.QUALITY_LEVEL_VR_MOBILE_HIGH, false);
             vrRuntimeInfo.xrHeadDevice = XRHeadDeviceType.PicoHead;
             vrRuntimeInfo.xrController = XRControllerDeviceType.PicoController;
 

@@ -13,7 +13,7 @@ namespace PanoramaVideoDemo.VRSystem
         {
             // Not togglable, on by default, high quality, quality level 3 and no mirror screen.
             // Because unityVRSystem is false, the node list check is skipped.
-            vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.WaveVR, false, true , true, 3, false)
+            vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.WaveVR, false, true , true, AppConstant.QUALITY_LEVEL_VR_MOBILE_HIGH, false)
             {
                 xrHeadDevice = XRHeadDeviceType.WaveVR,
                 xrController = XRControllerDeviceType.WaveVRGenericController,
