@@ -94,7 +94,7 @@ namespace PanoramaVideoDemo
         public int gazeClickDelayMS
         {
             // Falls back to 2000 ms when no hub setting is loaded.
-            get { return hubSetting?.gazeClickDelayMS ?? 2000; }
+            get { return hubSetting?.gazeClickDelayMS ?? AppFeatureOption.DefaultBehaviourOptions.DEFAULT_INPUT_GAZE_DELAYCLICK_MS; }
         }
 
         public bool startAsStreaming { get; private set; }

@@ -111,7 +111,7 @@ namespace PanoramaVideoDemo.MediaInteractive
                     
                     // An end within 2000 ms of the video end, or after it, is pushed to
                     // duration+10000 so the element stays visible until playback stops.
-                    if ((int)elementTimeDict[mieb].y > timeRef.totalDuration - 2000)
+                    if ((int)elementTimeDict[mieb].y > timeRef.totalDuration - AppConstant.HOTSPOT_VIDEO_SHOWTIME_BUFFER_LONG)
                     {
                         mieb.AddInfo("end time is nearly or beyond the end of video, video length=" + timeRef.totalDuration);
                         //Elements endTime after video end.
@@ -121,7 +121,7 @@ namespace PanoramaVideoDemo.MediaInteractive
 
                     // Starts under 400 ms move to -1000 so that time 0 is already inside the
                     // window.
-                    if (start < 400)
+                    if (start < AppConstant.HOTSPOT_VIDEO_SHOWTIME_BUFFER_SHORT)
                     {
                         mieb.AddInfo("start time is nearly start of video, video length=" + timeRef.totalDuration);
                         elementTimeDict[mieb] = new Vector2(-1000, elementTimeDict[mieb].y);
@@ -130,11 +130,11 @@ namespace PanoramaVideoDemo.MediaInteractive
 
                     // A start in the last 400 ms is pulled back to duration-400 and its end
                     // extended, so a short final window is not skipped between frames.
-                    if (start > timeRef.totalDuration - 400)
+                    if (start > timeRef.totalDuration - AppConstant.HOTSPOT_VIDEO_SHOWTIME_BUFFER_SHORT)
                     {
                         mieb.AddInfo("start time is nearly end of video, video length=" + timeRef.totalDuration);
                         //Elements end time is after video end time.
-                        elementTimeDict[mieb] = new Vector2(timeRef.totalDuration - 400, timeRef.totalDuration + 10000);
+                        elementTimeDict[mieb] = new Vector2(timeRef.totalDuration - AppConstant.HOTSPOT_VIDEO_SHOWTIME_BUFFER_SHORT, timeRef.totalDuration + 10000);
                         needRedoTimeline = true;
                     }
                 }

@@ -56,9 +56,9 @@ namespace PanoramaVideoDemo.Model
             {
                 debugMode = false,
                 disableStartAnimation = false,
-                gazeClickDelayMS = 2000,
-                appResetTimerMS = 5000,
-                videoFastSkipTimeMS = 5000,
+                gazeClickDelayMS = AppFeatureOption.DefaultBehaviourOptions.DEFAULT_INPUT_GAZE_DELAYCLICK_MS,
+                appResetTimerMS = AppFeatureOption.DefaultBehaviourOptions.DEFAULT_EXHIBITION_RESET_TIMER_MS,
+                videoFastSkipTimeMS = AppFeatureOption.DefaultBehaviourOptions.DEFAULT_VIDEOHOTSPOT_SKIP_TIME_MS,
                 showDelete = true,
                 showWatermark = false,
                 dataPolicy = string.Empty,

@@ -306,7 +306,7 @@ namespace PanoramaVideoDemo.ScenePrepare {
                 // only on a mobile data connection for more than 50 MB outside exhibition mode, to
                 // confirm the cost.
                 if (!DataContainer.instance.enableStreaming || DataContainer.instance.exhibitionMode) {
-                    if (Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork && !DataContainer.instance.exhibitionMode && this.downloadScene.notDownloadedSize > 50.0f) {
+                    if (Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork && !DataContainer.instance.exhibitionMode && this.downloadScene.notDownloadedSize > AppFeatureOption.DefaultBehaviourOptions.DOWNLOAD_STREAMING_LIMIT) {
                         ShowOptionDialog(this.downloadScene.notDownloadedSize);
                     }
                     else {
@@ -319,7 +319,7 @@ namespace PanoramaVideoDemo.ScenePrepare {
                 else {
                     // With streaming allowed, only downloads over 50 MB ask; smaller ones download
                     // without asking.
-                    if (this.downloadScene.notDownloadedSize > 50.0f) {                        
+                    if (this.downloadScene.notDownloadedSize > AppFeatureOption.DefaultBehaviourOptions.DOWNLOAD_STREAMING_LIMIT) {                        
                         ShowOptionDialog(this.downloadScene.notDownloadedSize);
                     }
                     else {

@@ -65,12 +65,12 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         /// </summary>
         public static int CalculateUISize(int sizeValue)
         {
-            return sizeValue * 20;
+            return sizeValue * AppConstant.UI_SIZE_MULTIPLY;
         }
 
         public static Vector2 CalculateUISize(Vector2 sizeValue)
         {
-            return sizeValue * 20;
+            return sizeValue * AppConstant.UI_SIZE_MULTIPLY;
         }
 
         /// <summary>
@@ -78,12 +78,12 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         /// </summary>
         public static float CalculateMeshSize(float sizeValue)
         {
-            return sizeValue * 0.1f;
+            return sizeValue * AppConstant.MESH_SIZE_MULTIPLY;
         }
 
         public static Vector2 CalculateMeshSize(Vector2 sizeValue)
         {
-            return sizeValue * 0.1f;
+            return sizeValue * AppConstant.MESH_SIZE_MULTIPLY;
         }
         #endregion
     }

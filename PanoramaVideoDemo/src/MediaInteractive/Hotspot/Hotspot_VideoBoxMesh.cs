@@ -55,7 +55,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
                     return DataContainer.instance.hubSetting.videoFastSkipTimeMS;
                 }
                 
-                return 5000f;
+                return AppFeatureOption.DefaultBehaviourOptions.DEFAULT_VIDEOHOTSPOT_SKIP_TIME_MS;
             }
         }
 

@@ -12,7 +12,7 @@ namespace PanoramaVideoDemo.Model.ApiV5
         /// <summary>
         /// DefaultValueHandling.Populate makes a missing resetTimer read as 5000 instead of 0.
         /// </summary>
-        [DefaultValue(5000),
+        [DefaultValue(AppFeatureOption.DefaultBehaviourOptions.DEFAULT_EXHIBITION_RESET_TIMER_MS),
             JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
         public int resetTimer;
         public float skipTime;
