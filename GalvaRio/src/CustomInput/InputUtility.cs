@@ -91,7 +91,7 @@ namespace GalvaRio.CustomInput
         {
             List<InputManagerAxesItem> resultList = new List<InputManagerAxesItem>();
             // Axis IDs run 1 to 28 inclusive, giving 28 items.
-            for(int i = 1; i <= 28; i++)
+            for(int i = InputConstant.Axis_Count_Min; i <= InputConstant.Axis_Count_Max; i++)
             {
                 resultList.Add(new InputManagerAxesItem(InputConstant.Axis_Name_ID(i), i));
             }

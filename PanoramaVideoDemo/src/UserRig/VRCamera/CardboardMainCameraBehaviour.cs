@@ -28,7 +28,7 @@ namespace PanoramaVideoDemo.UserRig.VRCamera
 
             // Gaze stays hidden until VR mode turns on in OnVRModeChanged.
             this.gazeInput.gameObject.SetActive(false);
-            this.screenInput.SetScreenEdge(0.1f, 0.2f);
+            this.screenInput.SetScreenEdge(AppConstant.INPUT_SCREEN_LIMIT_HORIZONTAL, AppConstant.INPUT_SCREEN_LIMIT_VERTICAL);
 
             VRSystemManager.AddVRModeChangeListener(this);
 
@@ -70,7 +70,7 @@ namespace PanoramaVideoDemo.UserRig.VRCamera
                 this.LookAtCenterForward();
                 // The vertical FOV comes from 100 and the current aspect, so it must be read after
                 // the aspect is final.
-                this.SetCameraFOV(AppUtility.CalculateVerticalFOV(100, this.mainCam.aspect));
+                this.SetCameraFOV(AppUtility.CalculateVerticalFOV(AppFeatureOption.DefaultBehaviourOptions.DEFAULT_CAMERA_FOV_HORIZONTAL, this.mainCam.aspect));
             }
             else
             {

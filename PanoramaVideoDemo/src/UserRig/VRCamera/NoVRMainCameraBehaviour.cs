@@ -16,7 +16,7 @@ namespace PanoramaVideoDemo.UserRig.VRCamera
             base.Awake();
 
             // Mask ignore default interactive region
-            screenInput.SetScreenEdge(0.1f, 0.2f);
+            screenInput.SetScreenEdge(AppConstant.INPUT_SCREEN_LIMIT_HORIZONTAL, AppConstant.INPUT_SCREEN_LIMIT_VERTICAL);
 
             // The cached size lets Update spot a window resize and apply the edge mask again.
             currentScreenWidth = Screen.width;
@@ -29,7 +29,7 @@ namespace PanoramaVideoDemo.UserRig.VRCamera
             base.Start();
 
             // Set camera FOV
-            SetCameraFOV(AppUtility.CalculateVerticalFOV(100, mainCam.aspect));
+            SetCameraFOV(AppUtility.CalculateVerticalFOV(AppFeatureOption.DefaultBehaviourOptions.DEFAULT_CAMERA_FOV_HORIZONTAL, mainCam.aspect));
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace PanoramaVideoDemo.UserRig.VRCamera
             {
                 Debug.Log("NoVRMainCameraBehaviour.Update(): screen window size changed, current size="
                     + Screen.width + "*" + Screen.height);
-                screenInput.SetScreenEdge(0.1f, 0.2f);
+                screenInput.SetScreenEdge(AppConstant.INPUT_SCREEN_LIMIT_HORIZONTAL, AppConstant.INPUT_SCREEN_LIMIT_VERTICAL);
                 currentScreenWidth = Screen.width;
                 currentScreenHeight = Screen.height;
             }

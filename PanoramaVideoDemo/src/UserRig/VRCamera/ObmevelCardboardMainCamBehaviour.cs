@@ -29,7 +29,7 @@ namespace PanoramaVideoDemo.UserRig.VRCamera
 
             // Hidden until OnVRModeChanged(true) shows it.
             this.gazeInput.gameObject.SetActive(false);
-            this.screenInput.SetScreenEdge(0.1f, 0.2f);
+            this.screenInput.SetScreenEdge(AppConstant.INPUT_SCREEN_LIMIT_HORIZONTAL, AppConstant.INPUT_SCREEN_LIMIT_VERTICAL);
 
             VRSystemManager.AddVRModeChangeListener(this);
 
@@ -72,7 +72,7 @@ namespace PanoramaVideoDemo.UserRig.VRCamera
             {
                 this.LookAtCenterForward();
                 // FOV is derived from 100 and the camera's current aspect.
-                this.SetCameraFOV(AppUtility.CalculateVerticalFOV(100, this.mainCam.aspect));
+                this.SetCameraFOV(AppUtility.CalculateVerticalFOV(AppFeatureOption.DefaultBehaviourOptions.DEFAULT_CAMERA_FOV_HORIZONTAL, this.mainCam.aspect));
             }
             else
             {

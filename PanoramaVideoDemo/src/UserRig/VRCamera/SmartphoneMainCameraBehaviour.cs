@@ -30,7 +30,7 @@ namespace PanoramaVideoDemo.UserRig.VRCamera
             combinedTracker = GetComponent<CombinedHeadTracker>();
 
             // Mask ignore default interactive region
-            screenInput.SetScreenEdge(0.1f, 0.2f);
+            screenInput.SetScreenEdge(AppConstant.INPUT_SCREEN_LIMIT_HORIZONTAL, AppConstant.INPUT_SCREEN_LIMIT_VERTICAL);
 
             // The debug line is optional; when present, its visibility follows showDebugLine.
             if (finalPoseDebugLine != null)
