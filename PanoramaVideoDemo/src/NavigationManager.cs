@@ -244,15 +244,12 @@ namespace PanoramaVideoDemo
                 return;
             }
             
-            if (MediaSceneScriptBase.currentScene != null)
+            // A scene still opening or already closing blocks a new load, so two transitions
+            // never overlap.
+            if (IsCurrentSceneInTransition())
             {
-                // A scene still opening or already closing blocks a new load, so two transitions
-                // never overlap.
-                if (!MediaSceneScriptBase.currentScene.isOpened || !MediaSceneScriptBase.currentScene.targetOpen)
-                {
-                    UnityEngine.Debug.LogErrorFormat("NavigationManager.StartLoadMedia() Current Scene not yet loaded. Cancel load new scene. ");
-                    return;
-                }
+                UnityEngine.Debug.LogErrorFormat("NavigationManager.StartLoadMedia() Current Scene not yet loaded. Cancel load new scene. ");
+                return;
             }
 
             SceneDataModel newScene;
@@ -289,6 +286,12 @@ namespace PanoramaVideoDemo
             }
 
             instance.StartLoadScene_Prepare(newScene, newMainSource, newSceneFollowUserDecision, startTime, processStack, autoPlay, overrideEndAction);
+        }
+
+        private static bool IsCurrentSceneInTransition()
+        {
+            var current = MediaSceneScriptBase.currentScene;
+            return current != null && (!current.isOpened || !current.targetOpen);
         }
 
         // Instance API
@@ -524,8 +527,7 @@ namespace PanoramaVideoDemo
                 {
                     // The entry stays. A back while the current scene still opens or closes is
                     // taken as handled, so it neither leaves for the library nor asks to quit.
-                    var current = MediaSceneScriptBase.currentScene;
-                    return current != null && (!current.isOpened || !current.targetOpen);
+                    return IsCurrentSceneInTransition();
                 }
                 backStack.Pop();
                 return true;
