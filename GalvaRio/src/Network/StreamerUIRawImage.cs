@@ -92,8 +92,7 @@ namespace GalvaRio.Network
             }
             else if (scaleType != ScaleType.None)
             {
-                targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, initialRectSize.x);
-                targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, initialRectSize.y);
+                RestoreInitialRectSize();
             }
 
             // Exact float comparison: any tiny difference in ratio still causes a resize.
@@ -154,9 +153,14 @@ namespace GalvaRio.Network
             // A zero size means no texture was ever applied, so there is nothing to restore.
             if( false == initialRectSize.Equals(Vector2.zero))
             {
-                targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, initialRectSize.x);
-                targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, initialRectSize.y);
+                RestoreInitialRectSize();
             }
+        }
+
+        private void RestoreInitialRectSize()
+        {
+            targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, initialRectSize.x);
+            targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, initialRectSize.y);
         }
 
 
