@@ -67,15 +67,12 @@ namespace GalvaRio.ProceduralMesh
                 // Destroy 시점과 MeshFilter 가 Destroy 되는 작업 간에 경쟁조건이 발생.
                 if (targetMeshFilter != null)
                 {
-                    // Detach before destroying so the filter no longer points at a mesh being
+                    // Detach before pooling so the filter no longer points at a mesh being
                     // released.
                     targetMeshFilter.mesh = null;
                 }
 
-                // The mesh is still handed to the pool after Destroy; pooled entries are cleared
-                // first.
-                Destroy(generatedMesh);
-
+                // The mesh is handed to the pool, not destroyed, so another generator can reuse it.
                 RecycleEmptyMesh(generatedMesh);
                 generatedMesh = null;
             }
