@@ -735,9 +735,9 @@ namespace PanoramaVideoDemo
                     MediaSourceUrlStruct.RecycleHashSet(subSet);
                 }
             }
-            // The set passed in is narrowed in place. After this call, the caller's set holds only
-            // the files that were deleted.
-            var removeUrlSet = deleteResources;
+            // The set passed in is copied: the caller keeps it and hands it back to the pool itself.
+            var removeUrlSet = MediaSourceUrlStruct.RequestHashSet();
+            removeUrlSet.UnionWith(deleteResources);
             removeUrlSet.ExceptWith(retainUrlSet);
             if (removeUrlSet.Count > 0)
                 Debug.LogFormat("SceneDataManager.SaveDeleteResources() removeResourceUrls= \r\n{0}",

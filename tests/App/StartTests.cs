@@ -223,6 +223,10 @@ namespace Tests.App
                 ((JArray)root["media"]).Add(media);
                 App.SceneJson(root, 103).Remove();
             }, App.data);
+            // The replaced version's set of old files goes back to the pool once: no two requests share it.
+            Play.Until(() => App.Logged("SaveDeleteResources() removeResourceUrls"));
+            HashSet<MediaSourceUrlStruct>[] sets = Enumerable.Range(0, 20).Select(i => MediaSourceUrlStruct.RequestHashSet()).ToArray();
+            Assert.Equal(sets.Length, sets.Distinct().Count());
             Play.Opened();
             Assert.Equal(7, App.Scenes.GetSceneData(102).mediaSourceId);
             Assert.False(App.Scenes.SceneExist(103));
