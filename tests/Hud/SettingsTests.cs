@@ -15,9 +15,11 @@ namespace Tests.Hud
     public class SettingsTests
     {
         /// <summary>Scene 103 opened, the user gazes at its settings hotspot (an instant trigger).</summary>
-        private static void OpenPanel()
+        private static void OpenPanel(bool switcher = true)
         {
             Hud.Start(r => r["settings"]["startScene"] = 103);
+            if (!switcher)
+                Player.Build.Set(Player.Prefabs.miDefine.GetElementPrefab("settings"), "contentSwitcher", null);
             Play.Opened("20ImageScene");
             Hud.LookAt(Hud.Find("TriggerIcon").transform.position);
             Hud.Run(1f);
@@ -64,6 +66,10 @@ namespace Tests.Hud
             Hud.Click("Close");
             Hud.Run(0.5f);
             Assert.False(spot.contentActivated);
+            Assert.Empty(Play.exceptions);
+
+            // A settings hotspot without a content switcher still loads and opens its panel.
+            OpenPanel(false);
             Assert.Empty(Play.exceptions);
         }
     

@@ -49,9 +49,8 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             if (contentSwitcher != null)
             {
                 contentSwitcher.SetContentBox(targetRectTrans);
+                contentSwitcher.Switch(false, true);
             }
-            // Runs even when contentSwitcher is null, so this hotspot needs a content switcher.
-            contentSwitcher.Switch(false, true);
         }
 
         public override void ActivateContent(bool show, bool immediate = false)
