@@ -411,6 +411,16 @@ namespace Tests.App
             Assert.True(AppManager.IsSceneTestMode());
             Assert.EndsWith("video_mono.mp4", Video.url);
             Assert.Equal(0.5f, Video.GetDirectAudioVolume(0), 3);
+
+            // Run alone, with no app setting loaded, an unplayable video is still reported and told to the user.
+            bool told = false;
+            DataContainer.instance.appToUserMessageChangedEvent += () => told = true;
+            DataContainer.instance.SetAppSetting(null);
+            data.mainSourceData.uri = Path.Combine(dir, "scene.json");
+            SceneManager.LoadScene("VideoTest");
+            EngineLoop.Step();
+            UnityEngine.Object.FindObjectOfType<MediaSceneScriptBase>().Set("sceneTestData", data);
+            Play.Until(() => told);
         }
     }
 

@@ -190,7 +190,7 @@ namespace PanoramaVideoDemo.Service
             ApiErrorReportModel erm = new ApiErrorReportModel(
                 deviceInfo: DataContainer.instance.appDeviceInfo,
                 _deviceCode: regCode,
-                _rootUrl: DataContainer.instance.appSetting.apiUrl,
+                _rootUrl: DataContainer.instance.appSetting?.apiUrl,
                 _errorCode: errorCode,
                 _userMsg: userMsg,
                 _techMsg: techMsg,
