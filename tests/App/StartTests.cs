@@ -76,6 +76,11 @@ namespace Tests.App
             Play.Opened();
             Assert.Single(App.Requests("GET /api/v5/debug/media"));
             Assert.Empty(App.Requests("GET /api/v5/media"));
+
+            // A registration reply without settings still lists the hubs.
+            App.Start(setting: s => s["enableMultiHub"] = true, folder: f => Play.Edit(Path.Combine(f, "Device.json"), d => d.Remove("settings")));
+            Play.Scene("05ProjectLibrary");
+            Play.Until(() => App.Find("HubItem") != null);
         }
 
         [Fact]

@@ -124,7 +124,7 @@ namespace PanoramaVideoDemo.Service
             {
                 var libData = new HubLibraryData()
                 {
-                    showProjectLibraryButton = AppUtility.ParseStringToEnum<HubLibraryData.ShowLibraryButtonCondition>(respModel.settings.showProjectLibraryButton, HubLibraryData.ShowLibraryButtonCondition.always),
+                    showProjectLibraryButton = AppUtility.ParseStringToEnum<HubLibraryData.ShowLibraryButtonCondition>(respModel.settings?.showProjectLibraryButton, HubLibraryData.ShowLibraryButtonCondition.always),
                     descriptionText1 = respModel.multiHubText1,
                     descriptionText2 = respModel.multiHubText2,
                     placeholderText = respModel.multiHubPlaceholderText
@@ -145,8 +145,8 @@ namespace PanoramaVideoDemo.Service
                     libData.hubList = new List<HubInfoModel>();
                 }
 
-                // If settings is null, hubSetting is null. Note that
-                // settings.showProjectLibraryButton above is read without a null check.
+                // If settings is null, hubSetting is null, and the library button keeps its default
+                // above.
                 var hubSetting = respModel.settings?.CreateHubSettingModel();
 
                 successCallback?.Invoke(respModel.deviceCode, libData, hubSetting);
