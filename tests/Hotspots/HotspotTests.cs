@@ -231,6 +231,19 @@ namespace Tests.Hotspots
             Click("WebLinkButton");
             Assert.Equal(Enumerable.Repeat(Player.Boot.apiUrl + "/media/image_360.jpg", 2), Application.openedURLs);
             Assert.Empty(Play.exceptions);
+
+            // The link container's open button opens its URL and tells its listener.
+            GameObject go = new GameObject("WeblinkContainer");
+            go.SetActive(false);
+            WeblinkContainerView container = go.AddComponent<WeblinkContainerView>();
+            Player.Build.Set(container, "buttonPrefab", Player.Prefabs.meshButton, "positionBack", go.transform, "positionOpen", go.transform);
+            bool opened = false;
+            container.OnWeblinkOpenedEvent += () => opened = true;
+            container.SetUrl(Player.Boot.apiUrl + "/media/icon.png");
+            go.SetActive(true);
+            ((InteractiveMeshButton)Player.Build.Get(container, "openButton")).GetRayInputReaction().Confirm();
+            Assert.True(opened);
+            Assert.Equal(Player.Boot.apiUrl + "/media/icon.png", Application.openedURLs.Last());
         }
 
         private static void Start102(System.Action<JObject> edit = null, bool canvas = false)

@@ -42,6 +42,7 @@ namespace PanoramaVideoDemo.MediaInteractive.BasicElement
 			}
 			if(openButton == null) {
 				openButton = Instantiate(buttonPrefab, positionOpen.position, Quaternion.identity, transform);
+				openButton.interactiveConfirmedEvent += OpenLink;
 			}
 		}
 
