@@ -53,7 +53,7 @@ namespace PanoramaVideoDemo.Playback
 
         public abstract void SetMute(bool shouldMute);
 
-        public abstract Texture2D GetCurrentTexture();
+        public abstract Texture GetCurrentTexture();
         #endregion
 
         #region Methods
